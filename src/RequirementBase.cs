@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[System.Serializable]
+public abstract class RequirementBase : ScriptableObject {
+	public abstract bool IsMet();
+}
