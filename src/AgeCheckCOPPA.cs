@@ -1,9 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Valteren.Util;
-using strange.extensions.context.impl;
-using Valteren.Game;
 
 public class AgeCheckCOPPA : MonoBehaviour
 {

@@ -2,7 +2,6 @@ using CocosPay;
 using UnityEngine;
 using System;
 using Facebook;
-using Logic;
 using Swrve;
 
 /// <summary>

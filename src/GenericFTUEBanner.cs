@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using RenteVio.CrossPlatformFramework;
 
 public class GenericFTUEBanner : MonoBehaviour
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using RenteVio.CrossPlatformFramework;
 using Analytics;
 
 /// <summary>

@@ -5,8 +5,6 @@ using System.Linq;
 using UnityEngine;
 
 using Analytics;
-using Mirrors.Infrastructure.Services;
-using M8.Analytics;
 
 /// <summary>
 /// The MapScreen lists the Levels progression and allows the user to launch

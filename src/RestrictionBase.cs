@@ -1,11 +1,5 @@
 using System;
 using System.Runtime.CompilerServices;
-using Holoville.HOTween;
-using Holoville.HOTween.Core;
-using Holoville.HOTween.Core.Easing;
-using Holoville.HOTween.Core.Offline;
-using Holoville.HOTween.Plugins;
-using Holoville.HOTween.Plugins.Core;
 using UnityEngine;
 
 // Restrictions

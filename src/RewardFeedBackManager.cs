@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using RewardablesData;
+using static RewardablesData;
 using Analytics;
 
 /// <summary>

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using RewardablesData;
+using static RewardablesData;
 using Analytics;
 
 public class RewardSystemLib : MonoBehaviour

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Facebook;
 using SellariaMiniJSON;
 using MirrorsPlayer;
-using UnityU3DX;
 
 public class ServerCommandManager : MonoBehaviour 
 {
