@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FXHelpers;
+using Constants = Character;
 
 /// <summary>
 /// Playable character whose special move recolours tiles in growing then shrinking waves while
