@@ -1,0 +1,13 @@
+// Stands in for UnityEngine.Touch (one finger on the screen; the host fills it in).
+namespace UnityEngine
+{
+	public struct Touch
+	{
+		public int fingerId { get; set; }
+		public Vector2 position { get; set; }
+		public Vector2 deltaPosition { get; set; }
+		public float deltaTime { get; set; }
+		public int tapCount { get; set; }
+		public TouchPhase phase { get; set; }
+	}
+}
