@@ -1,11 +1,15 @@
-// Stands in for UnityEngine.AnimatorStateInfo (the state an Animator plays: name hash and normalized time).
+// Stands in for UnityEngine.AnimatorStateInfo (the state an Animator plays: its name hash and normalized time).
 namespace UnityEngine
 {
 	public struct AnimatorStateInfo
 	{
-		public AnimatorStateInfo(int nameHash, float normalizedTime, float length) : this()
+		private int _shortNameHash;
+
+		// fullName is "Layer.State".
+		internal AnimatorStateInfo(string fullName, float normalizedTime, float length) : this()
 		{
-			this.nameHash = nameHash;
+			nameHash = Hash(fullName);
+			_shortNameHash = Hash(fullName.Substring(fullName.IndexOf('.') + 1));
 			this.normalizedTime = normalizedTime;
 			this.length = length;
 		}
@@ -14,7 +18,12 @@ namespace UnityEngine
 		public float normalizedTime { get; private set; }
 		public float length { get; private set; }
 
-		public bool IsName(string name) { return nameHash == Hash(name); }
+		// The full "Layer.State" name or the state's own name.
+		public bool IsName(string name)
+		{
+			int h = Hash(name);
+			return nameHash != 0 && (h == nameHash || h == _shortNameHash);
+		}
 
 		// The engine's name hash: CRC-32 of the name's bytes.
 		internal static int Hash(string name)
