@@ -224,7 +224,7 @@ public class BundleManager : MonoBehaviour {
 	/// </summary>
 	/// <param name="bundleName">Bundle name.</param>
 	/// <param name="onCompletionCallback">On completion callback.</param>
-	public static void DownloadBundle(string bundleName, MaterialUpdateCompletion onCompletionCallback)
+	public static void DownloadBundle(string bundleName, MaterialUpdateCompletion onCompletionCallback = null)
 	{
 		var mainInstance = GetInstance_FriendOnly();
 		if(mainInstance == null) return;

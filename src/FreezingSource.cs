@@ -87,7 +87,7 @@ public class FreezingSource : LevelObject
 		for (var i = 0 ; i < LevelManager.Instance.Objects.Count ; ++ i)
 		{
 			obj = LevelManager.Instance.Objects[i];
-			if (obj is Boov && ((Boov)obj).State == Boov.States.Alive && !((Boov)obj).IsObstacle())
+			if (obj is Boov && ((Boov)obj).State == Boov.StateNormal && !((Boov)obj).IsObstacle())
 			{
 				var candidate = new FreezeCandidate((Boov)obj);
 				FreezingSource freezingSource = null;

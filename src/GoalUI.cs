@@ -170,7 +170,7 @@ public class GoalUI : MonoBehaviour
 
                     // No sound is played before the level has started, so the initial refresh
                     // stays quiet.
-                    if (LevelManager.Instance.CurrentState != LevelManager.GameLogicStates.None && LevelManager.Instance.CurrentState != LevelManager.GameLogicStates.Start)
+                    if (LevelManager.Instance.CurrentState != LevelManager.GameLogicStates.None && LevelManager.Instance.CurrentState != LevelManager.GameLogicStates.Initializing)
                         AudioController.Play(GetProgressChangedSound());
                 }
                 if (_goal.IsAchieved())

@@ -394,7 +394,7 @@ public class HomeSwrveAnalyticsAdapter : BaseSwrveAnalyticsAdapter
 		{
 			// With no level manager the purchase counts as pre-game, as it does while a level is
 			// in progress. Any other completion state counts as post-game.
-			var boosterContext = (LevelManager.Instance == null || (LevelManager.Instance.CompletionState == LevelManager.CompletionStateEnum.InProgress) ? "pre-game" : "post-game");
+			var boosterContext = (LevelManager.Instance == null || (LevelManager.Instance.CompletionState == LevelManager.GameCompletionStates.Playing) ? "pre-game" : "post-game");
 
 			parameters = new Dictionary<string,string>();
 			parameters["booster_ID"] = purchasable.Id;

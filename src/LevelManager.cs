@@ -813,9 +813,9 @@ public class LevelManager : MonoBehaviour
                         {
                             // No Boov is added while the first selected Boov or the touched Boov
                             // is already foomping, unless the selection is still empty.
-                            if (_selectedObjs.Count == 0 || clickedObject.State != Boov.States.Foomping)
+                            if (_selectedObjs.Count == 0 || clickedObject.State != Boov.StateFoomping)
                             {
-                                if (_selectedObjs.Count == 0 || _selectedObjs[0].State != Boov.States.Foomping)
+                                if (_selectedObjs.Count == 0 || _selectedObjs[0].State != Boov.StateFoomping)
                                 {
                                     // After the first Boov, a new one must touch and match the
                                     // colour of some Boov already selected.
@@ -912,7 +912,7 @@ public class LevelManager : MonoBehaviour
                 // needed.
                 if (Input.GetMouseButtonUp(0))
                 {
-                    if (_selectedObjs.Count == 1 && _selectedObjs[0].State == Boov.States.Foomping)
+                    if (_selectedObjs.Count == 1 && _selectedObjs[0].State == Boov.StateFoomping)
                     {
                         SetState(GameLogicStates.Cascading);
                     }
@@ -1687,7 +1687,7 @@ public class LevelManager : MonoBehaviour
                 _currentTimeBeforeCascade = TimeBeforeCascade / ((_selectedObjs.Count / 10f) + 1f);
                 _isCurrentCascadeAMove = true;
                 // Releasing a single Boov that is already foomping does not count as a move.
-                if (_selectedObjs.Count == 1 && _selectedObjs[0].State == Boov.States.Foomping)
+                if (_selectedObjs.Count == 1 && _selectedObjs[0].State == Boov.StateFoomping)
                 {
                     _isCurrentCascadeAMove = false;
                 }

@@ -677,7 +677,7 @@ public class LevelPassMenu : View
 				// Hide the incentive banner.
 				FacebookIncentiveBanner.SetActive( false );
 
-				HomePlayerProfile.Powerup.IncrementPowerUpCount( PowerupType.Rainbowfy, _firstConnectToFacebookRewardAmount );
+				HomePlayerProfile.Powerup.IncrementPowerUpCount( "Rainbowfy", _firstConnectToFacebookRewardAmount );
 			}
 
 			HighscoresIcon.SetSprite( _kTrophyIconName );

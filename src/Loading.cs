@@ -87,7 +87,7 @@ public class Loading : MonoBehaviour
     SetAlpha(LoadingAnimationRatio);
   }
   
-  public void StartLoading(InTransition inTransition, float duration, Action onStarted)
+  public void StartLoading(InTransition inTransition, float duration, Action onStarted = null)
   {
     _duration = duration;
     _elapsed = 0.0f;

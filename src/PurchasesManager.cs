@@ -100,7 +100,7 @@ public class PurchasesManager : MonoBehaviour {
 
 		value = price * amount;
 
-		if (purchasable.Currency == PurchasablesData.PriceCurrency.Coin) {
+		if (purchasable.Currency == PurchasablesData.VirtualCurrency.Coin) {
 			purchaseSucceeded = HomePlayerProfile.Player.UseVirtualCurrency(value);
 		}
 

@@ -110,8 +110,8 @@ public class Switch : Bomb
 
     public void SwitchColor()
     {
-        // Only an activated switch changes colour on a move.
-        if(this._currentState != State.Activated)
+        // Only a switch at rest on the board changes colour on a move.
+        if(this._currentState != StateNormal)
         {
             return;
         }

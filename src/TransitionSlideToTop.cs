@@ -23,7 +23,7 @@ public class TransitionSlideToTop : TransitionEffect
         _openTransition = GetComponent<TransitionSlideFromTop>();
     }
 
-    public override void StartEffect(Action callback)
+    public override void StartEffect(Action callback = null)
     {
         gameObject.SetActive(true);
 

@@ -210,7 +210,7 @@ public class ViewManager : MonoBehaviour
             _currentView.LoseFocus();
         }
 
-        if (viewToShow.Type == View.ViewType.Screen)
+        if (viewToShow.Type == View.ViewTypes.Screen)
         {
             //add to history
             if (_currentView != null)
@@ -229,7 +229,7 @@ public class ViewManager : MonoBehaviour
                     hi.View.ViewGameObject.SetActive(false);
                     --i;
                 }
-                while (hi.View.Type != View.ViewType.Screen && i >= 0);
+                while (hi.View.Type != View.ViewTypes.Screen && i >= 0);
             }
 
             _currentScreen = viewToShow;
@@ -238,7 +238,7 @@ public class ViewManager : MonoBehaviour
         {
             if (_currentView != null)
             {
-                if (_currentView.Type == View.ViewType.Screen)
+                if (_currentView.Type == View.ViewTypes.Screen)
                 {
                     _history.Add(new HistoryItem(_currentView, true));
                 }
@@ -272,7 +272,7 @@ public class ViewManager : MonoBehaviour
 
         // Reverses the hiding done when this screen opened: views down to the previous screen get
         // their recorded Shown state back.
-        if (_currentView.Type == View.ViewType.Screen && _history.Count > 0)
+        if (_currentView.Type == View.ViewTypes.Screen && _history.Count > 0)
         {
             int i = _history.Count - 1;
             HistoryItem hi;
@@ -284,7 +284,7 @@ public class ViewManager : MonoBehaviour
 
                 --i;
             }
-            while (hi.View.Type != View.ViewType.Screen && i >= 0);
+            while (hi.View.Type != View.ViewTypes.Screen && i >= 0);
         }
 
         if (_history.Count > 0)
@@ -293,7 +293,7 @@ public class ViewManager : MonoBehaviour
             // returning to a screen clears it.
             _currentView = _history[_history.Count - 1].View;
 
-            if (_currentView.Type == View.ViewType.Screen)
+            if (_currentView.Type == View.ViewTypes.Screen)
             {
                 _currentScreen = _currentView;
                 ClearInputBlocker();

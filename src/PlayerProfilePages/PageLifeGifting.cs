@@ -81,7 +81,7 @@ namespace PlayerProfilePages
         /// Time stamps are DateTime ticks. A friend counts as already asked while nowTicks is at or
         /// before stamp plus the given days; stamp day 1 with 1.0 still counts at exactly day 2.
         /// </summary>
-        public string[] GetAlreadyAskedForIds(long nowTicks, double withinNumberOfDays)
+        public string[] GetAlreadyAskedForIds(long nowTicks, double withinNumberOfDays = 1)
         {
             List<string> ids = new List<string>();
 
@@ -147,7 +147,7 @@ namespace PlayerProfilePages
             }
         }
 
-        public void ClearSent(double withinNumberOfDays)
+        public void ClearSent(double withinNumberOfDays = 1)
         {
             List<string> idsToRemove = new List<string>();
 
