@@ -16,7 +16,5 @@ namespace UnityEngine
 		}
 
 		public Object Load(string name, Type type) { return Resources.Load(name, type); }
-
-		public void Unload(bool unloadAllLoadedObjects) { }
 	}
 }

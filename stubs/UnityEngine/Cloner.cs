@@ -2,7 +2,7 @@
 // their fields are copied (lists, arrays and [Serializable] classes as new copies, delegates not at all),
 // and references to objects of the original's hierarchy point into the clone. A component clones its
 // GameObject and answers its counterpart. A ScriptableObject gets its fields copied the same way (Awake,
-// OnEnable); any other object is copied as is.
+// OnEnable); a Material gets its own property tables; any other object is copied as is.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -44,6 +44,9 @@ namespace UnityEngine
 				ScriptableObject.Wake(copy);
 				return copy;
 			}
+			Material material = original as Material;
+			if (material != null)
+				return new Material(material) { name = material.name + "(Clone)" };
 			Object other = original.ShallowCopy();
 			EngineHost.Track(other);
 			other.name = original.name + "(Clone)";

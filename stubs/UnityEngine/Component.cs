@@ -24,6 +24,13 @@ namespace UnityEngine
 		public Transform transform { get { return m_GameObject != null ? m_GameObject.m_Transform : null; } }
 		public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
 
+		public Camera camera { get { return GetComponent<Camera>(); } }
+		public Collider collider { get { return GetComponent<Collider>(); } }
+		public Collider2D collider2D { get { return GetComponent<Collider2D>(); } }
+		public Renderer renderer { get { return GetComponent<Renderer>(); } }
+		public Rigidbody2D rigidbody2D { get { return GetComponent<Rigidbody2D>(); } }
+		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
+
 
 		public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
 		public Component GetComponent(string type) { return m_GameObject.GetComponent(type); }

@@ -36,6 +36,13 @@ namespace UnityEngine
 		public string tag { get; set; }
 		public int layer { get; set; }
 
+		public Camera camera { get { return GetComponent<Camera>(); } }
+		public Collider collider { get { return GetComponent<Collider>(); } }
+		public Collider2D collider2D { get { return GetComponent<Collider2D>(); } }
+		public Renderer renderer { get { return GetComponent<Renderer>(); } }
+		public Rigidbody2D rigidbody2D { get { return GetComponent<Rigidbody2D>(); } }
+		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
+
 		public bool activeSelf { get { return m_ActiveSelf; } }
 
 		/// <summary>Active itself and all its parents (ignoring whether it is in the scene).</summary>

@@ -13,6 +13,8 @@ namespace UnityEngine
 		private Dictionary<string, Vector2> _offsets = new Dictionary<string, Vector2>();
 		private Dictionary<string, Vector2> _scales = new Dictionary<string, Vector2>();
 
+		private Material() { }
+
 		public Material(Shader shader) { this.shader = shader; }
 
 		public Material(Material source)

@@ -4,6 +4,7 @@ namespace UnityEngine
 {
 	public class Mesh : Object
 	{
+		internal MeshFilter m_Owner;   // the filter whose own copy this is (MeshFilter.mesh)
 		private Vector3[] _vertices = new Vector3[0];
 
 		public Vector3[] vertices
@@ -45,19 +46,18 @@ namespace UnityEngine
 	public class MeshFilter : Component
 	{
 		private Mesh _mesh;
-		private bool _own;
 
-		public Mesh sharedMesh { get { return _mesh; } set { _mesh = value; _own = false; } }
+		public Mesh sharedMesh { get { return _mesh; } set { _mesh = value; } }
 
 		public Mesh mesh
 		{
 			get
 			{
-				if (!_own && _mesh != null)
+				if (_mesh != null && !ReferenceEquals(_mesh.m_Owner, this))
 				{
 					_mesh = _mesh.Copy();
 					_mesh.name += " Instance";
-					_own = true;
+					_mesh.m_Owner = this;
 				}
 				return _mesh;
 			}
