@@ -57,7 +57,9 @@ namespace UnityEngine
 			if (!s_Cache.TryGetValue(path, out asset))
 			{
 				string file = System.IO.Path.Combine(Root, path + ".json");
-				if (File.Exists(file))
+				if (File.Exists(file) && systemTypeInstance == typeof(TextAsset))
+					asset = new TextAsset { name = LastPart(path), text = File.ReadAllText(file) };
+				else if (File.Exists(file))
 					asset = Build(JObject.Parse(File.ReadAllText(file)), path);
 			}
 			if (asset == null)

@@ -5,5 +5,6 @@ namespace UnityEngine
 	{
 		public static string deviceModel { get { return "Stand-in device"; } }
 		public static string operatingSystem { get { return System.Runtime.InteropServices.RuntimeInformation.OSDescription; } }
+		public static int systemMemorySize { get { return (int)(System.GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); } }
 	}
 }
