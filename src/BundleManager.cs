@@ -43,7 +43,7 @@ public class BundleManager : MonoBehaviour {
 	public string BundleExtention; //should start with a "."
 
 	public string DictionaryName;
-	public string BundleServerPath; // server path. data format: "http://... ..."
+	public string BundleServerPath = Environment.GetEnvironmentVariable("BUNDLE_SERVER_PATH"); // server path, from the setting BUNDLE_SERVER_PATH: a file:// folder or a loopback http:// address on this machine
 
 	//for debug
 	public string DEBUG_LocalServerPath;

@@ -37,10 +37,12 @@ namespace Async
 
 		public void Resolve(ReturnType value)
 		{
+			this._future.Resolve(value);
 		}
 
 		public void Reject(Exception reason)
 		{
+			this._future.Reject(reason);
 		}
 	}
 }
