@@ -116,24 +116,34 @@ namespace UnityEngine
 			if (s_Cache.TryGetValue(key, out asset))
 				return asset;
 			Debug.LogWarning("Resources.Load: no asset at '" + path + "'; a blank " + type.Name + " stands in.");
+			asset = Blank(LastPart(path), type);
+			s_Cache[key] = asset;
+			return asset;
+		}
+
+		/// <summary>A blank object of the type: a GameObject (carrying the component asked for), an empty data
+		/// asset, or a new object of another engine type.</summary>
+		static Object Blank(string name, Type type)
+		{
+			Object asset = null;
 			if (type.IsAbstract && type != typeof(Object))
-				asset = null;
-			else if (typeof(ScriptableObject).IsAssignableFrom(type))
+				return null;
+			if (typeof(ScriptableObject).IsAssignableFrom(type))
 			{
 				ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
-				so.name = LastPart(path);
+				so.name = name;
 				FillSerialized(so, null, 0);
 				ScriptableObject.Wake(so);
 				asset = so;
 			}
 			else if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 			{
-				GameObject go = new GameObject(LastPart(path), true);
+				GameObject go = new GameObject(name, true);
 				asset = go;
 				if (typeof(Component).IsAssignableFrom(type) && type != typeof(Transform))
 				{
 					Component c = go.AddComponentInternal(type);
-					FillSerialized(c, go, 0);
+					FillSerialized(c, null, 0);
 					asset = c;
 				}
 			}
@@ -141,9 +151,8 @@ namespace UnityEngine
 			{
 				asset = Create(type) as Object;
 				if (asset != null)
-					asset.name = LastPart(path);
+					asset.name = name;
 			}
-			s_Cache[key] = asset;
 			return asset;
 		}
 
@@ -366,8 +375,8 @@ namespace UnityEngine
 						else if (type != typeof(GameObject))
 							c = blank.AddComponentInternal(type);
 						f.SetValue(target, c != null ? (object)c : blank);
-						if (c != null && !(c is Transform) && depth < 2)
-							FillSerialized(c, blank, depth + 1);
+						if (c != null && !(c is Transform))
+							FillSerialized(c, null, depth + 1);
 					}
 					else if (value == null && type.IsArray)
 						f.SetValue(target, Array.CreateInstance(type.GetElementType(), 0));
