@@ -88,8 +88,22 @@ namespace UnityEngine
 
 		public Component AddComponent(Type componentType)
 		{
-			Component c = AddComponentInternal(componentType);
-			EngineHost.Wake(c);
+			List<Component> added = new List<Component>();
+			Component c = AddWithRequired(componentType, added);
+			foreach (Component a in added)
+				EngineHost.Wake(a);
+			return c;
+		}
+
+		/// <summary>Adds the component after the ones its [RequireComponent] asks for that are missing (no messages).</summary>
+		internal Component AddWithRequired(Type type, List<Component> added)
+		{
+			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
+				foreach (Type required in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
+					if (required != null && !required.IsAbstract && GetComponent(required) == null)
+						AddWithRequired(required, added);
+			Component c = AddComponentInternal(type);
+			added.Add(c);
 			return c;
 		}
 

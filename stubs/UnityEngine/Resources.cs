@@ -222,6 +222,7 @@ namespace UnityEngine
 			if (json["layer"] != null)
 				go.layer = (int)json["layer"];
 			JArray components = json["components"] as JArray;
+			List<Component> required = new List<Component>();   // added for a [RequireComponent], not yet given
 			if (components != null)
 				foreach (JObject entry in components)
 				{
@@ -231,9 +232,18 @@ namespace UnityEngine
 						Debug.LogError("Resources: " + ctx.Path + ": '" + entry["type"] + "' is not a component type");
 						continue;
 					}
-					Component c = type == typeof(Transform) ? go.m_Transform : go.AddComponentInternal(type);
-					if (!(c is Transform))
+					Component c = type == typeof(Transform) ? go.m_Transform : required.Find(r => r.GetType() == type);
+					if (c != null)
+						required.Remove(c);
+					else
+					{
+						List<Component> added = new List<Component>();
+						c = go.AddWithRequired(type, added);
+						added.Remove(c);
+						required.AddRange(added);
+						ctx.Components.AddRange(added);
 						ctx.Components.Add(c);
+					}
 					Populate(c, entry, ctx);
 				}
 			JArray children = json["children"] as JArray;
