@@ -77,9 +77,10 @@ namespace UnityEngine
 		/// and the loaded assets; for tests.</summary>
 		public static void Reset()
 		{
-			foreach (GameObject go in s_Objects.ToArray())
-				if (go.m_Transform.m_Parent == null)
-					DestroyNow(go);
+			for (int pass = 0; pass < 5 && s_Objects.Count > 0; pass++)
+				foreach (GameObject go in s_Objects.ToArray())
+					if (go.m_Transform.m_Parent == null)
+						DestroyNow(go);
 			s_Objects.Clear();
 			s_PendingDestroy.Clear();
 			Coroutines.s_Running.Clear();

@@ -12,6 +12,7 @@
 // A field holding an engine object (GameObject, component, ScriptableObject, Texture ...) takes a string: the
 // path of another asset, loaded the same way, or "#" / "#Child/Path" for the prefab's own root / a descendant
 // (a component field takes that object's component); a data asset may also be given inline as {"type": ...}.
+// The components a listed one's [RequireComponent] asks for are added if the file does not list them.
 // As when Unity reads serialized data, the game's serialized lists, arrays and [Serializable] class fields left
 // null are made empty, and in a prefab a GameObject or component field left unset gets a blank placeholder: a
 // child named after the field, carrying the component asked for. A path with no file gives a blank placeholder
@@ -288,9 +289,16 @@ namespace UnityEngine
 					else
 						pr.SetValue(target, v, null);
 				};
-				object value = Convert(p.Value, field != null ? field.FieldType : property.PropertyType, ctx, assign);
-				if (value != null || !p.Value.HasValues && p.Value.Type == JTokenType.Null)
-					assign(value);
+				try
+				{
+					object value = Convert(p.Value, field != null ? field.FieldType : property.PropertyType, ctx, assign);
+					if (value != null || p.Value.Type == JTokenType.Null)
+						assign(value);
+				}
+				catch (Exception e)
+				{
+					Debug.LogError("Resources: " + ctx.Path + ": " + target.GetType().Name + "." + p.Name + ": " + e.Message);
+				}
 			}
 		}
 
