@@ -12,12 +12,14 @@ namespace UnityEngine
 
 		internal static string s_LoadedLevelName = string.Empty;
 		static LogCallback s_LogCallback;
+		internal static NetworkReachability s_Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 
 		public static bool isPlaying { get { return true; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 
-		/// <summary>Reachable: any address other than this machine's answers an error in WWW, as with no network.</summary>
-		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
+		/// <summary>Reachable unless the host says otherwise (EngineHost.SetInternetReachability); even so, WWW
+		/// answers any address other than this machine's with an error, as with no network.</summary>
+		public static NetworkReachability internetReachability { get { return s_Reachability; } }
 
 		public static int targetFrameRate { get; set; }
 
@@ -77,6 +79,7 @@ namespace UnityEngine
 		{
 			s_LoadedLevelName = string.Empty;
 			s_LogCallback = null;
+			s_Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 			targetFrameRate = 0;
 		}
 	}

@@ -73,8 +73,8 @@ namespace UnityEngine
 					Messages.Call(b, message, value);
 		}
 
-		/// <summary>Destroys every object and resets Time, Input, Screen, the level name, PlayerPrefs in memory
-		/// and the loaded assets; for tests.</summary>
+		/// <summary>Destroys every object and resets Time, Input, Screen, the level name, the reachability, the log
+		/// callback, PlayerPrefs in memory (the next use reads the file) and the loaded assets; for tests.</summary>
 		public static void Reset()
 		{
 			for (int pass = 0; pass < 5 && s_Objects.Count > 0; pass++)
@@ -114,6 +114,9 @@ namespace UnityEngine
 		public static void SetAcceleration(Vector3 acceleration) { Input.s_Acceleration = acceleration; }
 
 		public static void SetScreenSize(int width, int height) { Screen.s_Width = width; Screen.s_Height = height; }
+
+		/// <summary>What Application.internetReachability answers (ReachableViaLocalAreaNetwork until set).</summary>
+		public static void SetInternetReachability(NetworkReachability reachability) { Application.s_Reachability = reachability; }
 
 		// ---- object bookkeeping
 
