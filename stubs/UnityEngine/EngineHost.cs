@@ -73,13 +73,14 @@ namespace UnityEngine
 					Messages.Call(b, message, value);
 		}
 
-		/// <summary>Destroys every object and resets Time, Input, Screen, the level name, PlayerPrefs in memory
-		/// and the loaded assets; for tests.</summary>
+		/// <summary>Destroys every object and resets Time, Input, Screen, the level name, the reachability, the log
+		/// callback, PlayerPrefs in memory (the next use reads the file) and the loaded assets; for tests.</summary>
 		public static void Reset()
 		{
-			foreach (GameObject go in s_Objects.ToArray())
-				if (go.m_Transform.m_Parent == null)
-					DestroyNow(go);
+			for (int pass = 0; pass < 5 && s_Objects.Count > 0; pass++)
+				foreach (GameObject go in s_Objects.ToArray())
+					if (go.m_Transform.m_Parent == null)
+						DestroyNow(go);
 			s_Objects.Clear();
 			s_PendingDestroy.Clear();
 			Coroutines.s_Running.Clear();
@@ -113,6 +114,9 @@ namespace UnityEngine
 		public static void SetAcceleration(Vector3 acceleration) { Input.s_Acceleration = acceleration; }
 
 		public static void SetScreenSize(int width, int height) { Screen.s_Width = width; Screen.s_Height = height; }
+
+		/// <summary>What Application.internetReachability answers (ReachableViaLocalAreaNetwork until set).</summary>
+		public static void SetInternetReachability(NetworkReachability reachability) { Application.s_Reachability = reachability; }
 
 		// ---- object bookkeeping
 
