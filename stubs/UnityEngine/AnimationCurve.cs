@@ -8,7 +8,7 @@ namespace UnityEngine
 	[Serializable]
 	public class AnimationCurve
 	{
-		private readonly List<Keyframe> _keys = new List<Keyframe>();
+		private List<Keyframe> _keys = new List<Keyframe>();
 
 		public AnimationCurve() { }
 
