@@ -12,6 +12,7 @@
 // A field holding an engine object (GameObject, component, ScriptableObject, Texture ...) takes a string: the
 // path of another asset, loaded the same way, or "#" / "#Child/Path" for the prefab's own root / a descendant
 // (a component field takes that object's component); a data asset may also be given inline as {"type": ...}.
+// The components a listed one's [RequireComponent] asks for are added if the file does not list them.
 // As when Unity reads serialized data, the game's serialized lists, arrays and [Serializable] class fields left
 // null are made empty, and in a prefab a GameObject or component field left unset gets a blank placeholder: a
 // child named after the field, carrying the component asked for. A path with no file gives a blank placeholder
@@ -118,24 +119,34 @@ namespace UnityEngine
 			if (s_Cache.TryGetValue(key, out asset))
 				return asset;
 			Debug.LogWarning("Resources.Load: no asset at '" + path + "'; a blank " + type.Name + " stands in.");
+			asset = Blank(LastPart(path), type);
+			s_Cache[key] = asset;
+			return asset;
+		}
+
+		/// <summary>A blank object of the type: a GameObject (carrying the component asked for), an empty data
+		/// asset, or a new object of another engine type.</summary>
+		static Object Blank(string name, Type type)
+		{
+			Object asset = null;
 			if (type.IsAbstract && type != typeof(Object))
-				asset = null;
-			else if (typeof(ScriptableObject).IsAssignableFrom(type))
+				return null;
+			if (typeof(ScriptableObject).IsAssignableFrom(type))
 			{
 				ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
-				so.name = LastPart(path);
+				so.name = name;
 				FillSerialized(so, null, 0);
 				ScriptableObject.Wake(so);
 				asset = so;
 			}
 			else if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 			{
-				GameObject go = new GameObject(LastPart(path), true);
+				GameObject go = new GameObject(name, true);
 				asset = go;
 				if (typeof(Component).IsAssignableFrom(type) && type != typeof(Transform))
 				{
 					Component c = go.AddComponentInternal(type);
-					FillSerialized(c, go, 0);
+					FillSerialized(c, null, 0);
 					asset = c;
 				}
 			}
@@ -143,9 +154,8 @@ namespace UnityEngine
 			{
 				asset = Create(type) as Object;
 				if (asset != null)
-					asset.name = LastPart(path);
+					asset.name = name;
 			}
-			s_Cache[key] = asset;
 			return asset;
 		}
 
@@ -215,6 +225,7 @@ namespace UnityEngine
 			if (json["layer"] != null)
 				go.layer = (int)json["layer"];
 			JArray components = json["components"] as JArray;
+			List<Component> required = new List<Component>();   // added for a [RequireComponent], not yet given
 			if (components != null)
 				foreach (JObject entry in components)
 				{
@@ -224,9 +235,18 @@ namespace UnityEngine
 						Debug.LogError("Resources: " + ctx.Path + ": '" + entry["type"] + "' is not a component type");
 						continue;
 					}
-					Component c = type == typeof(Transform) ? go.m_Transform : go.AddComponentInternal(type);
-					if (!(c is Transform))
+					Component c = type == typeof(Transform) ? go.m_Transform : required.Find(r => r.GetType() == type);
+					if (c != null)
+						required.Remove(c);
+					else
+					{
+						List<Component> added = new List<Component>();
+						c = go.AddWithRequired(type, added);
+						added.Remove(c);
+						required.AddRange(added);
+						ctx.Components.AddRange(added);
 						ctx.Components.Add(c);
+					}
 					Populate(c, entry, ctx);
 				}
 			JArray children = json["children"] as JArray;
@@ -271,9 +291,16 @@ namespace UnityEngine
 					else
 						pr.SetValue(target, v, null);
 				};
-				object value = Convert(p.Value, field != null ? field.FieldType : property.PropertyType, ctx, assign);
-				if (value != null || !p.Value.HasValues && p.Value.Type == JTokenType.Null)
-					assign(value);
+				try
+				{
+					object value = Convert(p.Value, field != null ? field.FieldType : property.PropertyType, ctx, assign);
+					if (value != null || p.Value.Type == JTokenType.Null)
+						assign(value);
+				}
+				catch (Exception e)
+				{
+					Debug.LogError("Resources: " + ctx.Path + ": " + target.GetType().Name + "." + p.Name + ": " + e.Message);
+				}
 			}
 		}
 
@@ -368,8 +395,8 @@ namespace UnityEngine
 						else if (type != typeof(GameObject))
 							c = blank.AddComponentInternal(type);
 						f.SetValue(target, c != null ? (object)c : blank);
-						if (c != null && !(c is Transform) && depth < 2)
-							FillSerialized(c, blank, depth + 1);
+						if (c != null && !(c is Transform))
+							FillSerialized(c, null, depth + 1);
 					}
 					else if (value == null && type.IsArray)
 						f.SetValue(target, Array.CreateInstance(type.GetElementType(), 0));
