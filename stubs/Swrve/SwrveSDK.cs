@@ -96,6 +96,11 @@ public class SwrveSDK
 		Queue("iap", new { product_id = productId, quantity = quantity, cost = productPrice, local_currency = currency, rewards = rewards != null ? rewards.Currencies : null });
 	}
 
+	// Nothing is sent, as with no network: the events stay queued.
+	public virtual void SendQueuedEvents()
+	{
+	}
+
 	private void Queue(string kind, object fields)
 	{
 		string line = kind + " " + JsonConvert.SerializeObject(fields);
