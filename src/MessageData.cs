@@ -3,17 +3,20 @@
 /// </summary>
 public class MessageData : PlayerProfileData
 {
+    /// <summary>
+    /// The senders and the inbox name the same kinds differently, so the names come in pairs.
+    /// </summary>
     public enum MessageType
     {
         Embedded,
         Swrve,
-        FromSwrve,
+        FromSwrve = Swrve,
         LifeReceived,
-        FacebookLifeReceived,
+        FacebookLifeReceived = LifeReceived,
         ExtraLifeReceived,
-        ExtraLifeGift,
+        ExtraLifeGift = ExtraLifeReceived,
         Slushious,
-        SlushReceived
+        SlushReceived = Slushious
     }
 
     public string Id;
