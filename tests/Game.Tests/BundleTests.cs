@@ -26,7 +26,9 @@ public class BundleTests : IDisposable
 			""MasterBundleList"": [""World2""], ""SubBundleList"": [{""Value"": [""World2Map""]}],
 			""DictionaryName"": ""dictionary.txt"", ""BundleExtention"": "".unity3d"",
 			""CustomBundleData"": [{""MasterBundleName"": ""World2"", ""LastLevel"": 40}],
-			""CustomGameSetting"": {""LastLevelWithoutBundle"": 20}}]}");
+			""CustomGameSetting"": {""LastLevelWithoutBundle"": 20},
+			""TextureHashIndex"": [" + "World2Mat".GetHashCode() + @"],
+			""TextureKeyList"": [{""Value"": [{""TextureName"": ""World2Map"", ""VariableTag"": ""_MainTex""}]}]}]}");
 		File.WriteAllText(Path.Combine(_root, "server", "dictionary.txt"), "world2|24\n-\nWorld2Map|0\n-\n");
 		Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", Path.Combine(_root, "res"));
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(_root, "device"));
@@ -60,14 +62,17 @@ public class BundleTests : IDisposable
 	public void DownloadsTheBundlesOfTheProgression()
 	{
 		File.WriteAllText(Path.Combine(_root, "server", "world2.unity3d"), @"{""World2Map"": ""world2.png""}");
+		var material = new Material((Shader)null) { name = "World2Mat" };
 
 		RunUntilUpdated();
+		BundleManager.UpdateAllLoadedMaterial();
 
 		Assert.Equal(new[] { Status.ValidatingDatabase, Status.NeedDownloading, Status.FinishedDownloading, Status.FinishedUpdating }, _statuses);
 		Assert.True(BundleManager.IsMasterBundleDownloaded("World2"));
 		Assert.True(File.Exists(Path.Combine(_root, "device", "Bundlr", "bundles", "world2.unity3d")));
 		int lastLevel;
 		Assert.Equal(40, BundleData.GetMaxLevelFromDownloadedBundle(out lastLevel));
+		Assert.Equal("World2Map", material.GetTexture("_MainTex").name);
 	}
 
 	[Fact]
