@@ -156,7 +156,7 @@ public class HomePlayerProfile : MonoBehaviour
 
     static string FacebookUserId()
     {
-        return null;
+        return FB.IsLoggedIn ? FB.UserId : null;
     }
 
     /// <summary>
