@@ -65,7 +65,7 @@ public class MessageCenterMenu : View
             // A promotional message expires only when EndDateTick is nonzero and already in the
             // past, so zero means it never expires. Slush messages are also removed while the
             // progression gate is closed.
-            if(((MessageData.MessageType)_messages[i].Type == (int)MessageData.MessageType.Swrve && _messages[i].EndDateTick != 0 && _messages[i].EndDateTick < DateTime.UtcNow.Ticks) || (MessageData.MessageType)_messages[i].Type == (int)MessageData.MessageType.Slushious && !HomePlayerProfile.Progression.ProgressionGate)
+            if((_messages[i].Type == (int)MessageData.MessageType.Swrve && _messages[i].EndDateTick != 0 && _messages[i].EndDateTick < DateTime.UtcNow.Ticks) || _messages[i].Type == (int)MessageData.MessageType.Slushious && !HomePlayerProfile.Progression.ProgressionGate)
             {
                 // There was no point wasting recources downloading an image for a message we don't care about
                 HomePlayerProfile.Messages.DeleteMessage(_messages[i].Id);
