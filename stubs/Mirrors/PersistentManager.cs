@@ -1,5 +1,5 @@
-// Stands in for the game-server client's saved player states: states are made locally; saving one
-// fails as with no network, through the callback.
+// Stands in for the game-server client's saved player states: states are made locally; saving or
+// loading one fails as with no network, through the callback.
 using System;
 using Chuzzle.Integration.Common;
 using MirrorsPlayer;
@@ -15,6 +15,13 @@ public class PersistentManager : MonoBehaviour
 	}
 
 	public void SaveState(State state, UpdatePlayerStateRequest.OnCompletedHandler onCompleted)
+	{
+		UpdatePlayerStateRequest request = new UpdatePlayerStateRequest();
+		request.OnCompleted += onCompleted;
+		MirrorsManager.Instance.Commit(request);
+	}
+
+	public void LoadState(string name, UpdatePlayerStateRequest.OnCompletedHandler onCompleted)
 	{
 		UpdatePlayerStateRequest request = new UpdatePlayerStateRequest();
 		request.OnCompleted += onCompleted;
