@@ -11,9 +11,9 @@ public static class Scenes
 
 	public static readonly Dictionary<string, string[]> Table = new Dictionary<string, string[]>
 	{
-		{ "Menus", new[] { "Scenes/GameInitializer", "Scenes/Menus/ViewManager" } },
-		{ "Main", new[] { "Scenes/GameInitializer", "Scenes/Main/ViewManager", "Scenes/Main/GameCamera", "Scenes/Main/GameHUD", "Scenes/Main/LevelManager" } },
-		{ "WheelOfSmek", new[] { "Scenes/GameInitializer", "Scenes/WheelOfSmek/ViewManager", "Scenes/WheelOfSmek/WheelOfSmekManager" } },
+		{ "Menus", new[] { "Scenes/GameInitializer", "Scenes/Menus/ViewManager", "Scenes/Common/FXHelper" } },
+		{ "Main", new[] { "Scenes/GameInitializer", "Scenes/Main/ViewManager", "Scenes/Common/FXHelper", "Scenes/Main/Level" } },
+		{ "WheelOfSmek", new[] { "Scenes/GameInitializer", "Scenes/WheelOfSmek/ViewManager", "Scenes/Common/FXHelper", "Scenes/WheelOfSmek/WheelOfSmekManager" } },
 	};
 
 	/// <summary>Resets the engine and opens the first scene, as the player starting the app.</summary>
