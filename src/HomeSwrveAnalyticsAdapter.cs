@@ -649,7 +649,7 @@ public class HomeSwrveAnalyticsAdapter : BaseSwrveAnalyticsAdapter
 		var eventParams = new Dictionary<string, string>();
 
 		var eventName = "monetization.video_ad.";
-		eventName += (e.Context == VideoAdFlowEvent.FlowContext.WorldMap) ? "world_map." : "level.";
+		eventName += (e.Context == VideoAdFlowEvent.Contexts.MapScreen) ? "world_map." : "level.";
 
 		// The close event never gets the first_time_ prefix.
 		if ((e.FlowPoint != VideoAdFlowEvent.FlowPoints.VideoClosed) && e.IsFirstTime) 
@@ -668,7 +668,7 @@ public class HomeSwrveAnalyticsAdapter : BaseSwrveAnalyticsAdapter
 				
 				// In the level context the video start is also named "click", so it shares its
 				// name with PopupEntered.
-				eventName += (e.Context == VideoAdFlowEvent.FlowContext.WorldMap) ? "play" : "click";
+				eventName += (e.Context == VideoAdFlowEvent.Contexts.MapScreen) ? "play" : "click";
 				eventParams.Add("Remaining_Coins", _remainingCoinsClassificator.GetClassification(HomePlayerProfile.Player.VirtualCurrency));
 				break;
 			}

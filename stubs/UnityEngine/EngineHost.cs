@@ -12,6 +12,7 @@ namespace UnityEngine
 		internal static readonly List<GameObject> s_Objects = new List<GameObject>();
 		internal static bool s_BuildingTemplate;
 		static readonly List<Object> s_PendingDestroy = new List<Object>();
+		static readonly List<KeyValuePair<Object, float>> s_TimedDestroy = new List<KeyValuePair<Object, float>>();
 		static readonly List<WeakReference> s_Tracked = new List<WeakReference>();
 		static int s_TrackedPruneAt = 1024;
 		static readonly List<Invocation> s_Invokes = new List<Invocation>();
@@ -83,6 +84,7 @@ namespace UnityEngine
 						DestroyNow(go);
 			s_Objects.Clear();
 			s_PendingDestroy.Clear();
+			s_TimedDestroy.Clear();
 			Coroutines.s_Running.Clear();
 			s_Invokes.Clear();
 			s_PendingLevel = null;
@@ -345,8 +347,19 @@ namespace UnityEngine
 				s_PendingDestroy.Add(o);
 		}
 
+		internal static void QueueDestroy(Object o, float delay)
+		{
+			s_TimedDestroy.Add(new KeyValuePair<Object, float>(o, Time.time + delay));
+		}
+
 		static void DestroyPending()
 		{
+			foreach (KeyValuePair<Object, float> timed in s_TimedDestroy.ToArray())
+				if (Time.time >= timed.Value)
+				{
+					s_TimedDestroy.Remove(timed);
+					QueueDestroy(timed.Key);
+				}
 			while (s_PendingDestroy.Count > 0)
 			{
 				Object[] batch = s_PendingDestroy.ToArray();

@@ -64,6 +64,14 @@ namespace UnityEngine
 			return m;
 		}
 
+		public static Vector4 operator *(Matrix4x4 m, Vector4 v)
+		{
+			return new Vector4(m[0, 0] * v.x + m[0, 1] * v.y + m[0, 2] * v.z + m[0, 3] * v.w,
+				m[1, 0] * v.x + m[1, 1] * v.y + m[1, 2] * v.z + m[1, 3] * v.w,
+				m[2, 0] * v.x + m[2, 1] * v.y + m[2, 2] * v.z + m[2, 3] * v.w,
+				m[3, 0] * v.x + m[3, 1] * v.y + m[3, 2] * v.z + m[3, 3] * v.w);
+		}
+
 		public Vector3 MultiplyPoint(Vector3 v)
 		{
 			float x = m00 * v.x + m01 * v.y + m02 * v.z + m03;

@@ -85,6 +85,12 @@ namespace UnityEngine
 			EngineHost.QueueDestroy(obj);
 		}
 
+		/// <summary>Destroys the object at the end of the first frame at least t seconds from now.</summary>
+		public static void Destroy(Object obj, float t)
+		{
+			EngineHost.QueueDestroy(obj, t);
+		}
+
 		public static void DestroyObject(Object obj)
 		{
 			EngineHost.QueueDestroy(obj);

@@ -52,6 +52,8 @@ namespace UnityEngine
 		public byte[] bytes { get { return m_Bytes; } }
 		public string text { get { return Encoding.UTF8.GetString(m_Bytes); } }
 
+		public Texture2D texture { get { return new Texture2D(2, 2); } }
+
 		public void LoadImageIntoTexture(Texture2D tex)
 		{
 		}
