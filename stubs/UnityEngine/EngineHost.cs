@@ -202,7 +202,7 @@ namespace UnityEngine
 						continue;
 					if (a.GetName().Name == "Game")
 						return t;
-					if (best == null)
+					if (best == null || a.GetName().Name == "Stubs")
 						best = t;
 				}
 			}
