@@ -27,6 +27,7 @@ public class tk2dSpriteCollectionData
 	}
 }
 
+[RequireComponent(typeof(MeshRenderer))]
 public class tk2dBaseSprite : MonoBehaviour
 {
 	[SerializeField] string _spriteName = "";

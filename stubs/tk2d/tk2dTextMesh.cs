@@ -6,6 +6,7 @@ public class tk2dFontData : MonoBehaviour
 {
 }
 
+[RequireComponent(typeof(MeshRenderer))]
 public class tk2dTextMesh : MonoBehaviour
 {
 	// Estimated glyph size in text units (no font data): a character is half a line wide.
