@@ -10,6 +10,7 @@ using Xunit;
 public class ProfileTests : IDisposable
 {
     readonly PlayerProfileProvider _onlineProvider = PlayerProfile.OnlineProvider;
+    readonly string _dataPath = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
 
     // Answers loads with a fixed online copy and keeps what is saved to it.
     class FakeOnline : PlayerProfileProvider
@@ -41,6 +42,7 @@ public class ProfileTests : IDisposable
     {
         PlayerProfile.OnlineProvider = _onlineProvider;
         EngineHost.Reset();
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", _dataPath);
     }
 
     static HomePlayerProfile StartProfile()
