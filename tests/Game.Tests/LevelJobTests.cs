@@ -1,0 +1,110 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Jobs 13-23: a level of the "Main" scene, entered the way the map does (SelectedLevel, then
+// EnterSelectedLevel) and played through the game's own mouse input over the boovs' screen points.
+public class LevelJobTests
+{
+	static LevelManager Level { get { return LevelManager.Instance; } }
+
+	static void Frames(int count)
+	{
+		for (int i = 0; i < count; i++)
+			EngineHost.Frame(1f / 30f);
+	}
+
+	// Starts the app and enters a level: runs until its goal banner shows.
+	static void EnterLevel(string path)
+	{
+		AppStart.ToMainMenu();
+		UnityEngine.Random.seed = 7;
+		GameFlowManager.Instance.StartGameSession();
+		GameFlowManager.Instance.SelectedLevel = Resources.Load<Level>(path);
+		GameFlowManager.Instance.EnterSelectedLevel();
+		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "GoalBanner", 30f));
+		Frames(30);
+	}
+
+	// Closes the goal banner with its Play button and waits until the board is filled and playing.
+	static void Play()
+	{
+		Program.Click("GoalBanner/PlayButton");
+		Assert.True(AppStart.RunUntil(() => Level.CurrentState == LevelManager.GameLogicStates.Playing, 30f));
+		Frames(5);
+	}
+
+	static bool Settled()
+	{
+		return Level.CurrentState != LevelManager.GameLogicStates.Cascading && Level.Objects.All(o => o.IsStable);
+	}
+
+	// Nothing simulates physics, so the fall that would bring boovs together is done here: the
+	// first boov of the colour and the next ones (or rainbows) are laid side by side, touching.
+	static Boov[] LayOut(Boov.Colors color, int count)
+	{
+		List<Boov> boovs = Level.Objects.OfType<Boov>().Where(b => b.GetType() == typeof(Boov) && b.Color == color).ToList();
+		boovs = boovs.Take(1).Concat(boovs.Skip(1).Concat(Level.Objects.OfType<Boov>().Where(b => b.GetType() == typeof(Boov) && b.Color == Boov.Colors.Rainbow))).Take(count).ToList();
+		Assert.Equal(count, boovs.Count);
+		Vector3 centre = Level.GameCamera.transform.position;
+		for (int i = 0; i < count; i++)
+			boovs[i].transform.position = new Vector3(centre.x - 2f + (i % 5) * 0.95f, centre.y - 2f - (i / 5) * 0.95f, 0f);
+		return boovs.ToArray();
+	}
+
+	// Presses on the first boov, drags over the others and releases, a frame each, then lets the cascade run.
+	static void Drag(params Boov[] boovs)
+	{
+		Camera camera = Level.GameCamera;
+		EngineHost.SetMousePosition(camera.WorldToScreenPoint(boovs[0].transform.position));
+		EngineHost.PressMouseButton(0);
+		foreach (Boov boov in boovs)
+		{
+			EngineHost.SetMousePosition(camera.WorldToScreenPoint(boov.transform.position));
+			Frames(1);
+		}
+		EngineHost.ReleaseMouseButton(0);
+		Frames(1);
+		AppStart.RunUntil(Settled, 10f);
+	}
+
+	static List<string> Events()
+	{
+		return Object.FindObjectOfType<SwrveService>().SDK.QueuedEvents;
+	}
+
+	static Boov.Colors CommonColor()
+	{
+		return Level.Objects.OfType<Boov>().Where(b => b.Color != Boov.Colors.Rainbow).GroupBy(b => b.Color).OrderByDescending(g => g.Count()).First().Key;
+	}
+
+	[Fact]
+	public void LoadingALevelPlacesItsCharacterGoalsAndBanner()
+	{
+		EnterLevel("Levels/Level2");
+
+		Assert.Equal("2", Level.Level.LevelNumber);
+		Assert.Equal(GameFlowManager.GameFlowStates.InLevel, GameFlowManager.Instance.CurrentState);
+		Assert.Equal("Oh", Level.CurrentCharacter.name);
+		Assert.IsType<MatchGoal>(Level.Level.Goals[0]);
+		Assert.Equal(15, ((LimitedMoves)Level.Level.Restriction).MovesLeft);
+		Assert.Equal(1, HomePlayerProfile.Stats.GamesStarted);
+		Assert.Contains(Events(), e => e.Contains("\"gameplay.level.start\""));
+	}
+
+	[Fact]
+	public void LinkingRedBoovsClearsThemScoresAndCountsTheMatchGoal()
+	{
+		EnterLevel("Levels/Level2");
+		Play();
+		Boov[] linked = LayOut(Boov.Colors.Red, 3);
+
+		Drag(linked);
+
+		Assert.Equal(30, Level.CurrentScore);
+		Assert.Equal(14, ((LimitedMoves)Level.Level.Restriction).MovesLeft);
+		Assert.Equal(3, Level.Level.Goals[0].GetCompletedValue());
+		Assert.Equal(40, Level.Objects.Count);
+	}
+}
