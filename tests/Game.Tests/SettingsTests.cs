@@ -1,26 +1,12 @@
-using System;
-using System.IO;
-using UnityEngine;
 using Xunit;
 
 // Job 12: the settings menu's music and sound buttons.
-public class SettingsTests : IDisposable
+public class SettingsTests
 {
-	public SettingsTests()
-	{
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "settings-tests-" + Guid.NewGuid().ToString("N")));
-	}
-
-	public void Dispose()
-	{
-		EngineHost.Reset();
-	}
-
 	[Fact]
 	public void MusicAndSoundButtonsTurnTheMusicOffAndMuteTheSoundsAndSaveIt()
 	{
-		Scenes.Start();
-		Scenes.Run(3f);
+		AppStart.ToMainMenu();
 		AudioController audio = UnitySingleton<AudioController>.GetSingleton();
 		Assert.True(audio.MusicEnabled);
 		Assert.False(audio.SoundMuted);
