@@ -10,7 +10,6 @@ using Xunit;
 public class ProfileTests : IDisposable
 {
     readonly PlayerProfileProvider _onlineProvider = PlayerProfile.OnlineProvider;
-    readonly string _dataPath = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
 
     // Answers loads with a fixed online copy and keeps what is saved to it.
     class FakeOnline : PlayerProfileProvider
@@ -33,16 +32,13 @@ public class ProfileTests : IDisposable
 
     public ProfileTests()
     {
-        EngineHost.Reset();
-        string folder = Path.Combine(Path.GetTempPath(), "profile-tests-" + Guid.NewGuid().ToString("N"));
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", folder);
+        AppStart.Fresh();
     }
 
     public void Dispose()
     {
         PlayerProfile.OnlineProvider = _onlineProvider;
         EngineHost.Reset();
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", _dataPath);
     }
 
     static HomePlayerProfile StartProfile()
@@ -53,7 +49,7 @@ public class ProfileTests : IDisposable
     // Restarts the game's objects: only what was saved on the device survives.
     static HomePlayerProfile Restart()
     {
-        EngineHost.Reset();
+        AppStart.Restart();
         return StartProfile();
     }
 
@@ -73,21 +69,6 @@ public class ProfileTests : IDisposable
         Assert.False(HomePlayerProfile.Progression.GetLevelIsCompleted("Level 4", true));
         Assert.Equal(2, HomePlayerProfile.Progression.CollectedStars);
         Assert.Equal(5, HomePlayerProfile.Player.Lives);
-    }
-
-    [Fact]
-    public void ChangedAppSettingIsSavedByTheNextFrame()
-    {
-        new GameObject("AppPersistentData").AddComponent<AppPersistentData>();
-        Assert.True(AppPersistentData.Settings.MusicOn);
-        AppPersistentData.Settings.MusicOn = false;
-        EngineHost.Frame(1f / 30f);
-
-        EngineHost.Reset();
-        new GameObject("AppPersistentData").AddComponent<AppPersistentData>();
-
-        Assert.False(AppPersistentData.Settings.MusicOn);
-        Assert.True(AppPersistentData.Settings.SoundOn);
     }
 
     [Fact]
@@ -165,5 +146,25 @@ public class ProfileTests : IDisposable
         HomePlayerProfile.Instance.LoadLocalUserProfile();
 
         Assert.True(HomePlayerProfile.Instance.PendingLoadedProfileHasSchemaConflicts);
+    }
+
+    // Job 12, and job 4's profile loading: the music turned off in the settings is still off when
+    // the app starts again, and the main menu loads the same profile from the device.
+    [Fact]
+    public void MusicTurnedOffInTheSettingsStaysOffAfterARestart()
+    {
+        AppStart.ToMainMenu();
+        Assert.True(AppStart.RunUntil(() => AppPersistentData.General.LatestProfile == "Local", 10f));
+        ViewManager.Instance.ShowView("Settings");
+        Scenes.Run(1f);
+        Program.Click("Settings/MusicButton");
+        Scenes.Run(0.1f);
+
+        AppStart.Restart();
+        Scenes.Start();
+        Assert.True(AppStart.RunUntil(() => HomePlayerProfile.Stats.SessionCount == 2, 30f));
+
+        Assert.False(AppPersistentData.Settings.MusicOn);
+        Assert.True(AppPersistentData.Settings.SoundOn);
     }
 }
