@@ -46,19 +46,18 @@ namespace PlayerProfilePages
         }
 
         /// <summary>
-        /// Counts a matched tile by its colour's name (a Boov.Colors value); colours without an
-        /// achievement are not counted.
+        /// Counts a matched tile; colours without an achievement are not counted.
         /// </summary>
-        public void IncrementMatchForColor(System.Enum color)
+        public void IncrementMatchForColor(Boov.Colors color)
         {
-            switch (color.ToString())
+            switch (color)
             {
-                case "Purple": PurpleBoovsMatched++; break;
-                case "Green": GreenBoovsMatched++; break;
-                case "Yellow": YellowBoovsMatched++; break;
-                case "Blue": BlueBoovsMatched++; break;
-                case "Orange": OrangeBoovsMatched++; break;
-                case "Pink": PinkBoovsMatched++; break;
+                case Boov.Colors.Purple: PurpleBoovsMatched++; break;
+                case Boov.Colors.Green: GreenBoovsMatched++; break;
+                case Boov.Colors.Yellow: YellowBoovsMatched++; break;
+                case Boov.Colors.Blue: BlueBoovsMatched++; break;
+                case Boov.Colors.Orange: OrangeBoovsMatched++; break;
+                case Boov.Colors.Pink: PinkBoovsMatched++; break;
                 default: return;
             }
             Unsync();
