@@ -83,6 +83,7 @@ public class PowerUp : MonoBehaviour
 	{
 		InitialPosition = CachedTransform.localPosition;
 		HasFinishDeactivation = true;
+		GetComponent<tk2dUIItem>().OnClick += OnClick;
 	}
 
 	protected virtual void Update()
@@ -103,7 +104,7 @@ public class PowerUp : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Sent by the button's tk2dUIItem. Taps count only while the board waits for the player.
+	/// A tap on the button (its tk2dUIItem). Taps count only while the board waits for the player.
 	/// </summary>
 	protected virtual void OnClick()
 	{
