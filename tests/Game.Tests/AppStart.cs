@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
@@ -57,15 +58,16 @@ public static class AppStart
 		return manager != null && manager.CurrentView != null ? manager.CurrentView.Name : null;
 	}
 
-	// The game's static fields as a new process has them: read once, after every static constructor ran.
-	static readonly Dictionary<FieldInfo, object> s_StartValues = ReadStartValues(typeof(GameInitializer).Assembly);
+	// The static fields of the game and of the plug-in stand-ins (not the engine's: EngineHost.Reset does those)
+	// as a new process has them: read once, after every static constructor ran.
+	static readonly Dictionary<FieldInfo, object> s_StartValues = ReadStartValues(typeof(GameInitializer).Assembly, typeof(InAppPurchasesManager).Assembly);
 
-	static Dictionary<FieldInfo, object> ReadStartValues(Assembly assembly)
+	static Dictionary<FieldInfo, object> ReadStartValues(params Assembly[] assemblies)
 	{
 		Dictionary<FieldInfo, object> values = new Dictionary<FieldInfo, object>();
-		foreach (Type type in assembly.GetTypes())
+		foreach (Type type in assemblies.SelectMany(a => a.GetTypes()))
 		{
-			if (type.ContainsGenericParameters)
+			if (type.ContainsGenericParameters || type.Namespace == "UnityEngine")
 				continue;
 			RuntimeHelpers.RunClassConstructor(type.TypeHandle);
 			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))

@@ -1,0 +1,130 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+// Jobs 24-26: the coin store, spending coins, lives.
+public class EconomyJobTests
+{
+	static SwrveSDK Swrve()
+	{
+		return UnityEngine.Object.FindObjectOfType<SwrveService>().SDK;
+	}
+
+	// A player who has seen the map's first-time reveal presses Play on the main menu and reaches the map.
+	static void ToMap()
+	{
+		AppStart.ToMainMenu();
+		HomePlayerProfile.Progression.FirstTimeEver = false;
+		AppStart.RunUntil(() => Program.Find("MainMenu/PlayButton") != null, 10f);
+		Program.Click("MainMenu/PlayButton");
+		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "MapScreen", 10f));
+	}
+
+	static void Click(string path)
+	{
+		Program.Click(path);
+		AppStart.RunUntil(() => false, 1f);
+	}
+
+	// Job 24: the player opens the coin store and buys a pack; the test's own call pays for it.
+	[Fact]
+	public void BuyingACoinPackInTheStoreAddsItsCoins()
+	{
+		AppStart.ToMainMenu();
+		int coins = HomePlayerProfile.Player.VirtualCurrency;
+		ViewManager.Instance.ShowView("GetCoinsMenu");
+
+		InAppPurchasesManager.Instance.TestPayNextPurchase = true;
+		Click("GetCoinsMenu/Item2/BuyButton");
+
+		Assert.Equal(coins + 120, HomePlayerProfile.Player.VirtualCurrency);
+		Assert.Equal("IAPResultPopup", AppStart.CurrentViewName());
+		Assert.True(Program.Find("IAPResultPopup/SuccessPanel").activeSelf);
+		Assert.Contains(Swrve().QueuedEvents, e => e.StartsWith("iap ") && e.Contains("\"iap002\""));
+	}
+
+	// Unpaid billing: the purchase fails and the popup says so; restoring finds nothing; no coins either way.
+	[Fact]
+	public void AnUnpaidPurchaseAndARestoreThatFindsNothingGiveNoCoins()
+	{
+		AppStart.ToMainMenu();
+		ViewManager.Instance.ShowView("GetCoinsMenu");
+		Click("GetCoinsMenu/Item4/BuyButton");
+
+		Assert.True(Program.Find("IAPResultPopup/FailurePanel").activeSelf);
+		Click("IAPResultPopup/CloseButton");
+		Click("GetCoinsMenu/CloseButton");
+		ViewManager.Instance.ShowView("Settings");
+		Click("Settings/RestoreButton");
+
+		Assert.Equal(0, HomePlayerProfile.Player.VirtualCurrency);
+		Assert.DoesNotContain(Swrve().QueuedEvents, e => e.StartsWith("iap "));
+	}
+
+	// Job 25: coins buy a virtual item, which is delivered; without enough coins nothing changes.
+	[Fact]
+	public void SpendingCoinsDeliversTheItemOnlyWhenThePlayerHasEnough()
+	{
+		AppStart.ToMainMenu();
+		HomePlayerProfile.Player.AddVirtualCurrency(25);
+		int powerUps = HomePlayerProfile.Powerup.GetPowerUpCount("Rainbowfy");
+
+		Assert.True(PurchasesManager.Instance.Purchase("RainbowfyPowerUp", 2));
+		Assert.False(PurchasesManager.Instance.Purchase("RainbowfyPowerUp"));
+
+		Assert.Equal(5, HomePlayerProfile.Player.VirtualCurrency);
+		Assert.Equal(powerUps + 6, HomePlayerProfile.Powerup.GetPowerUpCount("Rainbowfy"));
+		Assert.Single(Swrve().QueuedEvents.FindAll(e => e.StartsWith("purchase ")));
+	}
+
+	// Job 26: lives come back one every 20 minutes from the saved timer start, the leftover carried.
+	[Fact]
+	public void LivesRegenerateFromTheSavedTimer()
+	{
+		ToMap();
+		HomePlayerProfile.Player.Lives = 1;
+		AppStart.RunUntil(() => false, 0.1f);
+		HomePlayerProfile.Player.NewLifeTimerStart -= TimeSpan.FromMinutes(45);
+		AppStart.RunUntil(() => false, 0.1f);
+
+		Assert.Equal(3, HomePlayerProfile.Player.Lives);
+		Assert.InRange(LifeSystem.Instance.TimeLeftBeforeNextLife.TotalMinutes, 14.9, 15.1);
+	}
+
+	// Job 26: the lives menu refills the missing lives for coins, after the player confirms.
+	[Fact]
+	public void RefillingLivesInTheLivesMenuCostsCoinsPerMissingLife()
+	{
+		ToMap();
+		HomePlayerProfile.Player.Lives = 2;
+		HomePlayerProfile.Player.AddVirtualCurrency(40);
+		ViewManager.Instance.ShowView("BuyLivesMenu");
+		Click("BuyLivesMenu/RefillButton");
+		Click("GenericPopup/OkButton");
+
+		Assert.Equal(5, HomePlayerProfile.Player.Lives);
+		Assert.Equal(40 - 3 * 12, HomePlayerProfile.Player.VirtualCurrency);
+	}
+
+	// Extending the pool without enough coins sends the player to the coin store; with them, the pool grows and fills.
+	[Fact]
+	public void ExtendingTheLifePoolNeedsItsPriceInCoins()
+	{
+		ToMap();
+		HomePlayerProfile.Player.Lives = 1;
+		ViewManager.Instance.ShowView("BuyLivesMenu");
+		Click("BuyLivesMenu/LifePoolButton");
+		Click("GenericPopup/OkButton");
+		Assert.Equal("GetCoinsMenu", AppStart.CurrentViewName());
+		Assert.Equal(5, HomePlayerProfile.Player.MaxLives);
+
+		Click("GetCoinsMenu/CloseButton");
+		HomePlayerProfile.Player.AddVirtualCurrency(30);
+		Click("BuyLivesMenu/LifePoolButton");
+		Click("GenericPopup/OkButton");
+
+		Assert.Equal(8, HomePlayerProfile.Player.MaxLives);
+		Assert.Equal(8, HomePlayerProfile.Player.Lives);
+		Assert.Equal(0, HomePlayerProfile.Player.VirtualCurrency);
+	}
+}
