@@ -16,9 +16,11 @@ public class LevelJobTests
 	}
 
 	// Starts the app and enters a level: runs until its goal banner shows.
-	static void EnterLevel(string path)
+	static void EnterLevel(string path, System.Action before = null)
 	{
 		AppStart.ToMainMenu();
+		if (before != null)
+			before();
 		UnityEngine.Random.seed = 7;
 		GameFlowManager.Instance.StartGameSession();
 		GameFlowManager.Instance.SelectedLevel = Resources.Load<Level>(path);
@@ -106,5 +108,78 @@ public class LevelJobTests
 		Assert.Equal(14, ((LimitedMoves)Level.Level.Restriction).MovesLeft);
 		Assert.Equal(3, Level.Level.Goals[0].GetCompletedValue());
 		Assert.Equal(40, Level.Objects.Count);
+	}
+
+	// The boosters as the rewards of earlier levels leave them: the menu and every booster unlocked.
+	static void UnlockBoosters()
+	{
+		HomePlayerProfile.Boosters.SetBoosterMenuUnlocked(true);
+		foreach (string id in new[] { "ExtraMovesBooster", "ExtraTimeBooster", "SpawnRainbowsBooster", "BoovPowerBooster" })
+			HomePlayerProfile.Boosters.SetBoosterUnlocked(id, true);
+	}
+
+	[Fact]
+	public void BuyingTheMovesBoosterOnTheGoalBannerSpendsCoinsAndAddsMoves()
+	{
+		EnterLevel("Levels/Level2", () => { UnlockBoosters(); HomePlayerProfile.Player.AddVirtualCurrency(10); });
+
+		Program.Click("GoalBanner/Booster1");
+		Frames(60);
+
+		Assert.Equal(4, HomePlayerProfile.Player.VirtualCurrency);
+		Assert.Equal(18, ((LimitedMoves)Level.Level.Restriction).MovesLeft);
+		Assert.Contains(Events(), e => e.Contains("\"usage.booster\""));
+	}
+
+	[Fact]
+	public void ABoosterWithoutEnoughCoinsOpensTheCoinStoreAndGivesNothing()
+	{
+		EnterLevel("Levels/Level2", UnlockBoosters);
+
+		Program.Click("GoalBanner/Booster1");
+		Frames(5);
+
+		Assert.Equal("GetCoinsMenu", AppStart.CurrentViewName());
+		Assert.Equal(15, ((LimitedMoves)Level.Level.Restriction).MovesLeft);
+	}
+
+	// Links five boovs at a time until the score goal of level 1 (300) is met.
+	static void PlayToTheScoreGoal()
+	{
+		for (int i = 0; i < 10 && Level.CurrentScore < 300; i++)
+			Drag(LayOut(CommonColor(), 5));
+	}
+
+	[Fact]
+	public void MeetingTheGoalsWinsTheLevelWithStarsBestScoreAndThePassMenu()
+	{
+		EnterLevel("Levels/Level1");
+		Play();
+
+		PlayToTheScoreGoal();
+
+		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "LevelPassMenu", 30f));
+		Assert.Equal(LevelManager.GameCompletionStates.Completed, Level.CompletionState);
+		Assert.True(HomePlayerProfile.Progression.GetLevelIsCompleted("Level 1", true));
+		Assert.Equal(Level.CurrentScore, HomePlayerProfile.Progression.GetLevelBestScore("Level 1"));
+		Assert.Equal(Level.Level.GetStarRatingForScore(Level.CurrentScore), HomePlayerProfile.Progression.GetLevelStarRating("Level 1"));
+		Assert.True(HomePlayerProfile.Progression.GetLevelStarRating("Level 1") >= 1);
+		Assert.Contains(Events(), e => e.Contains("\"gameplay.level.complete"));
+	}
+
+	[Fact]
+	public void RunningOutOfTimeLosesALifeAndOffersToContinue()
+	{
+		EnterLevel("Levels/Level1");
+		int lives = HomePlayerProfile.Player.Lives;
+		Play();
+
+		Drag(LayOut(CommonColor(), 3));
+		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "LevelFailContinue", 40f));
+
+		Assert.Equal(LevelManager.GameCompletionStates.Failed, Level.CompletionState);
+		Assert.Equal(lives - 1, HomePlayerProfile.Player.Lives);
+		Assert.False(HomePlayerProfile.Progression.GetLevelIsCompleted("Level 1", true));
+		Assert.Contains(Events(), e => e.Contains("\"gameplay.level.fail"));
 	}
 }
