@@ -156,7 +156,7 @@ public class HomePlayerProfile : MonoBehaviour
 
     static string FacebookUserId()
     {
-        return FB.IsLoggedIn ? FB.UserId : null;
+        return FB.IsLoggedIn && AppPersistentData.Instance && AppPersistentData.General.LoggedFacebook ? FB.UserId : null;
     }
 
     /// <summary>

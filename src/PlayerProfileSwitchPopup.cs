@@ -5,7 +5,8 @@ using UnityEngine;
 public class PlayerProfileSwitchPopup : View
 {
 	/// <summary>
-	/// The login waits 0.2 s and the popup closes on the login callback, whatever the result.
+	/// The login waits 0.2 s; a failed login closes the popup, a successful one loads the user's
+	/// profile first.
 	/// </summary>
 	protected override void OnShow()
 	{
@@ -34,7 +35,13 @@ public class PlayerProfileSwitchPopup : View
 	private void OnFacebookLogin(bool loggedIn)
 	{
 		ServerCommandManager.Instance.OnLoginFacebook -= new ServerCommandManager.OnBasicCallback(this.OnFacebookLogin);
-		this.Close();
+		if (!loggedIn)
+		{
+			this.Close();
+			return;
+		}
+		HomePlayerProfile.Instance.OnProfileLoaded += new HomePlayerProfile.OnProfileLoadedCallback(this.OnProfileLoaded);
+		HomePlayerProfile.Instance.LoadLocalUserProfile();
 	}
 
 	private void OnProfileLoaded()

@@ -1,0 +1,276 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// Jobs 3-11: the main menu, the account and version checks, the map, the level and character choice and
+// the corner menu, from the start through the player's clicks.
+public class MenuJobTests : IDisposable
+{
+	readonly List<string> _log = new List<string>();
+
+	public void Dispose()
+	{
+		FB.TestReset();
+	}
+
+	// Starts the app on a new device and waits until the main menu's boot checks let the player play;
+	// from then on the log is kept.
+	void ToReadyMainMenu()
+	{
+		AppStart.ToMainMenu();
+		Assert.True(AppStart.RunUntil(() => Program.Find("MainMenu/PlayButton") != null, 5f));
+		Application.RegisterLogCallback((text, stack, type) => _log.Add(type == LogType.Exception ? "Exception: " + text : text));
+	}
+
+	// A player who finished level 1 with two stars presses Play.
+	void ToMap()
+	{
+		ToReadyMainMenu();
+		HomePlayerProfile.Progression.FirstTimeEver = false;
+		HomePlayerProfile.Progression.SetLevelIsCompleted("Level 1", true);
+		HomePlayerProfile.Progression.SetLevelStarRating("Level 1", 2);
+		Program.Click("MainMenu/PlayButton");
+		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "MapScreen", 5f));
+		Scenes.Run(1f);
+	}
+
+	void Click(string path, float seconds = 1f)
+	{
+		Assert.NotNull(Program.Find(path));
+		Program.Click(path);
+		Scenes.Run(seconds);
+	}
+
+	void AssertNoException()
+	{
+		Assert.DoesNotContain(_log, line => line.StartsWith("Exception"));
+	}
+
+	// Job 3: the helper is made once at start, outlives the scene loads and re-applies the mode when the
+	// app comes back (there is no Java side here, so the calls themselves do nothing).
+	[Fact]
+	public void ImmersiveModeIsKeptAcrossScenesAndReappliedOnResume()
+	{
+		ToMap();
+		SellariaImmersionModeForAndroid helper = SellariaImmersionModeForAndroid.Instance;
+		Click("MapScreen/Level2");
+		Click("SelectCharacterPopup/PlayButton", 3f);
+		EngineHost.SendToAll("OnApplicationPause", false);
+		EngineHost.SendToAll("OnApplicationFocus", true);
+
+		Assert.Equal("Main", Application.loadedLevelName);
+		Assert.True(helper != null && helper == SellariaImmersionModeForAndroid.Instance);
+		Assert.Single(UnityEngine.Object.FindObjectsOfType<SellariaImmersionModeForAndroid>());
+		AssertNoException();
+	}
+
+	// Job 4: once the version, bundle and profile checks are done, Play starts the session and opens the map.
+	[Fact]
+	public void PlayOnTheMainMenuStartsTheSessionAndOpensTheMap()
+	{
+		ToReadyMainMenu();
+		Assert.False(GameFlowManager.Instance.IsGameSessionStarted);
+
+		Click("MainMenu/PlayButton");
+
+		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "MapScreen", 5f));
+		Assert.True(GameFlowManager.Instance.IsGameSessionStarted);
+		Assert.Equal(HomePlayerProfile.kLocalUserProfileId, AppPersistentData.General.LatestProfile);
+		Assert.Contains(SwrveService.Instance.SDK.QueuedEvents, e => e.Contains("\"gameplay.tutorial.3_entering_map\""));
+		AssertNoException();
+	}
+
+	// Job 5: Back on the main menu asks first; Cancel keeps the game, OK quits it.
+	[Fact]
+	public void BackOnTheMainMenuAsksAndQuitsOnlyOnOk()
+	{
+		ToReadyMainMenu();
+		EngineHost.PressKey(KeyCode.Escape);
+		Scenes.Run(1f);
+		Click("GenericPopup/CancelButton");
+		Assert.False(EngineHost.QuitRequested);
+		Assert.Equal("MainMenu", AppStart.CurrentViewName());
+
+		EngineHost.PressKey(KeyCode.Escape);
+		Scenes.Run(1f);
+		Click("GenericPopup/OkButton");
+
+		Assert.True(EngineHost.QuitRequested);
+		AssertNoException();
+	}
+
+	// Job 6: signing in from the settings makes the guest's progress the Facebook user's profile;
+	// signing out goes back to the guest profile and the main menu.
+	[Fact]
+	public void SigningInFromTheSettingsSwitchesToTheFacebookProfileAndSigningOutBack()
+	{
+		ToMap();
+		HomePlayerProfile.Player.AddVirtualCurrency(30);
+		Click("NavigationMenu/MenuButton");
+		Click("NavigationMenu/SettingsButton");
+		FB.TestLogIn("1001", "token");
+
+		Click("Settings/LogInButton");
+
+		Assert.True(AppPersistentData.General.LoggedFacebook);
+		Assert.Equal("1001", HomePlayerProfile.Instance.CurrentProfile.Id);
+		Assert.Equal(30, HomePlayerProfile.Player.VirtualCurrency);
+		Assert.Equal("Settings", AppStart.CurrentViewName());
+
+		Click("Settings/LogOutButton");
+
+		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "MainMenu", 5f));
+		Assert.False(AppPersistentData.General.LoggedFacebook);
+		Assert.Equal(HomePlayerProfile.kLocalUserProfileId, HomePlayerProfile.Instance.CurrentProfile.Id);
+		AssertNoException();
+	}
+
+	// Job 6: a cancelled login, or none at all without a network, closes the popup and keeps the guest.
+	[Theory]
+	[InlineData(NetworkReachability.ReachableViaLocalAreaNetwork)]
+	[InlineData(NetworkReachability.NotReachable)]
+	public void ALoginThatDoesNotSignInKeepsTheGuestProfile(NetworkReachability network)
+	{
+		ToMap();
+		Click("NavigationMenu/MenuButton");
+		Click("NavigationMenu/SettingsButton");
+		EngineHost.SetInternetReachability(network);
+
+		Click("Settings/LogInButton");
+
+		Assert.Equal("Settings", AppStart.CurrentViewName());
+		Assert.False(AppPersistentData.General.LoggedFacebook);
+		Assert.Equal(HomePlayerProfile.kLocalUserProfileId, HomePlayerProfile.Instance.CurrentProfile.Id);
+		AssertNoException();
+	}
+
+	// The game server's copy of the profile, saved by a newer version of the game.
+	class NewerOnlineCopy : PlayerProfileProvider
+	{
+		public override void Load(string profileId, LoadCallback callback)
+		{
+			callback(true, PlayerProfile.kSchemaVersion + 1, new Dictionary<string, string> { { "Player", "{}" } });
+		}
+
+		public override void Save(string profileId, int schemaVersion, Dictionary<string, string> blobs, PlayerProfile.SaveCallback callback)
+		{
+			callback(false);
+		}
+	}
+
+	// Job 7: a profile saved online by a newer version of the game is not loaded; the update is forced:
+	// no Play, no close button, Next opens the download page and Back quits.
+	[Fact]
+	public void AProfileFromANewerVersionForcesTheUpdate()
+	{
+		AppStart.Fresh();
+		PlayerProfile.OnlineProvider = new NewerOnlineCopy();
+		Scenes.Start();
+		Application.RegisterLogCallback((text, stack, type) => _log.Add(text));
+
+		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "NewVersion", 10f));
+		Click("NewVersion/NextButton");
+
+		Assert.Contains("Application.OpenURL: " + BundleVersion.DownloadLink, _log);
+		Assert.Null(Program.Find("NewVersion/CloseButton"));
+		Assert.Null(Program.Find("MainMenu/PlayButton"));
+		EngineHost.PressKey(KeyCode.Escape);
+		Scenes.Run(0.5f);
+		Assert.True(EngineHost.QuitRequested);
+	}
+
+	// Job 9: the map shows what the player has done, opens the next level, keeps the later ones locked
+	// and puts the player's icon on the next level.
+	[Fact]
+	public void TheMapShowsTheProgressAndPutsThePlayerOnTheNextLevel()
+	{
+		ToMap();
+
+		LevelMapElement level1 = Program.Find("MapScreen/Level1").GetComponent<LevelMapElement>();
+		LevelMapElement level2 = Program.Find("MapScreen/Level2").GetComponent<LevelMapElement>();
+		LevelMapElement level3 = Program.Find("MapScreen/Level3").GetComponent<LevelMapElement>();
+		Assert.True(level1.StarRatingObject.gameObject.activeSelf);
+		Assert.Equal(2, level1.StarRatingObject.StarRating);
+		Assert.False(level2.StarRatingObject.gameObject.activeSelf);
+		Assert.True(level2.GetComponent<BoxCollider>().enabled);
+		Assert.False(level3.GetComponent<BoxCollider>().enabled);
+		Assert.Equal(level2.PlayerIconLocation.transform.position.x, Program.Find("MapScreen/PlayerIcon").transform.position.x, 3);
+		AssertNoException();
+	}
+
+	// Job 9: a new player's first map reveals level 1 and goes straight into it.
+	[Fact]
+	public void ANewPlayersFirstMapGoesStraightIntoLevelOne()
+	{
+		ToReadyMainMenu();
+		Click("MainMenu/PlayButton");
+
+		Assert.True(AppStart.RunUntil(() => GameFlowManager.Instance.CurrentState == GameFlowManager.GameFlowStates.InLevel, 10f));
+		Assert.Equal("1", GameFlowManager.Instance.SelectedLevel.LevelNumber);
+		Assert.False(HomePlayerProfile.Progression.FirstTimeEver);
+		AssertNoException();
+	}
+
+	// Job 10: a level on the map, then a character, then Play enters the level.
+	[Fact]
+	public void PickingALevelAndACharacterEntersTheLevel()
+	{
+		ToMap();
+		Click("MapScreen/Level2");
+		Assert.Equal("SelectCharacterPopup", AppStart.CurrentViewName());
+
+		Click("SelectCharacterPopup/PlayButton");
+
+		Assert.True(AppStart.RunUntil(() => GameFlowManager.Instance.CurrentState == GameFlowManager.GameFlowStates.InLevel, 5f));
+		Assert.Equal("Main", Application.loadedLevelName);
+		Assert.Equal("2", GameFlowManager.Instance.SelectedLevel.LevelNumber);
+		Assert.Equal("Oh", GameFlowManager.Instance.SelectedCharacter);
+		AssertNoException();
+	}
+
+	// Job 10: what keeps Play from entering the level: a locked character, no lives left, Smek without
+	// its bundle.
+	[Theory]
+	[InlineData("Tip", 5, "SelectCharacterPopup")]
+	[InlineData("Oh", 0, "BuyLivesMenu")]
+	[InlineData("Smek", 5, "CDN_MoreLevel")]
+	public void PlayIsStoppedByALockedCharacterNoLivesOrAMissingBundle(string character, int lives, string viewShown)
+	{
+		ToMap();
+		HomePlayerProfile.Characters.SetCharacterUnlocked("Smek", true);
+		HomePlayerProfile.Player.RemoveLives(HomePlayerProfile.Player.Lives - lives);
+		Click("MapScreen/Level2");
+		SelectCharacter popup = (SelectCharacter)ViewManager.Instance.CurrentView;
+		popup.CurrentCharacterIndex = popup.Characters.IndexOf(character);
+		Assert.Equal(character != "Tip", Program.Find("SelectCharacterPopup/PlayButton") != null);
+
+		Program.Click("SelectCharacterPopup/PlayButton");
+		Scenes.Run(1f);
+
+		Assert.Equal(viewShown, AppStart.CurrentViewName());
+		Assert.Equal("Menus", Application.loadedLevelName);
+		Assert.Equal(GameFlowManager.GameFlowStates.InMenus, GameFlowManager.Instance.CurrentState);
+		AssertNoException();
+	}
+
+	// Job 11: the corner menu opens the settings, calls the exchange and goes home to the main menu.
+	[Fact]
+	public void TheCornerMenuOpensTheSettingsTheExchangeAndGoesHome()
+	{
+		ToMap();
+		Click("NavigationMenu/MenuButton");
+		Click("NavigationMenu/SettingsButton");
+		Assert.Equal("Settings", AppStart.CurrentViewName());
+		Click("Settings/CloseButton");
+		Click("NavigationMenu/ExchangeButton");
+		Assert.Contains("showExchangeView", CocosPay.CocosPayCalls.Calls);
+
+		Click("NavigationMenu/HomeButton");
+
+		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "MainMenu", 5f));
+		Assert.False(GameFlowManager.Instance.IsGameSessionStarted);
+		AssertNoException();
+	}
+}
