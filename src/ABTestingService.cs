@@ -53,11 +53,13 @@ public class ABTestingService : MonoBehaviour {
 	
 	void OnApplicationPause(bool pause) {
 		if (!pause) {
+			RefreshData();
 		}
 	}
 
 	public void RefreshData() {
 		if (_swrveSDK != null) {
+			_swrveSDK.RefreshUserResourcesAndCampaigns();
 		}
 	}
 

@@ -428,14 +428,15 @@ public class MapScreen : View
             GameFlowManager.Instance.AskForProgressionGateNotificationPermission = false;
             if (AppPersistentData.Permissions.MustAskNotificationPermission(AppPersistentDataPages.PagePermissions.NotificationPermission.ProgressionGate))
             {
-                StartProgressionAnimation();
+                AskNotificationPermission(AppPersistentDataPages.PagePermissions.NotificationPermission.ProgressionGate, OnProgressionGateNotificationConfirmationPopupClosed);
             }
         }
         else if (!HomePlayerProfile.Player.HasEnoughLives(1))
         {
+            _hasAskedForLivesNotification = true;
             if (AppPersistentData.Permissions.MustAskNotificationPermission(AppPersistentDataPages.PagePermissions.NotificationPermission.LifeRefill))
             {
-                StartProgressionAnimation();
+                AskNotificationPermission(AppPersistentDataPages.PagePermissions.NotificationPermission.LifeRefill, (View view) => { HomeLocalNotificationManager.Instance.UpdateLifeRefillNotification(); StartProgressionAnimation(); });
             }
         }
         else if (GameFlowManager.Instance.AskForHighScorePushNotificationPermission)
@@ -444,9 +445,15 @@ public class MapScreen : View
             if (AppPersistentData.Permissions.MustAskNotificationPermission(AppPersistentDataPages.PagePermissions.NotificationPermission.HighScore) &&
                  ServerCommandManager.Instance.IsLoggedInFacebook())
             {
-                StartProgressionAnimation();
+                AskNotificationPermission(AppPersistentDataPages.PagePermissions.NotificationPermission.HighScore, (View view) => StartProgressionAnimation());
             }
         }
+    }
+
+    private void AskNotificationPermission(AppPersistentDataPages.PagePermissions.NotificationPermission permission, System.Action<View> onClosed)
+    {
+        NotificationConfirmationPopup popup = ViewManager.Instance.ShowView("NotificationConfirmationPopup", onClosed) as NotificationConfirmationPopup;
+        popup.NotificationPermission = permission;
     }
 
     private IEnumerator ShowGiveLivesPopup()

@@ -132,12 +132,11 @@ public class SwrvePushNotificationListener : Swrve.ISwrvePushNotificationListene
             }
 
             string endDate;
-            DateTime endDateTime;
-            // endDate here is ticks text, which DateTime.TryParse does not accept, so even a valid
-            // endDate from the payload is replaced by now plus one day.
-            if (pushNotificationData.TryGetValue("endDate", out endDate) == false || DateTime.TryParse(endDate, out endDateTime) == false)
+            long endDateTicks;
+            // endDate here is ticks text; a missing one becomes now plus one day.
+            if (pushNotificationData.TryGetValue("endDate", out endDate) == false || long.TryParse(endDate, out endDateTicks) == false)
             {
-                endDateTime = DateTime.UtcNow.AddDays(1);
+                DateTime endDateTime = DateTime.UtcNow.AddDays(1);
                 pushNotificationData["endDate"] = endDateTime.Ticks.ToString();
             }
 
