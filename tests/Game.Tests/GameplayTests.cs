@@ -119,6 +119,36 @@ public class GameplayTests
 		Assert.Equal(1, deletions);
 	}
 
+	// Job 32: from the gate popup, "unlock now" opens the gate for its price and closes both popups;
+	// short of coins it opens the coin store and the gate stays.
+	[Fact]
+	public void UnlockingAGateNowCostsItsPriceAndOpensTheGate()
+	{
+		AppStart.ToMainMenu();
+		HomePlayerProfile.Progression.ProgressionGate = true;
+		HomePlayerProfile.Progression.ProgressionGateId = "Gate1";
+		ProgressionGatePopup gatePopup = ViewManager.Instance.ShowView("ProgressionGatePopupNoFBRequest") as ProgressionGatePopup;
+
+		gatePopup.UnlockNow();
+		ViewManager.Instance.CurrentView.SendMessage("UnlockClicked");
+		Scenes.Run(1f);
+		Assert.Equal("GetCoinsMenu", ViewManager.Instance.CurrentView.Name);
+		Assert.True(HomePlayerProfile.Progression.ProgressionGate);
+
+		ViewManager.Instance.CurrentView.Close();
+		Scenes.Run(1f);
+		int coins = HomePlayerProfile.Player.VirtualCurrency;
+		HomePlayerProfile.Player.AddVirtualCurrency(20);
+		UnlockGateNowPopup unlockPopup = ViewManager.Instance.CurrentView as UnlockGateNowPopup;
+		unlockPopup.SendMessage("UnlockClicked");
+		Scenes.Run(1f);
+
+		Assert.True(unlockPopup.UnlockedGate);
+		Assert.False(HomePlayerProfile.Progression.ProgressionGate);
+		Assert.Equal(coins + 20 - 15, HomePlayerProfile.Player.VirtualCurrency);
+		Assert.Equal("MainMenu", ViewManager.Instance.CurrentView.Name);
+	}
+
 	// A popup opens over the screen, a screen hides the one below it, and closing either brings the
 	// previous view back.
 	[Fact]
