@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -11,13 +12,31 @@ public class EconomyJobTests
 	}
 
 	// A player who has seen the map's first-time reveal presses Play on the main menu and reaches the map.
-	static void ToMap()
+	static void ToMap(string completedLevel = null)
 	{
 		AppStart.ToMainMenu();
 		HomePlayerProfile.Progression.FirstTimeEver = false;
+		if (completedLevel != null)
+			HomePlayerProfile.Progression.SetLevelIsCompleted(completedLevel, true);
 		AppStart.RunUntil(() => Program.Find("MainMenu/PlayButton") != null, 10f);
 		Program.Click("MainMenu/PlayButton");
 		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "MapScreen", 10f));
+	}
+
+	// The same with the given A/B features on, read from the user resources that the Swrve stand-in's setting names.
+	static void ToMapWithFeatures(string completedLevel, params string[] features)
+	{
+		string file = Path.Combine(Path.GetTempPath(), "economy-features-" + Guid.NewGuid().ToString("N") + ".json");
+		File.WriteAllText(file, "{\"features\": {\"item_class\": \"features\", " + string.Join(", ", Array.ConvertAll(features, f => "\"" + f + "\": 1")) + "}}");
+		Environment.SetEnvironmentVariable(SwrveSDK.ResourcesPathVariable, file);
+		try
+		{
+			ToMap(completedLevel);
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable(SwrveSDK.ResourcesPathVariable, null);
+		}
 	}
 
 	static void Click(string path)
@@ -126,5 +145,39 @@ public class EconomyJobTests
 		Assert.Equal(8, HomePlayerProfile.Player.MaxLives);
 		Assert.Equal(8, HomePlayerProfile.Player.Lives);
 		Assert.Equal(0, HomePlayerProfile.Player.VirtualCurrency);
+	}
+
+	// Job 27: with the feature on and its minimum level completed, the map offers the starter pack.
+	[Fact]
+	public void TheStarterPackButtonOnTheMapShowsTheOffer()
+	{
+		ToMapWithFeatures("Level 3", "StarterPack");
+		Click("MapScreen/StarterPackButton");
+
+		Assert.Equal("GetStarterPack", AppStart.CurrentViewName());
+	}
+
+	// The offer stays hidden while its level is not completed, or with the feature off.
+	[Theory]
+	[InlineData("Level 2", "StarterPack")]
+	[InlineData("Level 3", "WheelOfSmek")]
+	public void TheStarterPackStaysHiddenWithoutItsLevelOrFeature(string completedLevel, string feature)
+	{
+		ToMapWithFeatures(completedLevel, feature);
+
+		Assert.Null(Program.Find("MapScreen/StarterPackButton"));
+	}
+
+	// Job 28: a watched video's reward (the message the video sends the map) gives coins and shows the reward popup.
+	[Fact]
+	public void AWatchedVideoOnTheMapGivesItsCoins()
+	{
+		ToMap();
+		MapScreen.Instance.SendMessage("GiveTheaterSmekCoins", 15);
+		AppStart.RunUntil(() => false, 1f);
+
+		Assert.Equal(15, HomePlayerProfile.Player.VirtualCurrency);
+		Assert.Equal("RewardItemPopup", AppStart.CurrentViewName());
+		Assert.Contains(Swrve().QueuedEvents, e => e.StartsWith("currency_given ") && e.Contains("15"));
 	}
 }
