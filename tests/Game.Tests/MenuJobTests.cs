@@ -9,10 +9,12 @@ using Xunit;
 public class MenuJobTests : IDisposable
 {
 	readonly List<string> _log = new List<string>();
+	readonly string _bundleServer = Environment.GetEnvironmentVariable("BUNDLE_SERVER_PATH");
 
 	public void Dispose()
 	{
 		FB.TestReset();
+		Environment.SetEnvironmentVariable("BUNDLE_SERVER_PATH", _bundleServer);
 	}
 
 	// Starts the app on a new device and waits until the main menu's boot checks let the player play;
@@ -179,6 +181,35 @@ public class MenuJobTests : IDisposable
 		EngineHost.PressKey(KeyCode.Escape);
 		Scenes.Run(0.5f);
 		Assert.True(EngineHost.QuitRequested);
+	}
+
+	// Job 8: once level 3 is done, the next start downloads the bundle that brings level 4 (from the
+	// BUNDLE_SERVER_PATH folder) while the main menu shows the download; then the map shows level 4.
+	[Fact]
+	public void TheNextBundleDownloadsBeforePlayAndOpensItsLevelOnTheMap()
+	{
+		ToReadyMainMenu();
+		HomePlayerProfile.Progression.FirstTimeEver = false;
+		for (int level = 1; level <= 3; level++)
+			HomePlayerProfile.Progression.SetLevelIsCompleted("Level " + level, true);
+		Click("MainMenu/PlayButton", 3f);
+		Assert.Null(Program.Find("MapScreen/Level4"));
+		string server = Path.Combine(AppStart.DataFolder, "server");
+		Directory.CreateDirectory(server);
+		File.WriteAllText(Path.Combine(server, "Dictionary.json"), "wheelofsmek|30\n-\nWheelOfSmekTextures|0\n-\n");
+		File.WriteAllText(Path.Combine(server, "wheelofsmek.unity3d"), "{\"WheelOfSmekTextures\": \"wheel.png\"}");
+		Environment.SetEnvironmentVariable("BUNDLE_SERVER_PATH", new Uri(server).AbsoluteUri);
+
+		AppStart.Restart();
+		Scenes.Start();
+
+		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "CDN_Downloading", 5f));
+		Assert.Null(Program.Find("MainMenu/PlayButton"));
+		Assert.True(AppStart.RunUntil(() => Program.Find("MainMenu/PlayButton") != null, 5f));
+		Assert.True(BundleManager.IsMasterBundleDownloaded("WheelOfSmek"));
+		Click("MainMenu/PlayButton", 3f);
+		Assert.True(Program.Find("MapScreen/Level4").GetComponent<BoxCollider>().enabled);
+		AssertNoException();
 	}
 
 	// Job 9: the map shows what the player has done, opens the next level, keeps the later ones locked
