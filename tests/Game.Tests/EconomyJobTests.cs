@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -12,26 +13,27 @@ public class EconomyJobTests
 	}
 
 	// A player who has seen the map's first-time reveal presses Play on the main menu and reaches the map.
-	static void ToMap(string completedLevel = null)
+	// The player's saved state is given by 'prepare' before the map is made.
+	static void ToMap(Action prepare = null)
 	{
 		AppStart.ToMainMenu();
 		HomePlayerProfile.Progression.FirstTimeEver = false;
-		if (completedLevel != null)
-			HomePlayerProfile.Progression.SetLevelIsCompleted(completedLevel, true);
+		if (prepare != null)
+			prepare();
 		AppStart.RunUntil(() => Program.Find("MainMenu/PlayButton") != null, 10f);
 		Program.Click("MainMenu/PlayButton");
 		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "MapScreen", 10f));
 	}
 
 	// The same with the given A/B features on, read from the user resources that the Swrve stand-in's setting names.
-	static void ToMapWithFeatures(string completedLevel, params string[] features)
+	static void ToMapWithFeatures(Action prepare, params string[] features)
 	{
 		string file = Path.Combine(Path.GetTempPath(), "economy-features-" + Guid.NewGuid().ToString("N") + ".json");
 		File.WriteAllText(file, "{\"features\": {\"item_class\": \"features\", " + string.Join(", ", Array.ConvertAll(features, f => "\"" + f + "\": 1")) + "}}");
 		Environment.SetEnvironmentVariable(SwrveSDK.ResourcesPathVariable, file);
 		try
 		{
-			ToMap(completedLevel);
+			ToMap(prepare);
 		}
 		finally
 		{
@@ -151,7 +153,7 @@ public class EconomyJobTests
 	[Fact]
 	public void TheStarterPackButtonOnTheMapShowsTheOffer()
 	{
-		ToMapWithFeatures("Level 3", "StarterPack");
+		ToMapWithFeatures(() => HomePlayerProfile.Progression.SetLevelIsCompleted("Level 3", true), "StarterPack");
 		Click("MapScreen/StarterPackButton");
 
 		Assert.Equal("GetStarterPack", AppStart.CurrentViewName());
@@ -163,7 +165,7 @@ public class EconomyJobTests
 	[InlineData("Level 3", "WheelOfSmek")]
 	public void TheStarterPackStaysHiddenWithoutItsLevelOrFeature(string completedLevel, string feature)
 	{
-		ToMapWithFeatures(completedLevel, feature);
+		ToMapWithFeatures(() => HomePlayerProfile.Progression.SetLevelIsCompleted(completedLevel, true), feature);
 
 		Assert.Null(Program.Find("MapScreen/StarterPackButton"));
 	}
@@ -179,5 +181,52 @@ public class EconomyJobTests
 		Assert.Equal(15, HomePlayerProfile.Player.VirtualCurrency);
 		Assert.Equal("RewardItemPopup", AppStart.CurrentViewName());
 		Assert.Contains(Swrve().QueuedEvents, e => e.StartsWith("currency_given ") && e.Contains("15"));
+	}
+
+	// Job 29: the wheel button on the map (the wheel's bundle on the device) opens the wheel; a spin lands on the saved target slot, gives its
+	// reward and starts the cooldown.
+	[Fact]
+	public void SpinningTheWheelGivesTheRewardOfItsTargetSlot()
+	{
+		ToMapWithFeatures(() =>
+		{
+			HomePlayerProfile.WheelOfSmek.SetAsUnlocked();
+			File.WriteAllText(Path.Combine(AppStart.DataFolder, "Bundlr", "masterbundles.txt"), "WheelOfSmek\n");
+			HomePlayerProfile.WheelOfSmek.RewardSelection = new List<string> { "Life1", "Coins50", "Coins10", "Rainbowfy1" };
+			HomePlayerProfile.WheelOfSmek.TargetSlot = 1;
+		}, "WheelOfSmek");
+		Click("MapScreen/WheelOfSmekButton");
+		Assert.True(AppStart.RunUntil(() => Program.Find("WheelOfSmekManager/PlayButton") != null && WheelHUD.Instance != null, 15f));
+		AppStart.RunUntil(() => false, 3f);
+		Click("WheelOfSmekManager/PlayButton");
+		Assert.True(AppStart.RunUntil(() => HomePlayerProfile.WheelOfSmek.AvailabilityTimerStart != DateTime.MinValue, 60f));
+
+		Assert.Equal(50, HomePlayerProfile.Player.VirtualCurrency);
+		Assert.Empty(HomePlayerProfile.WheelOfSmek.RewardSelection);
+		Click("WheelHUD/ExitButton");
+		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "MapScreen", 15f));
+	}
+
+	// The wheel button's other states: cooling down after a spin, locked behind the first gate, or its bundle not on the device.
+	[Theory]
+	[InlineData(true, true, true, "GenericPopup")]
+	[InlineData(false, false, false, "UnlockWheelOfSmekPopup")]
+	[InlineData(true, false, false, "CDN_MoreLevel")]
+	public void TheWheelButtonKeepsThePlayerOutUntilTheWheelIsAvailable(bool unlocked, bool downloaded, bool spunNow, string view)
+	{
+		ToMapWithFeatures(() =>
+		{
+			HomePlayerProfile.Progression.AddTriggeredProgressionGate("ProgressionGate_01");
+			if (unlocked)
+				HomePlayerProfile.WheelOfSmek.SetAsUnlocked();
+			if (downloaded)
+				File.WriteAllText(Path.Combine(AppStart.DataFolder, "Bundlr", "masterbundles.txt"), "WheelOfSmek\n");
+			if (spunNow)
+				HomePlayerProfile.WheelOfSmek.SetAsUnavailable();
+		}, "WheelOfSmek");
+		Click("MapScreen/WheelOfSmekButton");
+
+		Assert.Equal(view, AppStart.CurrentViewName());
+		Assert.Equal("Menus", Application.loadedLevelName);
 	}
 }
