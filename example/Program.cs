@@ -6,6 +6,7 @@ using UnityEngine;
 /// The start: does the engine's part. Places the first scene, runs frames at 30 a second until the main
 /// menu shows, prints the screen, then takes input lines:
 ///   click &lt;object path&gt;   clicks the tk2dUIItem of that object (path: names from any ancestor down, '/'-separated)
+///   touch &lt;object path&gt;   presses and releases the screen where the main camera shows that object
 ///   key escape            presses the Back key for one frame
 ///   wait &lt;seconds&gt;        runs frames
 ///   screen                prints the active views and their texts
@@ -34,6 +35,10 @@ public static class Program
 			{
 			case "click":
 				Click(argument);
+				Scenes.Run(1f);
+				break;
+			case "touch":
+				Touch(argument);
 				Scenes.Run(1f);
 				break;
 			case "key":
@@ -95,6 +100,22 @@ public static class Program
 			return;
 		}
 		item.SimulateClick();
+	}
+
+	/// <summary>A tap on the screen point where the camera tagged MainCamera shows the object.</summary>
+	public static void Touch(string path)
+	{
+		GameObject target = Find(path);
+		GameObject camera = GameObject.FindWithTag("MainCamera");
+		if (target == null || camera == null)
+		{
+			Console.WriteLine("Nothing to touch at " + path);
+			return;
+		}
+		EngineHost.SetMousePosition(camera.camera.WorldToScreenPoint(target.transform.position));
+		EngineHost.PressMouseButton(0);
+		EngineHost.Frame(1f / 30f);
+		EngineHost.ReleaseMouseButton(0);
 	}
 
 	static string Clean(string name)
