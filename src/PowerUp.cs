@@ -19,7 +19,7 @@ public class PowerUp : MonoBehaviour
 	public float CoolDownInSeconds;
 	public string ActivationMessageKey;
 	public string PurchasableId;
-	public int SpriteId;
+	public tk2dSprite Icon;
 	public tk2dTextMesh CountText;
 
 	public event Action OnUsed;
@@ -190,7 +190,7 @@ public class PowerUp : MonoBehaviour
 		LevelManager.Instance.Pause();
 		popup.PowerUpPurchasable = Database.Instance.PurchasablesData.GetPurchasableById(PurchasableId) as PurchasablesData.VirtualCurrencyPurchasable;
 		popup.PowerUpId = Id;
-		popup.PowerUpSpriteId = SpriteId;
+		popup.PowerUpSpriteId = Icon.spriteId;
 		popup.OnClosed += OnRechargePopupClosed;
 	}
 

@@ -16,31 +16,41 @@ public class GameplayTests
 	}
 
 	// Job 17: a tap on the HUD button activates Rainbowfy, a tap on a bubble makes it a rainbow and
-	// spends the power-up, which is back after its cooldown.
+	// spends the power-up, which is back after its cooldown and is recharged for coins.
 	[Fact]
-	public void RainbowfyTurnsTheTappedBubbleIntoARainbowThenCoolsDown()
+	public void RainbowfyTurnsTheTappedBubbleIntoARainbowCoolsDownAndIsRecharged()
 	{
 		AppStart.Fresh();
 		Scenes.Start("Main");
-		Scenes.Run(3f);
+		AppStart.RunUntil(() => AppStart.CurrentViewName() == "GoalBanner", 10f);
 		Program.Click("GoalBanner/PlayButton");
-		Scenes.Run(5f);
-		Assert.Equal(LevelManager.GameLogicStates.Playing, LevelManager.Instance.CurrentState);
+		Assert.True(AppStart.RunUntil(() => LevelManager.Instance.CurrentState == LevelManager.GameLogicStates.Playing, 10f));
 		HomePlayerProfile.Powerup.SetPowerUpUnlocked("Rainbowfy", true);
 		Rainbowfy rainbowfy = LevelManager.Instance.PowerUpOneUI.GetComponent<Rainbowfy>();
+		// As the debug menu does, so the board's hint timer does not run out meanwhile.
+		rainbowfy.CoolDownInSeconds = 1f;
 
 		Program.Click("Powerups/Rainbowfy");
 		Assert.Equal(PowerUp.PowerUpStates.Activated, rainbowfy.CurrentState);
-		Scenes.Run(1f);
 		Boov boov = LevelManager.Instance.Objects.OfType<Boov>().First(b => !b.IsRainbow() && !b.IsObstacle());
 		Tap(LevelManager.Instance.GameCamera.WorldToScreenPoint(boov.CachedTransform.position));
 
 		Assert.True(boov.IsRainbow());
 		Assert.Equal(PowerUp.PowerUpStates.Cooldown, rainbowfy.CurrentState);
 		Assert.Equal(0, HomePlayerProfile.Powerup.GetPowerUpCount("Rainbowfy"));
-		Scenes.Run(rainbowfy.CoolDownInSeconds + 1f);
+		Scenes.Run(1.5f);
 		Assert.Equal(PowerUp.PowerUpStates.Available, rainbowfy.CurrentState);
 		Assert.True(rainbowfy.HasFinishDeactivation);
+
+		// With none left, a tap offers a recharge while the level waits; buying it fills the stock.
+		Program.Click("Powerups/Rainbowfy");
+		Assert.Equal("RechargePowerUpPopup", AppStart.CurrentViewName());
+		Assert.True(LevelManager.Instance.Paused);
+		HomePlayerProfile.Player.AddVirtualCurrency(10);
+		Program.Click("RechargePowerUpPopup/RechargeButton");
+		Scenes.Run(1f);
+		Assert.Equal(3, HomePlayerProfile.Powerup.GetPowerUpCount("Rainbowfy"));
+		Assert.False(LevelManager.Instance.Paused);
 	}
 
 	// Job 29: the wheel reveals its slots, spins to the stored target slot and gives its reward.
@@ -89,34 +99,27 @@ public class GameplayTests
 	}
 
 	// Job 36: a gifted life that did not fit waits in the inbox; its button takes it once there is
-	// room, and the inbox is told to rebuild.
+	// room, and the inbox rebuilds without it.
 	[Fact]
 	public void AnExtraLifeInTheInboxIsTakenOnlyWhenThereIsRoom()
 	{
 		AppStart.ToMainMenu();
 		RewardSystemLib.Give(Database.Instance.RewardablesData.GetGivableItemByName("Life1"));
 		MessageData message = HomePlayerProfile.Messages.GetMessages().Single();
-		Assert.Equal((int)MessageData.MessageType.ExtraLifeGift, message.Type);
-		ExtraLifeMessageButton button = new GameObject("ExtraLifeMessageButton").AddComponent<ExtraLifeMessageButton>();
-		button.Id = message.Id;
-		tk2dUIItem item = button.gameObject.AddComponent<tk2dUIItem>();
-		item.sendMessageTarget = button.gameObject;
-		item.SendMessageOnClickMethodName = "OnClick";
-		int deletions = 0;
-		System.Action counter = () => deletions++;
-		MessageButton.OnMessageDeletion += counter;
+		ViewManager.Instance.ShowView("MessageCenterPopup");
+		Scenes.Run(1f);
 
-		item.SimulateClick();
+		Program.Click("MessageCenterPopup/ExtraLifeMessageButton");
 		Assert.True(HomePlayerProfile.Messages.ContainsMessage(message.Id));
-		Assert.True(message.Read);
+		Assert.Equal(0, HomePlayerProfile.Messages.GetNewMessageCount());
 
 		HomePlayerProfile.Player.RemoveLives(1);
-		item.SimulateClick();
-		MessageButton.OnMessageDeletion -= counter;
+		Program.Click("MessageCenterPopup/ExtraLifeMessageButton");
+		Scenes.Run(1f);
 
 		Assert.False(HomePlayerProfile.Messages.ContainsMessage(message.Id));
 		Assert.Equal(HomePlayerProfile.Player.MaxLives, HomePlayerProfile.Player.Lives);
-		Assert.Equal(1, deletions);
+		Assert.Null(Program.Find("MessageCenterPopup/ExtraLifeMessageButton"));
 	}
 
 	// Job 32: from the gate popup, "unlock now" opens the gate for its price and closes both popups;
@@ -130,7 +133,7 @@ public class GameplayTests
 		ProgressionGatePopup gatePopup = ViewManager.Instance.ShowView("ProgressionGatePopupNoFBRequest") as ProgressionGatePopup;
 
 		gatePopup.UnlockNow();
-		ViewManager.Instance.CurrentView.SendMessage("UnlockClicked");
+		Program.Click("UnlockGateNowPopup/UnlockButton");
 		Scenes.Run(1f);
 		Assert.Equal("GetCoinsMenu", ViewManager.Instance.CurrentView.Name);
 		Assert.True(HomePlayerProfile.Progression.ProgressionGate);
@@ -140,7 +143,7 @@ public class GameplayTests
 		int coins = HomePlayerProfile.Player.VirtualCurrency;
 		HomePlayerProfile.Player.AddVirtualCurrency(20);
 		UnlockGateNowPopup unlockPopup = ViewManager.Instance.CurrentView as UnlockGateNowPopup;
-		unlockPopup.SendMessage("UnlockClicked");
+		Program.Click("UnlockGateNowPopup/UnlockButton");
 		Scenes.Run(1f);
 
 		Assert.True(unlockPopup.UnlockedGate);
