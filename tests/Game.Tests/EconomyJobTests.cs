@@ -229,4 +229,36 @@ public class EconomyJobTests
 		Assert.Equal(view, AppStart.CurrentViewName());
 		Assert.Equal("Menus", Application.loadedLevelName);
 	}
+
+	// Jobs 30-31 enter level 2 from the map with the first character and win it (the debug menu's win).
+	static void WinLevelTwo()
+	{
+		Click("MapScreen/Level2");
+		Click("SelectCharacterPopup/PlayButton");
+		Assert.True(AppStart.RunUntil(() => GameFlowManager.Instance.CurrentState == GameFlowManager.GameFlowStates.InLevel, 10f));
+		AppStart.RunUntil(() => false, 3f);
+		LevelManager.Instance.ForceWin();
+		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "LevelPassMenu", 30f));
+	}
+
+	// Job 30: once the mystery box is unlocked, its first box comes in the next level; winning that level gives one of
+	// the box's gifts (10 coins, or a life, which goes to the inbox when lives are full).
+	// Without the box, a win gives nothing.
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void WinningALevelGivesTheMysteryBoxGiftOnlyOnceTheBoxIsUnlocked(bool unlocked)
+	{
+		ToMap(() =>
+		{
+			HomePlayerProfile.Progression.SetLevelIsCompleted("Level 1", true);
+			if (unlocked)
+				HomePlayerProfile.MysteryBox.SetAsUnlocked();
+		});
+		WinLevelTwo();
+
+		int gifts = HomePlayerProfile.Player.VirtualCurrency / 10 + HomePlayerProfile.Messages.GetMessages().Count;
+		Assert.Equal(unlocked ? 1 : 0, gifts);
+		Assert.False(HomePlayerProfile.MysteryBox.MysteryBoxNeedsToBeForced);
+	}
 }
