@@ -148,6 +148,52 @@ public class MenuJobTests : IDisposable
 		AssertNoException();
 	}
 
+	// The game server's copy of the profile: what it was given at start, then what is saved to it.
+	class OnlineCopy : PlayerProfileProvider
+	{
+		public int SchemaVersion = PlayerProfile.kSchemaVersion;
+		public Dictionary<string, string> Blobs;
+
+		public override void Load(string profileId, LoadCallback callback)
+		{
+			callback(true, SchemaVersion, Blobs);
+		}
+
+		public override void Save(string profileId, int schemaVersion, Dictionary<string, string> blobs, PlayerProfile.SaveCallback callback)
+		{
+			Blobs = blobs;
+			callback(true);
+		}
+	}
+
+	// Job 6: when the device's profile (25 coins) and the server's (100 coins) differ, the map first
+	// asks which to keep; the choice is the profile the player goes on with.
+	[Theory]
+	[InlineData("LocalProfile", 25)]
+	[InlineData("OnlineProfile", 100)]
+	public void TheMapAsksWhichOfTwoDifferingProfilesToKeep(string choice, int coins)
+	{
+		ToReadyMainMenu();
+		HomePlayerProfile.Progression.FirstTimeEver = false;
+		HomePlayerProfile.Player.AddVirtualCurrency(100);
+		OnlineCopy online = new OnlineCopy { Blobs = HomePlayerProfile.Instance.CurrentProfile.GetBlobs() };
+		HomePlayerProfile.Player.UseVirtualCurrency(75);
+		Scenes.Run(0.1f);
+		AppStart.Restart();
+		PlayerProfile.OnlineProvider = online;
+		Scenes.Start();
+		Assert.True(AppStart.RunUntil(() => Program.Find("MainMenu/PlayButton") != null, 10f));
+		Click("MainMenu/PlayButton", 3f);
+		Assert.Equal("PlayerProfileConflictPopup", AppStart.CurrentViewName());
+
+		Click("PlayerProfileConflictPopup/" + choice, 3f);
+
+		Assert.Equal("MapScreen", AppStart.CurrentViewName());
+		Assert.False(HomePlayerProfile.Instance.CurrentProfileHasConflicts);
+		Assert.Equal(coins, HomePlayerProfile.Player.VirtualCurrency);
+		Assert.Contains("\"c\":" + coins, online.Blobs["Player"]);
+	}
+
 	// The game server's copy of the profile, saved by a newer version of the game.
 	class NewerOnlineCopy : PlayerProfileProvider
 	{
