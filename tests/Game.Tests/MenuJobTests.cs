@@ -169,8 +169,8 @@ public class MenuJobTests : IDisposable
 	// Job 6: when the device's profile (25 coins) and the server's (100 coins) differ, the map first
 	// asks which to keep; the choice is the profile the player goes on with.
 	[Theory]
-	[InlineData("LocalProfile", 25)]
-	[InlineData("OnlineProfile", 100)]
+	[InlineData("Local", 25)]
+	[InlineData("Online", 100)]
 	public void TheMapAsksWhichOfTwoDifferingProfilesToKeep(string choice, int coins)
 	{
 		ToReadyMainMenu();
@@ -186,7 +186,7 @@ public class MenuJobTests : IDisposable
 		Click("MainMenu/PlayButton", 3f);
 		Assert.Equal("PlayerProfileConflictPopup", AppStart.CurrentViewName());
 
-		Click("PlayerProfileConflictPopup/" + choice, 3f);
+		Click("PlayerProfileConflictPopup/" + choice + "/Button", 3f);
 
 		Assert.Equal("MapScreen", AppStart.CurrentViewName());
 		Assert.False(HomePlayerProfile.Instance.CurrentProfileHasConflicts);
