@@ -167,19 +167,109 @@ public class LevelJobTests
 		Assert.Contains(Events(), e => e.Contains("\"gameplay.level.complete"));
 	}
 
+	// Plays one move of level 1, then lets its 30 seconds run out.
+	static void LoseLevel1()
+	{
+		Play();
+		Drag(LayOut(CommonColor(), 3));
+		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "LevelFailContinue", 40f));
+	}
+
 	[Fact]
 	public void RunningOutOfTimeLosesALifeAndOffersToContinue()
 	{
 		EnterLevel("Levels/Level1");
 		int lives = HomePlayerProfile.Player.Lives;
-		Play();
 
-		Drag(LayOut(CommonColor(), 3));
-		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "LevelFailContinue", 40f));
+		LoseLevel1();
 
 		Assert.Equal(LevelManager.GameCompletionStates.Failed, Level.CompletionState);
 		Assert.Equal(lives - 1, HomePlayerProfile.Player.Lives);
 		Assert.False(HomePlayerProfile.Progression.GetLevelIsCompleted("Level 1", true));
 		Assert.Contains(Events(), e => e.Contains("\"gameplay.level.fail"));
+	}
+
+	// Pauses from the HUD once a move is played, then picks Restart or Quit and confirms the warning.
+	static void PauseAndConfirm(string choice)
+	{
+		Drag(LayOut(CommonColor(), 3));
+		Program.Click("HUD/PauseButton");
+		Frames(10);
+		Assert.Equal("PauseMenu", AppStart.CurrentViewName());
+		Assert.True(Level.Paused);
+		Program.Click("PauseMenu/" + choice);
+		Frames(10);
+		Assert.Equal("LevelQuitWarning", AppStart.CurrentViewName());
+		Program.Click("LevelQuitWarning/QuitButton");
+		Frames(10);
+	}
+
+	[Fact]
+	public void RestartingFromThePauseMenuCostsALifeAndLoadsTheLevelAgain()
+	{
+		EnterLevel("Levels/Level2");
+		int lives = HomePlayerProfile.Player.Lives;
+		Play();
+
+		PauseAndConfirm("RestartButton");
+
+		Assert.Equal(lives - 1, HomePlayerProfile.Player.Lives);
+		Assert.Equal(1, Level.RestartCounter);
+		Assert.Equal(0, Level.MoveCounter);
+		Assert.False(Level.Paused);
+		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "GoalBanner", 10f));
+		Assert.Contains(Events(), e => e.Contains("\"gameplay.level.restart"));
+	}
+
+	[Fact]
+	public void QuittingFromThePauseMenuCostsALifeAndGoesBackToTheMap()
+	{
+		EnterLevel("Levels/Level2");
+		int lives = HomePlayerProfile.Player.Lives;
+		Play();
+
+		PauseAndConfirm("QuitButton");
+
+		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "MapScreen", 30f));
+		Assert.Equal(lives - 1, HomePlayerProfile.Player.Lives);
+		Assert.Equal(GameFlowManager.GameFlowStates.InMenus, GameFlowManager.Instance.CurrentState);
+		Assert.Contains(Events(), e => e.Contains("\"gameplay.level.quit"));
+	}
+
+	[Fact]
+	public void ContinuingAfterALossBuysTimeAndGivesTheLifeBack()
+	{
+		EnterLevel("Levels/Level1", () => HomePlayerProfile.Player.AddVirtualCurrency(10));
+		int lives = HomePlayerProfile.Player.Lives;
+		LoseLevel1();
+
+		Program.Click("LevelFailContinue/BuyButton");
+		Frames(60);
+
+		Assert.Equal(1, HomePlayerProfile.Player.VirtualCurrency);
+		Assert.Equal(lives, HomePlayerProfile.Player.Lives);
+		Assert.Equal(LevelManager.GameCompletionStates.Playing, Level.CompletionState);
+		Assert.Equal(LevelManager.GameLogicStates.Playing, Level.CurrentState);
+		Assert.True(((TimeLimit)Level.Level.Restriction).TimeLeft > 0);
+		Assert.Contains(Events(), e => e.Contains("\"gameplay.level.continue"));
+	}
+
+	[Fact]
+	public void GivingUpAfterALossAndQuittingGoesBackToTheMap()
+	{
+		EnterLevel("Levels/Level1");
+		LoseLevel1();
+
+		Program.Click("LevelFailContinue/GiveUpButton");
+		Frames(40);
+		Assert.NotNull(Object.FindObjectOfType<LostALife>());
+		EngineHost.PressMouseButton(0);
+		Frames(1);
+		EngineHost.ReleaseMouseButton(0);
+		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "LevelFailQuit", 20f));
+		Program.Click("LevelFailQuit/QuitButton");
+
+		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "MapScreen", 30f));
+		Assert.True(HomePlayerProfile.Player.LivesLostFTUESeen);
 	}
 }
