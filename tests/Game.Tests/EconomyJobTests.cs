@@ -261,4 +261,40 @@ public class EconomyJobTests
 		Assert.Equal(unlocked ? 1 : 0, gifts);
 		Assert.False(HomePlayerProfile.MysteryBox.MysteryBoxNeedsToBeForced);
 	}
+
+	// Job 32: a level ending at the gate (the level end's call) shows the gate on the map, starts its six-day
+	// clock and the first challenge; clicking the gate opens its popup.
+	[Fact]
+	public void ReachingTheGateShowsItOnTheMapWithItsPopup()
+	{
+		ToMap();
+		ProgressionGateManager.Instance.TriggerProgressionGate("ProgressionGate_01");
+		Click("MapScreen/ProgressionGate_01");
+
+		Assert.True(HomePlayerProfile.Progression.ProgressionGate);
+		Assert.Equal("ProgressionGate_01", HomePlayerProfile.Progression.ProgressionGateId);
+		Assert.InRange(new DateTime(HomePlayerProfile.Progression.ProgressionGateAutoUnlockTick) - DateTime.UtcNow, TimeSpan.FromDays(5.99), TimeSpan.FromDays(6));
+		Assert.True(HomePlayerProfile.Progression.IsSlushiousChallengeUnlocked("Challenge1"));
+		Assert.True(Program.Find("ProgressionGate_01/Gate") != null);
+		Assert.Equal("ProgressionGatePopupNoFBRequest", AppStart.CurrentViewName());
+		Assert.Contains(Swrve().QueuedEvents, e => e.StartsWith("event ") && e.Contains("ProgressionGate_01"));
+	}
+
+	// A gate opens by itself when the session starts after its auto-unlock time, not before.
+	[Theory]
+	[InlineData(-1, false)]
+	[InlineData(1, true)]
+	public void TheGateOpensByItselfOnceItsTimeHasPassed(int daysLeft, bool stillClosed)
+	{
+		ToMap(() =>
+		{
+			HomePlayerProfile.Progression.ProgressionGate = true;
+			HomePlayerProfile.Progression.ProgressionGateId = "ProgressionGate_01";
+			HomePlayerProfile.Progression.AddTriggeredProgressionGate("ProgressionGate_01");
+			HomePlayerProfile.Progression.ProgressionGateAutoUnlockTick = DateTime.UtcNow.AddDays(daysLeft).Ticks;
+		});
+
+		Assert.Equal(stillClosed, HomePlayerProfile.Progression.ProgressionGate);
+		Assert.Equal(stillClosed ? "ProgressionGate_01" : "", HomePlayerProfile.Progression.ProgressionGateId);
+	}
 }
