@@ -3,22 +3,25 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using MirrorsPlayer;
 using Xunit;
 
 // Jobs 33-42: friends' lives and deep links, leaderboards, achievements, the message center, in-app
 // messages and push, local notifications, rating the app, analytics, A/B data and the debug menu.
 public class SocialJobTests : IDisposable
 {
-	public SocialJobTests()
-	{
-		FB.TestReset();
-		GamePlatformServicesManager.Instance.ResetGameCenter();
-	}
-
 	public void Dispose()
 	{
-		FB.TestReset();
 		Environment.SetEnvironmentVariable(SwrveSDK.ResourcesPathVariable, null);
+	}
+
+	// As AppStart.ToMainMenu, with Facebook's answers set on the new device before the app starts.
+	static void ToMainMenuWith(Action facebook)
+	{
+		AppStart.Fresh();
+		facebook();
+		Scenes.Start();
+		AppStart.RunUntil(() => AppStart.CurrentViewName() == "MainMenu", 30f);
 	}
 
 	// The A/B data the Swrve stand-in reads, written where its setting points.
@@ -189,5 +192,282 @@ public class SocialJobTests : IDisposable
 		MessageData message = HomePlayerProfile.Messages.GetMessages().Single(m => m.Id == "gate");
 		Assert.Equal("Open the gate now", message.ShortText);
 		Assert.Equal("open_unlock_gate", message.ActionType);
+	}
+
+	// A player back after a first session: the map shows no first-time reveal.
+	static void ReturningPlayer()
+	{
+		AppStart.RunUntil(() => Program.Find("MainMenu/PlayButton") != null, 10f);
+		HomePlayerProfile.Progression.FirstTimeEver = false;
+	}
+
+	// From the map, level 1 is picked, played with the first character, and won: runs until the
+	// tally.
+	static void WinLevel1()
+	{
+		Click("MapScreen/Offset/Level1");
+		Click("SelectCharacterPopup/PlayButton");
+		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "GoalBanner", 30f));
+		Wait(1f);
+		Click("GoalBanner/PlayButton");
+		Assert.True(AppStart.RunUntil(() => LevelManager.Instance.CurrentState == LevelManager.GameLogicStates.Playing, 30f));
+		LevelManager.Instance.ForceWin();
+		Assert.True(AppStart.RunUntil(() => GamePlatformServicesManager.Instance.ReportedCounters.Count > 0, 30f));
+	}
+
+	// Job 35: winning the first level reports its achievement and the running counters.
+	[Fact]
+	public void WinningTheFirstLevelReportsItsAchievements()
+	{
+		AppStart.ToMainMenu();
+		ReturningPlayer();
+		PlayToMap();
+
+		WinLevel1();
+
+		Dictionary<string, int> reported = GamePlatformServicesManager.Instance.ReportedCounters;
+		Assert.Equal(1, reported["Complete the first level"]);
+		Assert.Equal(1, reported["Complete Paris with 3 Stars in every Level"]);
+		Assert.Equal(HomePlayerProfile.Achievements.CumulatedTotalScore / 10000, reported["Earn a life time total score of 1 000 000"]);
+		Assert.Contains(Swrve.QueuedEvents, e => e.Contains("gameplay.tutorial.11_complete_level1"));
+	}
+
+	// Job 39: the third game won asks for a rating on the map; Later logs the answer and keeps the
+	// prompt for later games.
+	[Fact]
+	public void TheThirdWinAsksForARatingOnTheMap()
+	{
+		AppStart.ToMainMenu();
+		ReturningPlayer();
+		HomePlayerProfile.Stats.IncrementGamesCompleted();
+		HomePlayerProfile.Stats.IncrementGamesCompleted();
+		PlayToMap();
+		WinLevel1();
+		Assert.True(GameFlowManager.Instance.ShowAppRatingPopup);
+
+		LevelManager.Instance.ExitLevel();
+		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "RateThisAppPopup", 30f));
+		Click("RateThisAppPopup/LaterButton");
+
+		Assert.Equal("MapScreen", AppStart.CurrentViewName());
+		Assert.Equal(3, HomePlayerProfile.RateThisApp.LastRateThisApp);
+		Assert.False(HomePlayerProfile.RateThisApp.RateThisAppDone);
+		Assert.Contains(Swrve.QueuedEvents, e => e.Contains("social.app_rating.first_time_later"));
+	}
+
+	// Job 38: a player out of lives is asked on the map whether to be told when they refill; a yes
+	// schedules the refill notification.
+	[Fact]
+	public void APlayerOutOfLivesAllowsTheRefillNotification()
+	{
+		AppStart.ToMainMenu();
+		ReturningPlayer();
+		HomePlayerProfile.Player.RemoveLives(HomePlayerProfile.Player.Lives);
+		PlayToMap();
+		Assert.Equal("NotificationConfirmationPopup", AppStart.CurrentViewName());
+
+		Click("NotificationConfirmationPopup/YesButton");
+
+		NotificationLocalManager.Notification refill = NotificationLocalManager.Instance.Scheduled.Single();
+		Assert.Equal(HomeLocalNotificationManager.kLifeRefillNotificationId, refill.Id);
+		Assert.InRange(refill.DelaySeconds, 1, (int)(LifeSystem.Instance.NewLifeEveryXMinutes * 60 * HomePlayerProfile.Player.MaxLives));
+		Assert.Equal("Lives refilled", refill.Title);
+	}
+
+	// A refused permission is kept: nothing is scheduled then or when the notifications are made
+	// again at the next start.
+	[Fact]
+	public void ARefusedNotificationPermissionSchedulesNothing()
+	{
+		AppStart.ToMainMenu();
+		ReturningPlayer();
+		HomePlayerProfile.Player.RemoveLives(HomePlayerProfile.Player.Lives);
+		PlayToMap();
+
+		Click("NotificationConfirmationPopup/NoButton");
+		HomeLocalNotificationManager.Instance.RecreateAllNotifications();
+
+		Assert.Equal("MapScreen", AppStart.CurrentViewName());
+		Assert.Empty(NotificationLocalManager.Instance.Scheduled);
+		Assert.False(AppPersistentData.Permissions.MustAskNotificationPermission(AppPersistentDataPages.PagePermissions.NotificationPermission.LifeRefill));
+	}
+
+	// Job 40: the player's taps on the main menu go out as named Swrve events.
+	[Fact]
+	public void PlayingFromTheMainMenuQueuesItsAnalyticsEvents()
+	{
+		AppStart.ToMainMenu();
+		PlayToMap();
+
+		List<string> events = Swrve.QueuedEvents;
+		Assert.Contains(events, e => e.Contains("\"ui.visit.main_start_screen.PlayButton\""));
+		Assert.Contains(events, e => e.Contains("\"gameplay.tutorial.2_tap_play_button\""));
+		Assert.Contains(events, e => e.Contains("\"login.flow_endpoints\"") && e.Contains("Offline_LocalUser"));
+	}
+
+	// A/B data may turn the Swrve analytics off.
+	[Fact]
+	public void ABDataCanDisableSwrveAnalytics()
+	{
+		WriteABData("{\"config\": {\"item_class\": \"configuration\", \"disable_analytics\": \"mirrors, swrve\"}}");
+		AppStart.ToMainMenu();
+		PlayToMap();
+
+		Assert.DoesNotContain(Swrve.QueuedEvents, e => e.Contains("main_start_screen"));
+	}
+
+	// Job 42: the debug menu lists its sections' actions; its buttons change the profile and open
+	// the message center.
+	[Fact]
+	public void TheDebugMenuButtonsChangeTheProfile()
+	{
+		AppStart.ToMainMenu();
+		UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Debug/DebugMenu"));
+		Wait(0.5f);
+		int coins = HomePlayerProfile.Player.VirtualCurrency;
+		Assert.Null(Program.Find("DebugMenu/GeneratedMenu"));
+
+		Click("DebugMenu/DebugButton");
+		DebugFieldButton[] buttons = UnityEngine.Object.FindObjectsOfType<DebugFieldButton>();
+		Func<string, tk2dUIItem> button = name => buttons.Single(b => b.LabelName.text == name).GetComponent<tk2dUIItem>();
+		button("AddSmekCoin").SimulateClick();
+		button("AddLifeReceivedToMessageCenter").SimulateClick();
+		button("ShowMessageCenter").SimulateClick();
+		Wait(0.5f);
+
+		Assert.Equal(coins + 50, HomePlayerProfile.Player.VirtualCurrency);
+		Assert.Contains(HomePlayerProfile.Messages.GetMessages(), m => m.Type == (int)MessageData.MessageType.LifeReceived && m.ShortText == "John Doe");
+		Assert.Equal("MessageCenterPopup", AppStart.CurrentViewName());
+		Assert.NotNull(Program.Find("MessageCenterPopup/LifeReceivedMessageButton"));
+	}
+
+	// Facebook's answers to a friend's life request opened from a deep link; the calls made are kept.
+	static List<string> AnswerLifeRequestFrom(string friendId, string friendName)
+	{
+		List<string> calls = new List<string>();
+		FB.TestAnswer = call =>
+		{
+			calls.Add(call);
+			if (call == "deeplink")
+				return new FBResult("https://apps.example/game/?request_ids=111&ref=send");
+			if (call.StartsWith("api GET 111?"))
+				return new FBResult("{\"id\": \"111\", \"to\": {\"id\": \"me\"}, \"object\": {\"id\": \"life-object\"}, \"from\": {\"id\": \"" + friendId + "\"}}");
+			if (call.StartsWith("api GET " + friendId + "?"))
+				return new FBResult("{\"id\": \"" + friendId + "\", \"name\": \"" + friendName + "\", \"picture\": {\"data\": {\"url\": \"http://pictures.example/f.png\"}}}");
+			return null;
+		};
+		return calls;
+	}
+
+	const string LifeObject = "\"config\": {\"item_class\": \"configuration\", \"life_facebook_id\": \"life-object\"}";
+
+	// Job 33: a life a friend sent, opened from a deep link while lives are full, waits in the inbox
+	// and is taken once a life is missing.
+	[Fact]
+	public void AFriendsLifeFromADeepLinkWaitsInTheInboxUntilThereIsRoom()
+	{
+		WriteABData("{" + MessageCenterOn + ", " + LifeObject + "}");
+		ToMainMenuWith(() =>
+		{
+			FB.TestLogIn("me", "token");
+			AnswerLifeRequestFrom("f1", "Ann");
+		});
+		ReturningPlayer();
+		Assert.Contains(HomePlayerProfile.Messages.GetMessages(), m => m.Type == (int)MessageData.MessageType.LifeReceived && m.ShortText == "Ann" && m.FBFriendId == "f1");
+
+		HomePlayerProfile.Player.RemoveLives(1);
+		PlayToMap();
+		Click("MapScreen/TopBar/MessageCenter");
+		Assert.Equal("Ann", Text("MessageCenterPopup/LifeReceivedMessageButton/FriendName"));
+		Click("MessageCenterPopup/LifeReceivedMessageButton");
+
+		Assert.Equal(HomePlayerProfile.Player.MaxLives, HomePlayerProfile.Player.Lives);
+		Assert.DoesNotContain(HomePlayerProfile.Messages.GetMessages(), m => m.Type == (int)MessageData.MessageType.LifeReceived);
+	}
+
+	// Not logged in to Facebook, a deep link's requests are not fetched and nothing is received.
+	[Fact]
+	public void ADeepLinkWithoutAFacebookLoginReceivesNothing()
+	{
+		WriteABData("{" + LifeObject + "}");
+		List<string> calls = null;
+		ToMainMenuWith(() => calls = AnswerLifeRequestFrom("f1", "Ann"));
+		ReturningPlayer();
+
+		Assert.Equal(new List<string> { "deeplink" }, calls);
+		Assert.Empty(HomePlayerProfile.Messages.GetMessages());
+	}
+
+	// Job 33: lives sent to and asked of friends are kept for the friends Facebook's request
+	// reached; a request Facebook refuses keeps nothing.
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void LivesSentAndAskedAreKeptForTheFriendsFacebookReached(bool loggedIn)
+	{
+		AppStart.ToMainMenu();
+		if (loggedIn)
+		{
+			FB.TestLogIn("me", "token");
+			FB.TestAnswer = call => call.StartsWith("apprequest") ? new FBResult("{\"request\": \"9\", \"to\": [\"f1\", \"f2\"]}") : null;
+		}
+
+		ServerCommandManager.Instance.SendLivesToFriends(new List<string> { "f1", "f2" });
+		ServerCommandManager.Instance.AskFriendsForLife();
+
+		long now = DateTime.UtcNow.Ticks;
+		Assert.Equal(loggedIn, HomePlayerProfile.LifeGifting.IsAlreadySendToId("f2", now, 1));
+		Assert.Equal(loggedIn ? new[] { "f1", "f2" } : new string[0], HomePlayerProfile.LifeGifting.GetAlreadyAskedForIds(now).OrderBy(id => id).ToArray());
+	}
+
+	// Job 34: the leaderboard of a level won offline ranks the player first with the best score.
+	[Fact]
+	public void TheLeaderboardOfALevelWonOfflineRanksThePlayersBestScore()
+	{
+		AppStart.ToMainMenu();
+		ReturningPlayer();
+		PlayToMap();
+		WinLevel1();
+		Leaderboard board = null;
+		ServerCommandManager.Instance.OnLeaderboardRequest += (ok, id, answer) => board = answer;
+
+		int requestId;
+		ServerCommandManager.Instance.RequestLeaderboard("Level 1", out requestId, "Level 1");
+
+		LeaderboardEntry me = board.Items.Single();
+		Assert.Equal(HomePlayerProfile.Progression.GetLevelBestScore("Level 1"), me.Value);
+		Assert.True(me.Value > 0);
+		Assert.Equal(1, me.Rank);
+	}
+
+	// Job 34: sharing a high score posts it when publishing is granted or the login grants it,
+	// and fails when the player refuses.
+	[Theory]
+	[InlineData("granted", null, true)]
+	[InlineData("declined", null, true)]
+	[InlineData("declined", "cancelled", false)]
+	public void SharingAHighScorePostsItOnlyWithPublishPermission(string status, string loginError, bool posted)
+	{
+		AppStart.ToMainMenu();
+		FB.TestLogIn("me", "token");
+		List<string> calls = new List<string>();
+		FB.TestAnswer = call =>
+		{
+			calls.Add(call);
+			if (call == "api GET /me/permissions")
+				return new FBResult("{\"data\": [{\"permission\": \"publish_actions\", \"status\": \"" + status + "\"}]}");
+			if (call == "login publish_actions")
+				return new FBResult("{}", loginError);
+			if (call.StartsWith("api POST"))
+				return new FBResult("{\"id\": \"5\"}");
+			return null;
+		};
+		bool? success = null;
+
+		ServerCommandManager.Instance.PostOpenGraphHighscoreToWall(1500, "Level 1", (ok, _) => success = ok);
+
+		Assert.Equal(posted, success);
+		Assert.Equal(posted, calls.Contains("api POST me/homebooviepop:new_highscore"));
+		Assert.Equal(status != "granted", calls.Contains("login publish_actions"));
 	}
 }
