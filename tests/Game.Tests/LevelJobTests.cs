@@ -272,4 +272,65 @@ public class LevelJobTests
 		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "MapScreen", 30f));
 		Assert.True(HomePlayerProfile.Player.LivesLostFTUESeen);
 	}
+
+	[Fact]
+	public void IdlingShowsAHintOnAPossibleMatchAndAJoltShakesTheBoovs()
+	{
+		EnterLevel("Levels/Level2");
+		Play();
+		Boov[] group = LayOut(CommonColor(), 3);
+
+		Assert.True(AppStart.RunUntil(() => group.All(b => b.IsCandidateRotating), 12f));
+
+		EngineHost.SetAcceleration(new Vector3(0f, 5f, 0f));
+		Frames(1);
+		Assert.DoesNotContain(group, b => b.IsCandidateRotating);
+		Assert.All(group, b => Assert.NotEqual(Vector2.zero, b.CachedRigidBody.velocity));
+	}
+
+	[Fact]
+	public void WithNoMatchOnScreenTheBoardIsReshuffled()
+	{
+		EnterLevel("Levels/Level2");
+		Play();
+		List<Boov.Colors> colors = Level.Objects.OfType<Boov>().Select(b => b.Color).ToList();
+
+		Assert.True(AppStart.RunUntil(() => Level.CurrentState == LevelManager.GameLogicStates.Reshuffling, 12f));
+		Assert.True(AppStart.RunUntil(() => Level.CurrentState == LevelManager.GameLogicStates.Playing, 5f));
+		Assert.NotEqual(colors, Level.Objects.OfType<Boov>().Select(b => b.Color).ToList());
+	}
+
+	[Fact]
+	public void BuyingARefillAndUsingOhsGravityGizmoClearsAColour()
+	{
+		EnterLevel("Levels/Level2", () =>
+		{
+			HomePlayerProfile.BoovMoves.SetBoovMoveUnlocked(Character.kOhSpecialAbility, true);
+			HomePlayerProfile.BoovMoves.SetBoovMoveFTUEDone(Character.kOhSpecialAbility, true);
+			HomePlayerProfile.Player.AddVirtualCurrency(5);
+		});
+		Play();
+
+		Program.Click("HUD/SpecialMoveMeter");
+		Frames(30);
+		Program.Click("CharacterMoveBuyPrompt/Button");
+		Frames(2);
+		Assert.Equal(0, HomePlayerProfile.Player.VirtualCurrency);
+		Assert.Equal(1f, Level.CurrentCharacter.SpecialMoveRatio);
+
+		Program.Click("Oh/ButtonSpecialMove");
+		Assert.True(Level.PreventMatching);
+		// No animator controller runs here: the state its Bool_Ready leads to is played as it would be.
+		Level.CurrentCharacter.GetComponentInChildren<Animator>().Play("Oh_BMA_LOOP");
+		Frames(60);
+		EngineHost.PressMouseButton(0);
+		Frames(1);
+		EngineHost.ReleaseMouseButton(0);
+		Frames(30);
+		AppStart.RunUntil(Settled, 5f);
+
+		Assert.False(Level.PreventMatching);
+		Assert.True(Level.CurrentScore > 0);
+		Assert.Equal(1, HomePlayerProfile.Achievements.UseACharacterAbilityCounter);
+	}
 }
