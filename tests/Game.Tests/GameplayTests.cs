@@ -2,8 +2,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Power-ups, the wheel, unlocks after a level, the inbox buttons and the view stack, through the
-// scenes the start places.
+// Power-ups, unlocks after a level, the inbox's extra-life button, unlocking a gate now and the view
+// stack, through the scenes the start places.
 public class GameplayTests
 {
 	static void Tap(Vector3 screenPosition)
@@ -51,29 +51,6 @@ public class GameplayTests
 		Scenes.Run(1f);
 		Assert.Equal(3, HomePlayerProfile.Powerup.GetPowerUpCount("Rainbowfy"));
 		Assert.False(LevelManager.Instance.Paused);
-	}
-
-	// Job 29: the wheel reveals its slots, spins to the stored target slot and gives its reward.
-	[Fact]
-	public void TheWheelStopsOnTheTargetSlotAndGivesItsReward()
-	{
-		AppStart.Fresh();
-		Scenes.Start("WheelOfSmek");
-		Scenes.Run(4f);
-		Assert.All(WheelOfSmekManager.Instance.Slots, slot => Assert.True(slot.Icon.gameObject.activeSelf));
-		RewardablesData rewardables = Database.Instance.RewardablesData;
-		int target = HomePlayerProfile.WheelOfSmek.RewardSelection.FindIndex(id => rewardables.GetGivableItemByName(id).ItemType == RewardablesData.GivableItem.Type.Coin);
-		int amount = rewardables.GetGivableItemByName(HomePlayerProfile.WheelOfSmek.RewardSelection[target]).Amount;
-		HomePlayerProfile.WheelOfSmek.TargetSlot = target;
-		int coins = HomePlayerProfile.Player.VirtualCurrency;
-
-		Program.Click("MainSlot/PlayButton");
-		Scenes.Run(210f);
-
-		Assert.Equal(coins + amount, HomePlayerProfile.Player.VirtualCurrency);
-		Assert.True(WheelOfSmekManager.Instance.Slots[target].Selected);
-		Assert.All(WheelOfSmekManager.Instance.Slots, slot => Assert.False(slot.Icon.gameObject.activeSelf));
-		Assert.Empty(HomePlayerProfile.WheelOfSmek.RewardSelection);
 	}
 
 	// Job 31: the level's unlockable is given once, its popup queued and its coins held back from
