@@ -229,8 +229,9 @@ public class MenuJobTests : IDisposable
 		Assert.True(EngineHost.QuitRequested);
 	}
 
-	// Job 8: once level 3 is done, the next start downloads the bundle that brings level 4 (from the
-	// BUNDLE_SERVER_PATH folder) while the main menu shows the download; then the map shows level 4.
+	// Job 8: once level 3 is done, the map's end cloud offers more levels, and the next start downloads
+	// the bundle that brings level 4 (from the BUNDLE_SERVER_PATH folder) while the main menu shows the
+	// download; then the map shows level 4.
 	[Fact]
 	public void TheNextBundleDownloadsBeforePlayAndOpensItsLevelOnTheMap()
 	{
@@ -240,6 +241,8 @@ public class MenuJobTests : IDisposable
 			HomePlayerProfile.Progression.SetLevelIsCompleted("Level " + level, true);
 		Click("MainMenu/PlayButton", 3f);
 		Assert.Null(Program.Find("MapScreen/Level4"));
+		Click("MapScreen/EndCloud/DownloadLevel");
+		Assert.Equal("CDN_MoreLevel", AppStart.CurrentViewName());
 		string server = Path.Combine(AppStart.DataFolder, "server");
 		Directory.CreateDirectory(server);
 		File.WriteAllText(Path.Combine(server, "Dictionary.json"), "wheelofsmek|30\n-\nWheelOfSmekTextures|0\n-\n");
