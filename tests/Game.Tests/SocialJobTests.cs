@@ -15,10 +15,9 @@ public class SocialJobTests : IDisposable
 		Environment.SetEnvironmentVariable(SwrveSDK.ResourcesPathVariable, null);
 	}
 
-	// As AppStart.ToMainMenu, with Facebook's answers set on the new device before the app starts.
-	static void ToMainMenuWith(Action facebook)
+	// Starts the app (after AppStart.Fresh or Restart) with Facebook's answers set first.
+	static void StartWith(Action facebook)
 	{
-		AppStart.Fresh();
 		facebook();
 		Scenes.Start();
 		AppStart.RunUntil(() => AppStart.CurrentViewName() == "MainMenu", 30f);
@@ -178,16 +177,22 @@ public class SocialJobTests : IDisposable
 		Assert.False(HomePlayerProfile.Messages.ContainsMessage("plain"));
 	}
 
-	// Job 37: an in-app message button's action can put a message in the inbox; its gate action
-	// does nothing while no gate is closed.
+	// Job 37: an in-app message offering to open the gate closes itself while no gate is closed;
+	// its button's action can put a message in the inbox.
 	[Fact]
 	public void AnInAppMessageActionSavesItsMessageForTheInbox()
 	{
 		AppStart.ToMainMenu();
 		PlayToMap();
 
-		((Swrve.Messaging.ISwrveCustomButtonListener)Swrve.GlobalCustomButtonListener).OnAction("open_unlock_gate;message_center;id=gate;shortText=Open the gate now");
+		Swrve.Messaging.SwrveMessageFormat format = new Swrve.Messaging.SwrveMessageFormat();
+		format.Buttons.Add(new Swrve.Messaging.SwrveButton { Action = "open_unlock_gate" });
+		Swrve.GlobalMessageListener.OnShow(format);
+		Swrve.GlobalMessageListener.OnDismiss(format);
+		Swrve.GlobalCustomButtonListener.OnAction("open_unlock_gate;message_center;id=gate;shortText=Open the gate now");
 
+		Assert.True(format.Closing);
+		Assert.True(ViewManager.Instance.enabled);
 		Assert.Equal("MapScreen", AppStart.CurrentViewName());
 		MessageData message = HomePlayerProfile.Messages.GetMessages().Single(m => m.Id == "gate");
 		Assert.Equal("Open the gate now", message.ShortText);
@@ -367,7 +372,8 @@ public class SocialJobTests : IDisposable
 	public void AFriendsLifeFromADeepLinkWaitsInTheInboxUntilThereIsRoom()
 	{
 		WriteABData("{" + MessageCenterOn + ", " + LifeObject + "}");
-		ToMainMenuWith(() =>
+		AppStart.Fresh();
+		StartWith(() =>
 		{
 			FB.TestLogIn("me", "token");
 			AnswerLifeRequestFrom("f1", "Ann");
@@ -385,13 +391,44 @@ public class SocialJobTests : IDisposable
 		Assert.DoesNotContain(HomePlayerProfile.Messages.GetMessages(), m => m.Type == (int)MessageData.MessageType.LifeReceived);
 	}
 
+	// Job 33: a gate key a friend sent, opened from a deep link at the next start, counts as the
+	// friend's answer; its inbox message opens the gate popup on the map.
+	[Fact]
+	public void AFriendsGateKeyFromADeepLinkAnswersTheGate()
+	{
+		WriteABData("{" + MessageCenterOn + ", \"config\": {\"item_class\": \"configuration\", \"progression_gate_key_facebook_id\": \"gate-key\"}}");
+		AppStart.ToMainMenu();
+		ReturningPlayer();
+		ProgressionGateManager.Instance.TriggerProgressionGate("ProgressionGate_01");
+		HomePlayerProfile.Instance.SaveAllOnline();
+		AppStart.Restart();
+		StartWith(() =>
+		{
+			FB.TestLogIn("me", "token");
+			FB.TestAnswer = call => call == "deeplink" ? new FBResult("https://apps.example/game/?request_ids=111&ref=send")
+				: call.StartsWith("api GET 111?") ? new FBResult("{\"id\": \"111\", \"to\": {\"id\": \"me\"}, \"object\": {\"id\": \"gate-key\"}, \"from\": {\"id\": \"f1\", \"name\": \"Ann\"}}")
+				: null;
+		});
+		ReturningPlayer();
+		Assert.True(HomePlayerProfile.Progression.IsAnswerReceived("1"));
+
+		PlayToMap();
+		Click("MapScreen/TopBar/MessageCenter");
+		Assert.Equal("Ann", Text("MessageCenterPopup/SlushReceivedMessageButton/FriendName"));
+		Click("MessageCenterPopup/SlushReceivedMessageButton");
+
+		Assert.Equal("ProgressionGatePopupNoFBRequest", AppStart.CurrentViewName());
+		Assert.DoesNotContain(HomePlayerProfile.Messages.GetMessages(), m => m.Type == (int)MessageData.MessageType.SlushReceived);
+	}
+
 	// Not logged in to Facebook, a deep link's requests are not fetched and nothing is received.
 	[Fact]
 	public void ADeepLinkWithoutAFacebookLoginReceivesNothing()
 	{
 		WriteABData("{" + LifeObject + "}");
 		List<string> calls = null;
-		ToMainMenuWith(() => calls = AnswerLifeRequestFrom("f1", "Ann"));
+		AppStart.Fresh();
+		StartWith(() => calls = AnswerLifeRequestFrom("f1", "Ann"));
 		ReturningPlayer();
 
 		Assert.Equal(new List<string> { "deeplink" }, calls);
