@@ -261,7 +261,7 @@ public class SocialJobTests : IDisposable
 	}
 
 	// Job 38: a player out of lives is asked on the map whether to be told when they refill; a yes
-	// schedules the refill notification.
+	// schedules the refill notification, and the gate's unlock one once a gate is reached.
 	[Fact]
 	public void APlayerOutOfLivesAllowsTheRefillNotification()
 	{
@@ -277,6 +277,9 @@ public class SocialJobTests : IDisposable
 		Assert.Equal(HomeLocalNotificationManager.kLifeRefillNotificationId, refill.Id);
 		Assert.InRange(refill.DelaySeconds, 1, (int)(LifeSystem.Instance.NewLifeEveryXMinutes * 60 * HomePlayerProfile.Player.MaxLives));
 		Assert.Equal("Lives refilled", refill.Title);
+		ProgressionGateManager.Instance.TriggerProgressionGate("ProgressionGate_01");
+		NotificationLocalManager.Notification gate = NotificationLocalManager.Instance.Scheduled.Single(n => n.Id == HomeLocalNotificationManager.kProgressionGateAutoUnlockNotificationId);
+		Assert.InRange(gate.DelaySeconds, 6 * 24 * 3600 - 60, 6 * 24 * 3600);
 	}
 
 	// A refused permission is kept: nothing is scheduled then or when the notifications are made
@@ -290,6 +293,7 @@ public class SocialJobTests : IDisposable
 		PlayToMap();
 
 		Click("NotificationConfirmationPopup/NoButton");
+		ProgressionGateManager.Instance.TriggerProgressionGate("ProgressionGate_01");
 		HomeLocalNotificationManager.Instance.RecreateAllNotifications();
 
 		Assert.Equal("MapScreen", AppStart.CurrentViewName());
@@ -366,8 +370,8 @@ public class SocialJobTests : IDisposable
 
 	const string LifeObject = "\"config\": {\"item_class\": \"configuration\", \"life_facebook_id\": \"life-object\"}";
 
-	// Job 33: a life a friend sent, opened from a deep link while lives are full, waits in the inbox
-	// and is taken once a life is missing.
+	// Job 33: a life a friend sent, opened from a deep link while lives are full, waits in the inbox,
+	// and is taken from there only once a life is missing.
 	[Fact]
 	public void AFriendsLifeFromADeepLinkWaitsInTheInboxUntilThereIsRoom()
 	{
@@ -381,10 +385,12 @@ public class SocialJobTests : IDisposable
 		ReturningPlayer();
 		Assert.Contains(HomePlayerProfile.Messages.GetMessages(), m => m.Type == (int)MessageData.MessageType.LifeReceived && m.ShortText == "Ann" && m.FBFriendId == "f1");
 
-		HomePlayerProfile.Player.RemoveLives(1);
 		PlayToMap();
 		Click("MapScreen/TopBar/MessageCenter");
 		Assert.Equal("Ann", Text("MessageCenterPopup/LifeReceivedMessageButton/FriendName"));
+		Click("MessageCenterPopup/LifeReceivedMessageButton");
+		Assert.Contains(HomePlayerProfile.Messages.GetMessages(), m => m.Type == (int)MessageData.MessageType.LifeReceived);
+		HomePlayerProfile.Player.RemoveLives(1);
 		Click("MessageCenterPopup/LifeReceivedMessageButton");
 
 		Assert.Equal(HomePlayerProfile.Player.MaxLives, HomePlayerProfile.Player.Lives);
