@@ -60,15 +60,18 @@ public class SocialJobTests : IDisposable
 		return Program.Find(path).GetComponent<tk2dTextMesh>().text;
 	}
 
-	// Job 41: the A/B handlers apply the resources read at start-up to the data pages and views.
+	// Job 41: the A/B handlers apply the resources read at start-up to the data pages, levels and
+	// view names.
 	[Fact]
-	public void ABDataOverridesLivesLevelStarsAndViewNames()
+	public void ABDataOverridesLivesLevelStarsWheelAndViewNames()
 	{
 		WriteABData("{\"lives\": {\"item_class\": \"life_system\", \"max_lives\": 8}," +
 			" \"Level 1\": {\"item_class\": \"level\", \"stars\": \"300, 100, 200\"}," +
-			" \"ui\": {\"item_class\": \"ui\", \"GiveLivesPopup\": \"About\"}}");
+			" \"ui\": {\"item_class\": \"ui\", \"GiveLivesPopup\": \"About\"}," +
+			" \"wheel\": {\"item_class\": \"wheel_of_smek_config\", \"cooldown\": 3600}}");
 		AppStart.ToMainMenu();
 
+		Assert.Equal(3600, Database.Instance.WheelOfSmekData.Cooldown);
 		Assert.Equal(8, HomePlayerProfile.Player.MaxLives);
 		Assert.Equal(new List<int> { 100, 200, 300 }, Resources.Load<Level>("Levels/Level1").GetABTestingInstance().StarRatingRequirements);
 		Assert.Equal("About", ViewManager.Instance.ShowView("GiveLivesPopup").Name);
@@ -299,6 +302,26 @@ public class SocialJobTests : IDisposable
 		Assert.Equal("MapScreen", AppStart.CurrentViewName());
 		Assert.Empty(NotificationLocalManager.Instance.Scheduled);
 		Assert.False(AppPersistentData.Permissions.MustAskNotificationPermission(AppPersistentDataPages.PagePermissions.NotificationPermission.LifeRefill));
+	}
+
+	// With A/B OS-controlled notifications the game asks the device, not its own popup; the refill
+	// notification is scheduled while the app is in the background.
+	[Fact]
+	public void OSControlledNotificationsNeedNoPopup()
+	{
+		WriteABData("{\"features\": {\"item_class\": \"features\", \"OSControlledNotifications\": 1}}");
+		AppStart.ToMainMenu();
+		ReturningPlayer();
+		HomePlayerProfile.Player.RemoveLives(HomePlayerProfile.Player.Lives);
+		PlayToMap();
+
+		Assert.Equal("MapScreen", AppStart.CurrentViewName());
+		Assert.True(AppPersistentData.Permissions.PushNotificationsPermissionAsked);
+		Assert.Contains(Swrve.QueuedEvents, e => e.Contains("\"Swrve.push_notification_permission\""));
+		EngineHost.SendToAll("OnApplicationPause", true);
+		Assert.Contains(NotificationLocalManager.Instance.Scheduled, n => n.Id == HomeLocalNotificationManager.kLifeRefillNotificationId);
+		EngineHost.SendToAll("OnApplicationPause", false);
+		Assert.Empty(NotificationLocalManager.Instance.Scheduled);
 	}
 
 	// Job 40: the player's taps on the main menu go out as named Swrve events.
