@@ -230,10 +230,10 @@ public class EconomyJobTests
 		Assert.Equal("Menus", Application.loadedLevelName);
 	}
 
-	// Jobs 30-31 enter level 2 from the map with the first character and win it (the debug menu's win).
-	static void WinLevelTwo()
+	// Jobs 30-31 enter a level from the map with the first character and win it (the debug menu's win).
+	static void WinLevel(int number)
 	{
-		Click("MapScreen/Level2");
+		Click("MapScreen/Level" + number);
 		Click("SelectCharacterPopup/PlayButton");
 		Assert.True(AppStart.RunUntil(() => GameFlowManager.Instance.CurrentState == GameFlowManager.GameFlowStates.InLevel, 10f));
 		AppStart.RunUntil(() => false, 3f);
@@ -255,7 +255,7 @@ public class EconomyJobTests
 			if (unlocked)
 				HomePlayerProfile.MysteryBox.SetAsUnlocked();
 		});
-		WinLevelTwo();
+		WinLevel(2);
 
 		int gifts = HomePlayerProfile.Player.VirtualCurrency / 10 + HomePlayerProfile.Messages.GetMessages().Count;
 		Assert.Equal(unlocked ? 1 : 0, gifts);
@@ -296,5 +296,29 @@ public class EconomyJobTests
 
 		Assert.Equal(stillClosed, HomePlayerProfile.Progression.ProgressionGate);
 		Assert.Equal(stillClosed ? "ProgressionGate_01" : "", HomePlayerProfile.Progression.ProgressionGateId);
+	}
+
+	// Job 31: winning level 3 unlocks its coins; back on the map their popup shows, and closing it lets the
+	// coin counter show them.
+	[Fact]
+	public void ALevelsUnlockedCoinsShowInAPopupOnTheMap()
+	{
+		ToMap(() =>
+		{
+			HomePlayerProfile.Progression.SetLevelIsCompleted("Level 1", true);
+			HomePlayerProfile.Progression.SetLevelIsCompleted("Level 2", true);
+		});
+		WinLevel(3);
+		AppStart.RunUntil(() => Program.Find("LevelPassMenu/NextButton") != null, 10f);
+		Click("LevelPassMenu/NextButton");
+		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "RewardItemPopup", 30f));
+		Assert.Equal(20, RewardFeedBackManager.Instance.VirtualCurrencyPendingFeedback);
+		Assert.Equal("+20", Program.Find("RewardItemPopup/CoinPlusQuantity").GetComponent<tk2dTextMesh>().text);
+
+		Click("RewardItemPopup/NextButton");
+
+		Assert.Equal("MapScreen", AppStart.CurrentViewName());
+		Assert.Equal(20, HomePlayerProfile.Player.VirtualCurrency);
+		Assert.Equal(0, RewardFeedBackManager.Instance.VirtualCurrencyPendingFeedback);
 	}
 }
