@@ -253,7 +253,9 @@ public class SocialJobTests : IDisposable
 		WinLevel1();
 		Assert.True(GameFlowManager.Instance.ShowAppRatingPopup);
 
-		LevelManager.Instance.ExitLevel();
+		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "LevelPassMenu", 30f));
+		Assert.True(AppStart.RunUntil(() => Program.Find("LevelPassMenu/NextButton") != null, 30f));
+		Click("LevelPassMenu/NextButton");
 		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "RateThisAppPopup", 30f));
 		Click("RateThisAppPopup/LaterButton");
 
