@@ -333,4 +333,32 @@ public class LevelJobTests
 		Assert.True(Level.CurrentScore > 0);
 		Assert.Equal(1, HomePlayerProfile.Achievements.UseACharacterAbilityCounter);
 	}
+
+	static Boov Piece(string name)
+	{
+		return Level.Objects.OfType<Boov>().First(b => b.name == name);
+	}
+
+	[Fact]
+	public void TheBombTutorialOfLevel3IsPlayedThroughBeforeTheGoalBanner()
+	{
+		AppStart.ToMainMenu();
+		GameFlowManager.Instance.StartGameSession();
+		GameFlowManager.Instance.SelectedLevel = Resources.Load<Level>("Levels/Level3");
+		GameFlowManager.Instance.EnterSelectedLevel();
+		Assert.True(AppStart.RunUntil(() => Object.FindObjectOfType<DiscoveringBomb>() != null, 30f));
+		Assert.True(Level.InTutorial);
+		Frames(30);
+
+		Drag(Piece("Green0"), Piece("Green1"), Piece("Green2"));
+		Frames(30);
+		Drag(Piece("Red0"), Piece("Red1"), Piece("Red2"), Piece("Red3"));
+		Frames(30);
+		Assert.Equal(Boov.Powers.VerticalLane, Piece("Red3").Power);
+		Drag(Piece("Red3"));
+
+		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "GoalBanner", 10f));
+		Assert.False(Level.InTutorial);
+		Assert.Null(Object.FindObjectOfType<DiscoveringBomb>());
+	}
 }
