@@ -12,6 +12,9 @@ public class SocialJobTests : IDisposable
 {
 	public void Dispose()
 	{
+		string file = Environment.GetEnvironmentVariable(SwrveSDK.ResourcesPathVariable);
+		if (file != null)
+			File.Delete(file);
 		Environment.SetEnvironmentVariable(SwrveSDK.ResourcesPathVariable, null);
 	}
 
@@ -40,10 +43,10 @@ public class SocialJobTests : IDisposable
 		AppStart.RunUntil(() => false, seconds);
 	}
 
-	// From the main menu, Play as the player does, until the map shows.
+	// From the main menu, Play as the player does, until the map shows (with no first-time reveal).
 	static void PlayToMap()
 	{
-		AppStart.RunUntil(() => Program.Find("MainMenu/PlayButton") != null, 10f);
+		ReturningPlayer();
 		Program.Click("MainMenu/PlayButton");
 		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "MapScreen", 30f));
 		Wait(1f);
@@ -181,10 +184,12 @@ public class SocialJobTests : IDisposable
 	}
 
 	// Job 37: an in-app message offering to open the gate closes itself while no gate is closed;
-	// its button's action can put a message in the inbox.
+	// its button's action can put a message in the inbox, which offers to open the gate once the
+	// player is at one.
 	[Fact]
 	public void AnInAppMessageActionSavesItsMessageForTheInbox()
 	{
+		WriteABData("{" + MessageCenterOn + "}");
 		AppStart.ToMainMenu();
 		PlayToMap();
 
@@ -200,6 +205,10 @@ public class SocialJobTests : IDisposable
 		MessageData message = HomePlayerProfile.Messages.GetMessages().Single(m => m.Id == "gate");
 		Assert.Equal("Open the gate now", message.ShortText);
 		Assert.Equal("open_unlock_gate", message.ActionType);
+		ProgressionGateManager.Instance.TriggerProgressionGate("ProgressionGate_01");
+		Click("MapScreen/TopBar/MessageCenter");
+		Click("MessageCenterPopup/SwrveInAppMessageButton");
+		Assert.Equal("UnlockGateNowPopup", AppStart.CurrentViewName());
 	}
 
 	// A player back after a first session: the map shows no first-time reveal.
