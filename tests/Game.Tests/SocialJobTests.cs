@@ -163,8 +163,8 @@ public class SocialJobTests : IDisposable
 		Assert.Equal("Coins are half price today", Text("MessagePopup/Message"));
 	}
 
-	// An expired Swrve message is dropped when the inbox opens; a push not meant for the inbox
-	// never gets there.
+	// An expired Swrve message, and a friend's gate help once no gate is closed, are dropped when
+	// the inbox opens; a push not meant for the inbox never gets there.
 	[Fact]
 	public void ExpiredPushMessagesLeaveTheInbox()
 	{
@@ -174,6 +174,7 @@ public class SocialJobTests : IDisposable
 		Swrve.PushNotificationListener.OnOpenedFromPushNotification(Push("old", "Yesterday's sale", DateTime.UtcNow.AddDays(-1).ToString("o")));
 		Swrve.PushNotificationListener.OnNotificationReceived(Push("new", "Today's sale", DateTime.UtcNow.AddDays(2).ToString("o")));
 		Swrve.PushNotificationListener.OnNotificationReceived(new Dictionary<string, object> { { "text", "Come back" }, { "id", "plain" } });
+		HomePlayerProfile.Messages.AddNewMessage(MessageData.MessageType.SlushReceived, string.Empty, "Ann", id: "gate help");
 		Assert.True(HomePlayerProfile.Messages.ContainsMessage("old"));
 
 		Click("MapScreen/TopBar/MessageCenter");
@@ -181,6 +182,7 @@ public class SocialJobTests : IDisposable
 		Assert.False(HomePlayerProfile.Messages.ContainsMessage("old"));
 		Assert.True(HomePlayerProfile.Messages.ContainsMessage("new"));
 		Assert.False(HomePlayerProfile.Messages.ContainsMessage("plain"));
+		Assert.False(HomePlayerProfile.Messages.ContainsMessage("gate help"));
 	}
 
 	// Job 37: an in-app message offering to open the gate closes itself while no gate is closed;
