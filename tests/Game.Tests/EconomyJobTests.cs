@@ -112,6 +112,16 @@ public class EconomyJobTests
 		Assert.InRange(LifeSystem.Instance.TimeLeftBeforeNextLife.TotalMinutes, 14.9, 15.1);
 	}
 
+	// A level left without ending it (the app closed in the level) costs a life when the next session starts.
+	[Fact]
+	public void ALevelLeftUnfinishedCostsALifeAtTheNextSession()
+	{
+		ToMap(() => HomePlayerProfile.Game.ShouldLoseLifeAtLaunch = true);
+
+		Assert.Equal(4, HomePlayerProfile.Player.Lives);
+		Assert.False(HomePlayerProfile.Game.ShouldLoseLifeAtLaunch);
+	}
+
 	// Job 26: the lives menu refills the missing lives for coins, after the player confirms.
 	[Fact]
 	public void RefillingLivesInTheLivesMenuCostsCoinsPerMissingLife()
@@ -181,6 +191,23 @@ public class EconomyJobTests
 		Assert.Equal(15, HomePlayerProfile.Player.VirtualCurrency);
 		Assert.Equal("RewardItemPopup", AppStart.CurrentViewName());
 		Assert.Contains(Swrve().QueuedEvents, e => e.StartsWith("currency_given ") && e.Contains("15"));
+	}
+
+	// Job 28 in a level: a video watched from the fail screen (its message to the screen) adds the fail reward's moves.
+	[Fact]
+	public void AWatchedVideoOnTheFailScreenAddsMoves()
+	{
+		ToMap(() => HomePlayerProfile.Progression.SetLevelIsCompleted("Level 1", true));
+		Click("MapScreen/Level2");
+		Click("SelectCharacterPopup/PlayButton");
+		Assert.True(AppStart.RunUntil(() => GameFlowManager.Instance.CurrentState == GameFlowManager.GameFlowStates.InLevel, 10f));
+		LimitedMoves moves = (LimitedMoves)LevelManager.Instance.Level.Restriction;
+		int before = moves.MovesLeft;
+		ViewManager.Instance.ShowView("LevelFailContinue").SendMessage("GiveTheaterMoves", 1);
+		AppStart.RunUntil(() => false, 3f);
+
+		Assert.Equal(before + 5, moves.MovesLeft);
+		Assert.Contains(Swrve().QueuedEvents, e => e.StartsWith("event ") && e.Contains("video_ad.level"));
 	}
 
 	// Job 29: the wheel button on the map (the wheel's bundle on the device) opens the wheel; a spin lands on the saved target slot, gives its
