@@ -9,7 +9,7 @@ using UnityEngine;
 ///   touch &lt;object path&gt;   presses and releases the screen where the main camera shows that object
 ///   key escape            presses the Back key for one frame
 ///   wait &lt;seconds&gt;        runs frames
-///   screen                prints the active views and their texts
+///   screen                prints the active views and their texts, then the other texts shown (HUD, banners)
 ///   quit
 /// </summary>
 public static class Program
@@ -118,6 +118,13 @@ public static class Program
 		EngineHost.ReleaseMouseButton(0);
 	}
 
+	static Transform Root(Transform t)
+	{
+		while (t.parent != null)
+			t = t.parent;
+		return t;
+	}
+
 	static string Clean(string name)
 	{
 		return name.Replace("(Clone)", "").Trim();
@@ -134,6 +141,15 @@ public static class Program
 				if (!string.IsNullOrEmpty(text.text))
 					Console.WriteLine("  " + Clean(text.name) + ": " + text.text);
 			}
+		}
+		// Texts outside the views (the level's HUD, banners), under the name of their root object.
+		foreach (var root in UnityEngine.Object.FindObjectsOfType<tk2dTextMesh>()
+			.Where(t => !string.IsNullOrEmpty(t.text) && t.GetComponentInParent<View>() == null)
+			.GroupBy(t => Root(t.transform).name))
+		{
+			Console.WriteLine("[" + Clean(root.Key) + "]");
+			foreach (tk2dTextMesh text in root)
+				Console.WriteLine("  " + Clean(text.name) + ": " + text.text);
 		}
 		Console.WriteLine("--------------");
 	}
