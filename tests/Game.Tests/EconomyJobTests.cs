@@ -348,4 +348,33 @@ public class EconomyJobTests
 		Assert.Equal(20, HomePlayerProfile.Player.VirtualCurrency);
 		Assert.Equal(0, RewardFeedBackManager.Instance.VirtualCurrencyPendingFeedback);
 	}
+
+	// Job 32 by challenges: the second challenge, due since yesterday, opens in the gate popup; winning its level
+	// (entered as the challenge popup would) opens the gate.
+	[Fact]
+	public void WinningTheSecondChallengeOpensTheGate()
+	{
+		ToMap(() =>
+		{
+			HomePlayerProfile.Progression.ProgressionGate = true;
+			HomePlayerProfile.Progression.ProgressionGateId = "ProgressionGate_01";
+			HomePlayerProfile.Progression.AddTriggeredProgressionGate("ProgressionGate_01");
+			HomePlayerProfile.Progression.ProgressionGateAutoUnlockTick = DateTime.UtcNow.AddDays(5).Ticks;
+			HomePlayerProfile.Progression.SetSlushiousChallenge("Challenge1", true, DateTime.UtcNow.AddDays(-1).Ticks, true, true);
+			HomePlayerProfile.Progression.SetSlushiousChallenge("Challenge2", false, DateTime.UtcNow.AddHours(-1).Ticks, false, false);
+		});
+		Click("MapScreen/ProgressionGate_01");
+		Assert.True(HomePlayerProfile.Progression.IsSlushiousChallengeUnlocked("Challenge2"));
+
+		GameFlowManager.Instance.SelectedLevel = Resources.Load<Level>("Levels/Challenge1");
+		GameFlowManager.Instance.EnterSelectedLevel();
+		Assert.True(AppStart.RunUntil(() => GameFlowManager.Instance.CurrentState == GameFlowManager.GameFlowStates.InLevel, 10f));
+		AppStart.RunUntil(() => false, 3f);
+		LevelManager.Instance.ForceWin();
+		AppStart.RunUntil(() => !HomePlayerProfile.Progression.ProgressionGate, 30f);
+
+		Assert.False(HomePlayerProfile.Progression.ProgressionGate);
+		Assert.True(ProgressionGateManager.Instance.LastGateUnlockedWithSlushious);
+		Assert.Contains(Swrve().QueuedEvents, e => e.StartsWith("event ") && e.Contains("ProgressionGate_01") && e.Contains("unlock"));
+	}
 }
