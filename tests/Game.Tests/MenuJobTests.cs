@@ -194,18 +194,9 @@ public class MenuJobTests : IDisposable
 		Assert.Contains("\"c\":" + coins, online.Blobs["Player"]);
 	}
 
-	// The game server's copy of the profile, saved by a newer version of the game.
-	class NewerOnlineCopy : PlayerProfileProvider
+	static OnlineCopy NewerOnlineCopy()
 	{
-		public override void Load(string profileId, LoadCallback callback)
-		{
-			callback(true, PlayerProfile.kSchemaVersion + 1, new Dictionary<string, string> { { "Player", "{}" } });
-		}
-
-		public override void Save(string profileId, int schemaVersion, Dictionary<string, string> blobs, PlayerProfile.SaveCallback callback)
-		{
-			callback(false);
-		}
+		return new OnlineCopy { SchemaVersion = PlayerProfile.kSchemaVersion + 1, Blobs = new Dictionary<string, string> { { "Player", "{}" } } };
 	}
 
 	// Job 7: a profile saved online by a newer version of the game is not loaded; the update is forced:
@@ -214,7 +205,7 @@ public class MenuJobTests : IDisposable
 	public void AProfileFromANewerVersionForcesTheUpdate()
 	{
 		AppStart.Fresh();
-		PlayerProfile.OnlineProvider = new NewerOnlineCopy();
+		PlayerProfile.OnlineProvider = NewerOnlineCopy();
 		Scenes.Start();
 		Application.RegisterLogCallback((text, stack, type) => _log.Add(text));
 
@@ -258,6 +249,27 @@ public class MenuJobTests : IDisposable
 		Assert.True(BundleManager.IsMasterBundleDownloaded("WheelOfSmek"));
 		Click("MainMenu/PlayButton", 3f);
 		Assert.True(Program.Find("MapScreen/Level4").GetComponent<BoxCollider>().enabled);
+		AssertNoException();
+	}
+
+	// Job 7: a first sign-in takes the guest's progress along even when the user's online profile is
+	// from a newer version; the map's conflict button then forces the update.
+	[Fact]
+	public void SigningInToAProfileFromANewerVersionLeavesOnlyTheUpdateOnTheMap()
+	{
+		ToMap();
+		PlayerProfile.OnlineProvider = NewerOnlineCopy();
+		Click("NavigationMenu/MenuButton");
+		Click("NavigationMenu/SettingsButton");
+		FB.TestLogIn("1001", "token");
+		Click("Settings/LogInButton");
+		Click("Settings/CloseButton");
+		Assert.True(HomePlayerProfile.Instance.CurrentProfileHasSchemaConflicts);
+
+		Click("SpecialButtons/ProfileConflictButton");
+
+		Assert.Equal("NewVersion", AppStart.CurrentViewName());
+		Assert.Null(Program.Find("NewVersion/CloseButton"));
 		AssertNoException();
 	}
 
