@@ -165,6 +165,10 @@ public class LevelJobTests
 		Assert.Equal(Level.Level.GetStarRatingForScore(Level.CurrentScore), HomePlayerProfile.Progression.GetLevelStarRating("Level 1"));
 		Assert.True(HomePlayerProfile.Progression.GetLevelStarRating("Level 1") >= 1);
 		Assert.Contains(Events(), e => e.Contains("\"gameplay.level.complete"));
+
+		Assert.True(AppStart.RunUntil(() => Program.Find("LevelPassMenu/NextButton") != null, 15f));
+		Program.Click("LevelPassMenu/NextButton");
+		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "MapScreen", 30f));
 	}
 
 	// Plays one move of level 1, then lets its 30 seconds run out.
@@ -339,10 +343,12 @@ public class LevelJobTests
 		return Level.Objects.OfType<Boov>().First(b => b.name == name);
 	}
 
-	[Fact]
-	public void TheBombTutorialOfLevel3IsPlayedThroughBeforeTheGoalBanner()
+	// Enters level 3 and plays its bomb tutorial: three greens, four reds (the last one gets a lane
+	// power), then that power piece, which blasts the bomb below it.
+	static void PlayTheBombTutorial()
 	{
 		AppStart.ToMainMenu();
+		UnityEngine.Random.seed = 7;
 		GameFlowManager.Instance.StartGameSession();
 		GameFlowManager.Instance.SelectedLevel = Resources.Load<Level>("Levels/Level3");
 		GameFlowManager.Instance.EnterSelectedLevel();
@@ -356,9 +362,60 @@ public class LevelJobTests
 		Frames(30);
 		Assert.Equal(Boov.Powers.VerticalLane, Piece("Red3").Power);
 		Drag(Piece("Red3"));
-
 		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "GoalBanner", 10f));
+		Frames(30);
+	}
+
+	[Fact]
+	public void TheBombTutorialOfLevel3IsPlayedThroughBeforeTheGoalBanner()
+	{
+		PlayTheBombTutorial();
+
 		Assert.False(Level.InTutorial);
 		Assert.Null(Object.FindObjectOfType<DiscoveringBomb>());
+		Assert.Equal(0, Level.MoveCounter);
+	}
+
+	// The level's bombs fall onto the board: laid out on screen, one of them under the boovs to link.
+	static List<Bomb> LayOutBombs(Boov[] link)
+	{
+		List<Bomb> bombs = Level.Objects.OfType<Bomb>().ToList();
+		Vector3 under = link[0].transform.position + new Vector3(0f, -0.95f, 0f);
+		for (int i = 0; i < bombs.Count; i++)
+			bombs[i].transform.position = i == 0 ? under : new Vector3(2f, under.y - 1.5f * i, 0f);
+		return bombs;
+	}
+
+	[Fact]
+	public void ALinkNextToABombPopsItAndTheOtherBombsCountDown()
+	{
+		PlayTheBombTutorial();
+		Play();
+		Boov[] link = LayOut(CommonColor(), 3);
+		List<Bomb> bombs = LayOutBombs(link);
+		int counter = bombs[1].DetonationCounter;
+
+		Drag(link);
+		Frames(30);
+
+		Assert.True(bombs[0] == null || bombs[0].CachedDamageable.HP <= 0);
+		Assert.Equal(counter - 1, bombs[1].DetonationCounter);
+		Assert.Equal(1, Level.Level.Goals[0].GetCompletedValue());
+	}
+
+	[Fact]
+	public void ABombThatCountsDownToZeroExplodesAndTheLevelIsLost()
+	{
+		PlayTheBombTutorial();
+		Play();
+		List<Bomb> bombs = LayOutBombs(LayOut(CommonColor(), 3));
+		bombs[0].transform.position = new Vector3(-2f, bombs[1].transform.position.y, 0f);
+
+		for (int i = 0; i < 12 && !Level.BombExploded; i++)
+			Drag(LayOut(CommonColor(), 3));
+
+		Assert.True(Level.BombExploded);
+		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "LevelFailContinue", 20f));
+		Assert.Equal(LevelManager.GameCompletionStates.Failed, Level.CompletionState);
 	}
 }
