@@ -11,6 +11,7 @@ using UnityEngine;
 ///   wait &lt;seconds&gt;        runs frames
 ///   screen                prints the active views and their texts, then the other texts shown (HUD, banners)
 ///   quit
+/// It also stops when the game quits (Application.Quit).
 /// </summary>
 public static class Program
 {
@@ -25,7 +26,7 @@ public static class Program
 		PrintScreen();
 
 		string line;
-		while ((line = Console.ReadLine()) != null)
+		while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
 		{
 			string[] words = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
 			if (words.Length == 0)
