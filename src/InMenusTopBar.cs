@@ -30,11 +30,10 @@ public class InMenusTopBar : MonoBehaviour
 
 		TopElementState = TopMenuState.Normal;
 
-		// Started by name so it could be stopped by name; the animators are fetched below, before
-		// the first resume.
-		StartCoroutine("InitialPositioning");
 		_lifeAnimator = LifeContainer.GetComponent<EaseInEaseOutAnimator>();
 		_currencyAnimator = VirtualCurrencyContainer.GetComponent<EaseInEaseOutAnimator>();
+		// Started by name so it could be stopped by name, after the animators it uses are fetched.
+		StartCoroutine("InitialPositioning");
 	}
 
 	private IEnumerator InitialPositioning()

@@ -51,9 +51,9 @@ public class EconomyJobTests
 	[Fact]
 	public void BuyingACoinPackInTheStoreAddsItsCoins()
 	{
-		AppStart.ToMainMenu();
+		ToMap();
+		Click("TopBar/Coins/AddButton");
 		int coins = HomePlayerProfile.Player.VirtualCurrency;
-		ViewManager.Instance.ShowView("GetCoinsMenu");
 
 		InAppPurchasesManager.Instance.TestPayNextPurchase = true;
 		Click("GetCoinsMenu/Item2/BuyButton");
@@ -62,6 +62,9 @@ public class EconomyJobTests
 		Assert.Equal("IAPResultPopup", AppStart.CurrentViewName());
 		Assert.True(Program.Find("IAPResultPopup/SuccessPanel").activeSelf);
 		Assert.Contains(Swrve().QueuedEvents, e => e.StartsWith("iap ") && e.Contains("\"iap002\""));
+		Click("IAPResultPopup/CloseButton");
+		Click("GetCoinsMenu/CloseButton");
+		Assert.True(AppStart.RunUntil(() => Program.Find("TopBar/Coins/Amount").GetComponent<tk2dTextMesh>().text == (coins + 120).ToString(), 10f));
 	}
 
 	// Unpaid billing: the purchase fails and the popup says so; restoring finds nothing; no coins either way.
@@ -129,12 +132,13 @@ public class EconomyJobTests
 		ToMap();
 		HomePlayerProfile.Player.Lives = 2;
 		HomePlayerProfile.Player.AddVirtualCurrency(40);
-		ViewManager.Instance.ShowView("BuyLivesMenu");
+		Click("TopBar/Lives/AddButton");
 		Click("BuyLivesMenu/RefillButton");
 		Click("GenericPopup/OkButton");
 
 		Assert.Equal(5, HomePlayerProfile.Player.Lives);
 		Assert.Equal(40 - 3 * 12, HomePlayerProfile.Player.VirtualCurrency);
+		Assert.Equal("5", Program.Find("TopBar/Lives/Amount").GetComponent<tk2dTextMesh>().text);
 	}
 
 	// Extending the pool without enough coins sends the player to the coin store; with them, the pool grows and fills.
