@@ -104,7 +104,7 @@ public class MenuJobTests : IDisposable
 	}
 
 	// Job 6: signing in from the settings makes the guest's progress the Facebook user's profile;
-	// signing out goes back to the guest profile and the main menu.
+	// signing out goes back to the guest profile and the main menu; signing in again goes back to it.
 	[Fact]
 	public void SigningInFromTheSettingsSwitchesToTheFacebookProfileAndSigningOutBack()
 	{
@@ -126,6 +126,17 @@ public class MenuJobTests : IDisposable
 		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "MainMenu", 5f));
 		Assert.False(AppPersistentData.General.LoggedFacebook);
 		Assert.Equal(HomePlayerProfile.kLocalUserProfileId, HomePlayerProfile.Instance.CurrentProfile.Id);
+
+		// Signing in again finds the user's profile on the device and reloads the map with it.
+		HomePlayerProfile.Player.UseVirtualCurrency(30);
+		Click("MainMenu/PlayButton", 3f);
+		Click("NavigationMenu/MenuButton");
+		Click("NavigationMenu/SettingsButton");
+		Click("Settings/LogInButton", 3f);
+
+		Assert.Equal("MapScreen", AppStart.CurrentViewName());
+		Assert.Equal("1001", HomePlayerProfile.Instance.CurrentProfile.Id);
+		Assert.Equal(30, HomePlayerProfile.Player.VirtualCurrency);
 		AssertNoException();
 	}
 
