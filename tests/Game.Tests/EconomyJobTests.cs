@@ -4,7 +4,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Jobs 24-26: the coin store, spending coins, lives.
+// Jobs 24-32: the coin store, spending coins, lives, offers, video rewards, the wheel, the mystery box, rewards, gates.
 public class EconomyJobTests
 {
 	static SwrveSDK Swrve()
@@ -345,12 +345,14 @@ public class EconomyJobTests
 		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "RewardItemPopup", 30f));
 		Assert.Equal(20, RewardFeedBackManager.Instance.VirtualCurrencyPendingFeedback);
 		Assert.Equal("+20", Program.Find("RewardItemPopup/CoinPlusQuantity").GetComponent<tk2dTextMesh>().text);
+		Assert.Equal("0", Program.Find("TopBar/Coins/Amount").GetComponent<tk2dTextMesh>().text);
 
 		Click("RewardItemPopup/NextButton");
 
 		Assert.Equal("MapScreen", AppStart.CurrentViewName());
 		Assert.Equal(20, HomePlayerProfile.Player.VirtualCurrency);
 		Assert.Equal(0, RewardFeedBackManager.Instance.VirtualCurrencyPendingFeedback);
+		Assert.True(AppStart.RunUntil(() => Program.Find("TopBar/Coins/Amount").GetComponent<tk2dTextMesh>().text == "20", 10f));
 	}
 
 	// Job 32 by challenges: the second challenge, due since yesterday, opens in the gate popup; winning its level
