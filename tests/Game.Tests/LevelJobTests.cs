@@ -418,4 +418,39 @@ public class LevelJobTests
 		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "LevelFailContinue", 20f));
 		Assert.Equal(LevelManager.GameCompletionStates.Failed, Level.CompletionState);
 	}
+
+	[Fact]
+	public void ARestartWithOneLifeLeftOpensTheLivesStoreInstead()
+	{
+		EnterLevel("Levels/Level2", () => HomePlayerProfile.Player.RemoveLives(HomePlayerProfile.Player.Lives - 1));
+		Play();
+
+		PauseAndConfirm("RestartButton");
+
+		Assert.Equal("BuyLivesMenu", AppStart.CurrentViewName());
+		Assert.Equal(0, Level.RestartCounter);
+		Assert.Equal(1, HomePlayerProfile.Player.Lives);
+	}
+
+	[Fact]
+	public void CrossClearBlastsTheRowAndColumnOfTheTappedBoov()
+	{
+		EnterLevel("Levels/Level2", () => { HomePlayerProfile.Powerup.SetPowerUpUnlocked("CrossClear", true); HomePlayerProfile.Powerup.IncrementPowerUpCount("CrossClear", 1); });
+		Play();
+		Boov[] row = LayOut(Boov.Colors.Red, 1).Concat(LayOut(Boov.Colors.Blue, 1)).Concat(LayOut(Boov.Colors.Green, 1)).ToArray();
+		for (int i = 0; i < row.Length; i++)
+			row[i].transform.position = new Vector3(-1f + i * 0.95f, -5f, 0f);
+
+		PowerUp crossClear = Object.FindObjectOfType<CrossClear>();
+		int count = crossClear.Count;
+
+		Program.Click("HUD/Powerups/CrossClear");
+		Drag(row[1]);
+		Frames(60);
+
+		Assert.Equal(count - 1, crossClear.Count);
+		Assert.Equal(PowerUp.PowerUpStates.Cooldown, crossClear.CurrentState);
+		Assert.DoesNotContain(row, b => b.gameObject.activeSelf && b.transform.position.y == -5f);
+		Assert.True(Level.CurrentScore > 0);
+	}
 }
