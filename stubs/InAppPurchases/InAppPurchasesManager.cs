@@ -1,7 +1,8 @@
 // Stands in for the in-app purchase plug-in (the store). It answers unpaid: the products load from
-// the items the game hands it (with no price known), a purchase fails, restore finds nothing. Only a
-// test's own call (TestPayNextPurchase) makes one purchase go through: it then awaits confirmation,
-// and FinishTransaction reports it succeeded.
+// the items the game hands it (with no price known), a purchase fails (or is cancelled, when a test's
+// own call sets TestCancelNextPurchase), restore finds nothing. Only a test's own call
+// (TestPayNextPurchase) makes one purchase go through: it then awaits confirmation, and
+// FinishTransaction reports it succeeded.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -32,6 +33,8 @@ public class InAppPurchasesManager
 
 	// Test hook: only a test sets it; the next purchase then goes through, and it is cleared.
 	public bool TestPayNextPurchase;
+	// Test hook: the next purchase is cancelled by the player instead of failing; cleared after.
+	public bool TestCancelNextPurchase;
 
 	private Dictionary<string, StoreItem> _items = new Dictionary<string, StoreItem>();
 	private List<InAppPurchase> _pending = new List<InAppPurchase>();
@@ -60,6 +63,16 @@ public class InAppPurchasesManager
 
 	public void PurchaseItem(string itemId)
 	{
+		if (TestCancelNextPurchase)
+		{
+			TestCancelNextPurchase = false;
+			Debug.Log("InAppPurchases: purchase of " + itemId + " cancelled");
+			if (OnPurchaseCancelled != null)
+			{
+				OnPurchaseCancelled("Cancelled");
+			}
+			return;
+		}
 		if (!TestPayNextPurchase)
 		{
 			Debug.Log("InAppPurchases: purchase of " + itemId + " failed, billing unavailable");

@@ -67,16 +67,22 @@ public class EconomyJobTests
 		Assert.True(AppStart.RunUntil(() => Program.Find("TopBar/Coins/Amount").GetComponent<tk2dTextMesh>().text == (coins + 120).ToString(), 10f));
 	}
 
-	// Unpaid billing: the purchase fails and the popup says so; restoring finds nothing; no coins either way.
-	[Fact]
-	public void AnUnpaidPurchaseAndARestoreThatFindsNothingGiveNoCoins()
+	// Unpaid billing: a failed purchase says so in its popup, a cancelled one closes it; restoring finds nothing;
+	// no coins in any case.
+	[Theory]
+	[InlineData(false, "IAPResultPopup")]
+	[InlineData(true, "GetCoinsMenu")]
+	public void AnUnpaidPurchaseAndARestoreThatFindsNothingGiveNoCoins(bool cancelled, string viewAfter)
 	{
 		AppStart.ToMainMenu();
 		ViewManager.Instance.ShowView("GetCoinsMenu");
+		InAppPurchasesManager.Instance.TestCancelNextPurchase = cancelled;
 		Click("GetCoinsMenu/Item4/BuyButton");
 
-		Assert.True(Program.Find("IAPResultPopup/FailurePanel").activeSelf);
-		Click("IAPResultPopup/CloseButton");
+		Assert.Equal(viewAfter, AppStart.CurrentViewName());
+		Assert.Equal(!cancelled, Program.Find("IAPResultPopup/FailurePanel") != null);
+		if (!cancelled)
+			Click("IAPResultPopup/CloseButton");
 		Click("GetCoinsMenu/CloseButton");
 		ViewManager.Instance.ShowView("Settings");
 		Click("Settings/RestoreButton");
