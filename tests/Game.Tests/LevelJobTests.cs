@@ -453,4 +453,40 @@ public class LevelJobTests
 		Assert.DoesNotContain(row, b => b.gameObject.activeSelf && b.transform.position.y == -5f);
 		Assert.True(Level.CurrentScore > 0);
 	}
+
+	[Fact]
+	public void TheBackKeyPausesThePlayAndResumeClosesThePause()
+	{
+		EnterLevel("Levels/Level2");
+		Play();
+
+		EngineHost.PressKey(KeyCode.Escape);
+		Frames(10);
+		Assert.Equal("PauseMenu", AppStart.CurrentViewName());
+		Assert.Equal(0f, Time.timeScale);
+
+		Program.Click("PauseMenu/ResumeButton");
+		Frames(10);
+		Assert.False(Level.Paused);
+		Assert.Equal(1f, Time.timeScale);
+	}
+
+	[Fact]
+	public void TheBoovPowerBoosterFillsTheCharactersMeterOnceTheBoardIsFull()
+	{
+		EnterLevel("Levels/Level2", () =>
+		{
+			UnlockBoosters();
+			HomePlayerProfile.BoovMoves.SetBoovMoveUnlocked(Character.kOhSpecialAbility, true);
+			HomePlayerProfile.BoovMoves.SetBoovMoveFTUEDone(Character.kOhSpecialAbility, true);
+			HomePlayerProfile.Player.AddVirtualCurrency(8);
+		});
+		Assert.Equal(0f, Level.CurrentCharacter.SpecialMoveRatio);
+
+		Program.Click("GoalBanner/Booster3");
+		Play();
+
+		Assert.Equal(0, HomePlayerProfile.Player.VirtualCurrency);
+		Assert.Equal(1f, Level.CurrentCharacter.SpecialMoveRatio);
+	}
 }
