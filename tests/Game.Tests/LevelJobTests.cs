@@ -15,8 +15,8 @@ public class LevelJobTests
 			EngineHost.Frame(1f / 30f);
 	}
 
-	// Starts the app and enters a level: runs until its goal banner shows.
-	static void EnterLevel(string path, System.Action before = null)
+	// Starts the app and enters a level: runs until its goal banner (or the given sign) shows.
+	static void EnterLevel(string path, System.Action before = null, System.Func<bool> shown = null)
 	{
 		AppStart.ToMainMenu();
 		if (before != null)
@@ -25,7 +25,7 @@ public class LevelJobTests
 		GameFlowManager.Instance.StartGameSession();
 		GameFlowManager.Instance.SelectedLevel = Resources.Load<Level>(path);
 		GameFlowManager.Instance.EnterSelectedLevel();
-		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "GoalBanner", 30f));
+		Assert.True(AppStart.RunUntil(shown ?? (() => AppStart.CurrentViewName() == "GoalBanner"), 30f));
 		Frames(30);
 	}
 
@@ -347,14 +347,8 @@ public class LevelJobTests
 	// power), then that power piece, which blasts the bomb below it.
 	static void PlayTheBombTutorial()
 	{
-		AppStart.ToMainMenu();
-		UnityEngine.Random.seed = 7;
-		GameFlowManager.Instance.StartGameSession();
-		GameFlowManager.Instance.SelectedLevel = Resources.Load<Level>("Levels/Level3");
-		GameFlowManager.Instance.EnterSelectedLevel();
-		Assert.True(AppStart.RunUntil(() => Object.FindObjectOfType<DiscoveringBomb>() != null, 30f));
+		EnterLevel("Levels/Level3", null, () => Object.FindObjectOfType<DiscoveringBomb>() != null);
 		Assert.True(Level.InTutorial);
-		Frames(30);
 
 		Drag(Piece("Green0"), Piece("Green1"), Piece("Green2"));
 		Frames(30);
