@@ -322,16 +322,7 @@ public class LevelJobTests
 		Assert.Equal(0, HomePlayerProfile.Player.VirtualCurrency);
 		Assert.Equal(1f, Level.CurrentCharacter.SpecialMoveRatio);
 
-		Program.Click("Oh/ButtonSpecialMove");
-		Assert.True(Level.PreventMatching);
-		// No animator controller runs here: the state its Bool_Ready leads to is played as it would be.
-		Level.CurrentCharacter.GetComponentInChildren<Animator>().Play("Oh_BMA_LOOP");
-		Frames(60);
-		EngineHost.PressMouseButton(0);
-		Frames(1);
-		EngineHost.ReleaseMouseButton(0);
-		Frames(30);
-		AppStart.RunUntil(Settled, 5f);
+		UseGravityGizmo();
 
 		Assert.False(Level.PreventMatching);
 		Assert.True(Level.CurrentScore > 0);
@@ -482,5 +473,35 @@ public class LevelJobTests
 
 		Assert.Equal(0, HomePlayerProfile.Player.VirtualCurrency);
 		Assert.Equal(1f, Level.CurrentCharacter.SpecialMoveRatio);
+	}
+
+	// Oh's move starts as the game's tap on the character does; no animator controller runs here, so
+	// the state its Bool_Ready leads to is played as it would be; then a tap on the screen picks the colour.
+	static void UseGravityGizmo()
+	{
+		Program.Click("Oh/ButtonSpecialMove");
+		Assert.True(Level.PreventMatching);
+		Level.CurrentCharacter.GetComponentInChildren<Animator>().Play("Oh_BMA_LOOP");
+		Frames(60);
+		EngineHost.PressMouseButton(0);
+		Frames(1);
+		EngineHost.ReleaseMouseButton(0);
+		Frames(30);
+		AppStart.RunUntil(Settled, 5f);
+	}
+
+	[Fact]
+	public void ANewlyUnlockedMoveIsTaughtBeforeTheGoalBanner()
+	{
+		EnterLevel("Levels/Level2", () => HomePlayerProfile.BoovMoves.SetBoovMoveUnlocked(Character.kOhSpecialAbility, true),
+			() => Object.FindObjectOfType<UsingOhSpecialAbility>() != null);
+		Assert.True(Level.InTutorial);
+
+		UseGravityGizmo();
+
+		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "GoalBanner", 10f));
+		Assert.True(HomePlayerProfile.BoovMoves.IsBoovMoveFTUEDone(Character.kOhSpecialAbility));
+		Assert.Equal(1f, Level.CurrentCharacter.SpecialMoveRatio);
+		Assert.Contains(Events(), e => e.Contains("25_use_his_ability"));
 	}
 }
