@@ -392,5 +392,10 @@ namespace PlayerProfilePages
         {
             return GetValue(_specialOfferPurchases, offerId);
         }
+
+        public void IncrementPurchaseCountForSpecialOffer(string offerId)
+        {
+            SetValue(_specialOfferPurchases, offerId, GetValue(_specialOfferPurchases, offerId) + 1);
+        }
     }
 }

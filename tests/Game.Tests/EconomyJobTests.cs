@@ -179,6 +179,28 @@ public class EconomyJobTests
 		Assert.Equal("GetStarterPack", AppStart.CurrentViewName());
 	}
 
+	// Buying the offer: paid by the test's own call, it gives its contents, counts the purchase and hides the map's
+	// button at the limit of one; unpaid, the result popup says so and nothing is given or counted.
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void TheStarterPackGivesItsContentsOnlyWhenPaid(bool paid)
+	{
+		ToMapWithFeatures(() => HomePlayerProfile.Progression.SetLevelIsCompleted("Level 3", true), "StarterPack");
+		Click("MapScreen/StarterPackButton");
+		int coins = HomePlayerProfile.Player.VirtualCurrency;
+		int rainbowfies = HomePlayerProfile.Powerup.GetPowerUpCount("Rainbowfy");
+
+		InAppPurchasesManager.Instance.TestPayNextPurchase = paid;
+		Click("GetStarterPack/BuyButton");
+
+		Assert.Equal(coins + (paid ? 100 : 0), HomePlayerProfile.Player.VirtualCurrency);
+		Assert.Equal(rainbowfies + (paid ? 3 : 0), HomePlayerProfile.Powerup.GetPowerUpCount("Rainbowfy"));
+		Assert.Equal(paid ? 1 : 0, HomePlayerProfile.Progression.GetPurchaseCountForSpecialOffer("StarterPack1"));
+		Assert.True(Program.Find(paid ? "IAPResultPopup/SuccessPanel" : "IAPResultPopup/FailurePanel").activeSelf);
+		Assert.Equal(paid, Program.Find("MapScreen/StarterPackButton") == null);
+	}
+
 	// The offer stays hidden while its level is not completed, or with the feature off.
 	[Theory]
 	[InlineData("Level 2", "StarterPack")]
@@ -361,8 +383,8 @@ public class EconomyJobTests
 		Assert.True(AppStart.RunUntil(() => Program.Find("TopBar/Coins/Amount").GetComponent<tk2dTextMesh>().text == "20", 10f));
 	}
 
-	// Job 32 by challenges: the second challenge, due since yesterday, opens in the gate popup; winning its level
-	// (entered as the challenge popup would) opens the gate.
+	// Job 32 by challenges: the second challenge, due since yesterday, opens in the gate popup; its challenge popup
+	// plays it, and winning its level opens the gate.
 	[Fact]
 	public void WinningTheSecondChallengeOpensTheGate()
 	{
@@ -378,9 +400,11 @@ public class EconomyJobTests
 		Click("MapScreen/ProgressionGate_01");
 		Assert.True(HomePlayerProfile.Progression.IsSlushiousChallengeUnlocked("Challenge2"));
 
-		GameFlowManager.Instance.SelectedLevel = Resources.Load<Level>("Levels/Challenge1");
-		GameFlowManager.Instance.EnterSelectedLevel();
+		Click("ProgressionGatePopupNoFBRequest/PlayNextChallengeButton");
+		Click("SlushiousChallengePopup/PlayButton");
+		Click("SelectCharacterPopup/PlayButton");
 		Assert.True(AppStart.RunUntil(() => GameFlowManager.Instance.CurrentState == GameFlowManager.GameFlowStates.InLevel, 10f));
+		Assert.Equal("Challenge 2", LevelManager.Instance.Level.name);
 		AppStart.RunUntil(() => false, 3f);
 		LevelManager.Instance.ForceWin();
 		AppStart.RunUntil(() => !HomePlayerProfile.Progression.ProgressionGate, 30f);
