@@ -504,4 +504,34 @@ public class LevelJobTests
 		Assert.Equal(1f, Level.CurrentCharacter.SpecialMoveRatio);
 		Assert.Contains(Events(), e => e.Contains("25_use_his_ability"));
 	}
+
+	[Fact]
+	public void TipsMusicalMixUpRecoloursBoovsUntilATapStopsIt()
+	{
+		EnterLevel("Levels/Level2", () =>
+		{
+			GameFlowManager.Instance.SelectedCharacter = "Tip";
+			HomePlayerProfile.BoovMoves.SetBoovMoveUnlocked(Character.kTipSpecialAbility, true);
+			HomePlayerProfile.BoovMoves.SetBoovMoveFTUEDone(Character.kTipSpecialAbility, true);
+			HomePlayerProfile.BoovMoves.SetBoovMoveRatio(Character.kTipSpecialAbility, 1f);
+		});
+		Play();
+		Vector3 centre = Level.GameCamera.transform.position;
+		List<Boov> board = Level.Objects.OfType<Boov>().Where(b => !b.IsRainbow()).Take(15).ToList();
+		for (int i = 0; i < board.Count; i++)
+			board[i].transform.position = new Vector3(centre.x - 2f + (i % 5) * 0.95f, centre.y - 2f - (i / 5) * 0.95f, 0f);
+		List<Boov.Colors> colors = Level.Objects.OfType<Boov>().Select(b => b.Color).ToList();
+
+		Program.Click("Tip/ButtonSpecialMove");
+		Frames(30);
+		EngineHost.PressMouseButton(0);
+		Frames(1);
+		EngineHost.ReleaseMouseButton(0);
+		Frames(10);
+
+		Assert.Equal("Tip", Level.CurrentCharacter.name);
+		Assert.False(Level.PreventMatching);
+		Assert.NotEqual(colors, Level.Objects.OfType<Boov>().Select(b => b.Color).ToList());
+		Assert.Equal(1, HomePlayerProfile.Achievements.UseACharacterAbilityCounter);
+	}
 }
