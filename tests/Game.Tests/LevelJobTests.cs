@@ -5,7 +5,7 @@ using Xunit;
 
 // Jobs 13-23: a level of the "Main" scene, entered the way the map does (SelectedLevel, then
 // EnterSelectedLevel) and played through the game's own mouse input over the boovs' screen points.
-public class LevelJobTests
+public partial class LevelJobTests
 {
 	static LevelManager Level { get { return LevelManager.Instance; } }
 
@@ -278,133 +278,6 @@ public class LevelJobTests
 	}
 
 	[Fact]
-	public void IdlingShowsAHintOnAPossibleMatchAndAJoltShakesTheBoovs()
-	{
-		EnterLevel("Levels/Level2");
-		Play();
-		Boov[] group = LayOut(CommonColor(), 3);
-
-		Assert.True(AppStart.RunUntil(() => group.All(b => b.IsCandidateRotating), 12f));
-
-		EngineHost.SetAcceleration(new Vector3(0f, 5f, 0f));
-		Frames(1);
-		Assert.DoesNotContain(group, b => b.IsCandidateRotating);
-		Assert.All(group, b => Assert.NotEqual(Vector2.zero, b.CachedRigidBody.velocity));
-	}
-
-	[Fact]
-	public void WithNoMatchOnScreenTheBoardIsReshuffled()
-	{
-		EnterLevel("Levels/Level2");
-		Play();
-		List<Boov.Colors> colors = Level.Objects.OfType<Boov>().Select(b => b.Color).ToList();
-
-		Assert.True(AppStart.RunUntil(() => Level.CurrentState == LevelManager.GameLogicStates.Reshuffling, 12f));
-		Assert.True(AppStart.RunUntil(() => Level.CurrentState == LevelManager.GameLogicStates.Playing, 5f));
-		Assert.NotEqual(colors, Level.Objects.OfType<Boov>().Select(b => b.Color).ToList());
-	}
-
-	[Fact]
-	public void BuyingARefillAndUsingOhsGravityGizmoClearsAColour()
-	{
-		EnterLevel("Levels/Level2", () =>
-		{
-			HomePlayerProfile.BoovMoves.SetBoovMoveUnlocked(Character.kOhSpecialAbility, true);
-			HomePlayerProfile.BoovMoves.SetBoovMoveFTUEDone(Character.kOhSpecialAbility, true);
-			HomePlayerProfile.Player.AddVirtualCurrency(5);
-		});
-		Play();
-
-		Program.Click("HUD/SpecialMoveMeter");
-		Frames(30);
-		Program.Click("CharacterMoveBuyPrompt/Button");
-		Frames(2);
-		Assert.Equal(0, HomePlayerProfile.Player.VirtualCurrency);
-		Assert.Equal(1f, Level.CurrentCharacter.SpecialMoveRatio);
-
-		UseGravityGizmo();
-
-		Assert.False(Level.PreventMatching);
-		Assert.True(Level.CurrentScore > 0);
-		Assert.Equal(1, HomePlayerProfile.Achievements.UseACharacterAbilityCounter);
-	}
-
-	static Boov Piece(string name)
-	{
-		return Level.Objects.OfType<Boov>().First(b => b.name == name);
-	}
-
-	// Enters level 3 and plays its bomb tutorial: three greens, four reds (the last one gets a lane
-	// power), then that power piece, which blasts the bomb below it.
-	static void PlayTheBombTutorial()
-	{
-		EnterLevel("Levels/Level3", null, () => Object.FindObjectOfType<DiscoveringBomb>() != null);
-		Assert.True(Level.InTutorial);
-
-		Drag(Piece("Green0"), Piece("Green1"), Piece("Green2"));
-		Frames(30);
-		Drag(Piece("Red0"), Piece("Red1"), Piece("Red2"), Piece("Red3"));
-		Frames(30);
-		Assert.Equal(Boov.Powers.VerticalLane, Piece("Red3").Power);
-		Drag(Piece("Red3"));
-		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "GoalBanner", 10f));
-		Frames(30);
-	}
-
-	[Fact]
-	public void TheBombTutorialOfLevel3IsPlayedThroughBeforeTheGoalBanner()
-	{
-		PlayTheBombTutorial();
-
-		Assert.False(Level.InTutorial);
-		Assert.Null(Object.FindObjectOfType<DiscoveringBomb>());
-		Assert.Equal(0, Level.MoveCounter);
-	}
-
-	// The level's bombs fall onto the board: laid out on screen, one of them under the boovs to link.
-	static List<Bomb> LayOutBombs(Boov[] link)
-	{
-		List<Bomb> bombs = Level.Objects.OfType<Bomb>().ToList();
-		Vector3 under = link[0].transform.position + new Vector3(0f, -0.95f, 0f);
-		for (int i = 0; i < bombs.Count; i++)
-			bombs[i].transform.position = i == 0 ? under : new Vector3(2f, under.y - 1.5f * i, 0f);
-		return bombs;
-	}
-
-	[Fact]
-	public void ALinkNextToABombPopsItAndTheOtherBombsCountDown()
-	{
-		PlayTheBombTutorial();
-		Play();
-		Boov[] link = LayOut(CommonColor(), 3);
-		List<Bomb> bombs = LayOutBombs(link);
-		int counter = bombs[1].DetonationCounter;
-
-		Drag(link);
-		Frames(30);
-
-		Assert.True(bombs[0] == null || bombs[0].CachedDamageable.HP <= 0);
-		Assert.Equal(counter - 1, bombs[1].DetonationCounter);
-		Assert.Equal(1, Level.Level.Goals[0].GetCompletedValue());
-	}
-
-	[Fact]
-	public void ABombThatCountsDownToZeroExplodesAndTheLevelIsLost()
-	{
-		PlayTheBombTutorial();
-		Play();
-		List<Bomb> bombs = LayOutBombs(LayOut(CommonColor(), 3));
-		bombs[0].transform.position = new Vector3(-2f, bombs[1].transform.position.y, 0f);
-
-		for (int i = 0; i < 12 && !Level.BombExploded; i++)
-			Drag(LayOut(CommonColor(), 3));
-
-		Assert.True(Level.BombExploded);
-		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "LevelFailContinue", 20f));
-		Assert.Equal(LevelManager.GameCompletionStates.Failed, Level.CompletionState);
-	}
-
-	[Fact]
 	public void ARestartWithOneLifeLeftOpensTheLivesStoreInstead()
 	{
 		EnterLevel("Levels/Level2", () => HomePlayerProfile.Player.RemoveLives(HomePlayerProfile.Player.Lives - 1));
@@ -415,28 +288,6 @@ public class LevelJobTests
 		Assert.Equal("BuyLivesMenu", AppStart.CurrentViewName());
 		Assert.Equal(0, Level.RestartCounter);
 		Assert.Equal(1, HomePlayerProfile.Player.Lives);
-	}
-
-	[Fact]
-	public void CrossClearBlastsTheRowAndColumnOfTheTappedBoov()
-	{
-		EnterLevel("Levels/Level2", () => { HomePlayerProfile.Powerup.SetPowerUpUnlocked("CrossClear", true); HomePlayerProfile.Powerup.IncrementPowerUpCount("CrossClear", 1); });
-		Play();
-		Boov[] row = LayOut(Boov.Colors.Red, 1).Concat(LayOut(Boov.Colors.Blue, 1)).Concat(LayOut(Boov.Colors.Green, 1)).ToArray();
-		for (int i = 0; i < row.Length; i++)
-			row[i].transform.position = new Vector3(-1f + i * 0.95f, -5f, 0f);
-
-		PowerUp crossClear = Object.FindObjectOfType<CrossClear>();
-		int count = crossClear.Count;
-
-		Program.Click("HUD/Powerups/CrossClear");
-		Drag(row[1]);
-		Frames(60);
-
-		Assert.Equal(count - 1, crossClear.Count);
-		Assert.Equal(PowerUp.PowerUpStates.Cooldown, crossClear.CurrentState);
-		Assert.DoesNotContain(row, b => b.gameObject.activeSelf && b.transform.position.y == -5f);
-		Assert.True(Level.CurrentScore > 0);
 	}
 
 	[Fact]
@@ -473,65 +324,5 @@ public class LevelJobTests
 
 		Assert.Equal(0, HomePlayerProfile.Player.VirtualCurrency);
 		Assert.Equal(1f, Level.CurrentCharacter.SpecialMoveRatio);
-	}
-
-	// Oh's move starts as the game's tap on the character does; no animator controller runs here, so
-	// the state its Bool_Ready leads to is played as it would be; then a tap on the screen picks the colour.
-	static void UseGravityGizmo()
-	{
-		Program.Click("Oh/ButtonSpecialMove");
-		Assert.True(Level.PreventMatching);
-		Level.CurrentCharacter.GetComponentInChildren<Animator>().Play("Oh_BMA_LOOP");
-		Frames(60);
-		EngineHost.PressMouseButton(0);
-		Frames(1);
-		EngineHost.ReleaseMouseButton(0);
-		Frames(30);
-		AppStart.RunUntil(Settled, 5f);
-	}
-
-	[Fact]
-	public void ANewlyUnlockedMoveIsTaughtBeforeTheGoalBanner()
-	{
-		EnterLevel("Levels/Level2", () => HomePlayerProfile.BoovMoves.SetBoovMoveUnlocked(Character.kOhSpecialAbility, true),
-			() => Object.FindObjectOfType<UsingOhSpecialAbility>() != null);
-		Assert.True(Level.InTutorial);
-
-		UseGravityGizmo();
-
-		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "GoalBanner", 10f));
-		Assert.True(HomePlayerProfile.BoovMoves.IsBoovMoveFTUEDone(Character.kOhSpecialAbility));
-		Assert.Equal(1f, Level.CurrentCharacter.SpecialMoveRatio);
-		Assert.Contains(Events(), e => e.Contains("25_use_his_ability"));
-	}
-
-	[Fact]
-	public void TipsMusicalMixUpRecoloursBoovsUntilATapStopsIt()
-	{
-		EnterLevel("Levels/Level2", () =>
-		{
-			GameFlowManager.Instance.SelectedCharacter = "Tip";
-			HomePlayerProfile.BoovMoves.SetBoovMoveUnlocked(Character.kTipSpecialAbility, true);
-			HomePlayerProfile.BoovMoves.SetBoovMoveFTUEDone(Character.kTipSpecialAbility, true);
-			HomePlayerProfile.BoovMoves.SetBoovMoveRatio(Character.kTipSpecialAbility, 1f);
-		});
-		Play();
-		Vector3 centre = Level.GameCamera.transform.position;
-		List<Boov> board = Level.Objects.OfType<Boov>().Where(b => !b.IsRainbow()).Take(15).ToList();
-		for (int i = 0; i < board.Count; i++)
-			board[i].transform.position = new Vector3(centre.x - 2f + (i % 5) * 0.95f, centre.y - 2f - (i / 5) * 0.95f, 0f);
-		List<Boov.Colors> colors = Level.Objects.OfType<Boov>().Select(b => b.Color).ToList();
-
-		Program.Click("Tip/ButtonSpecialMove");
-		Frames(30);
-		EngineHost.PressMouseButton(0);
-		Frames(1);
-		EngineHost.ReleaseMouseButton(0);
-		Frames(10);
-
-		Assert.Equal("Tip", Level.CurrentCharacter.name);
-		Assert.False(Level.PreventMatching);
-		Assert.NotEqual(colors, Level.Objects.OfType<Boov>().Select(b => b.Color).ToList());
-		Assert.Equal(1, HomePlayerProfile.Achievements.UseACharacterAbilityCounter);
 	}
 }
