@@ -215,4 +215,32 @@ public partial class LevelJobTests
 		Assert.NotEqual(colors, Level.Objects.OfType<Boov>().Select(b => b.Color).ToList());
 		Assert.Equal(1, HomePlayerProfile.Achievements.UseACharacterAbilityCounter);
 	}
+
+	// Three boovs of a colour laid out in a row just above level 4's row of ice.
+	static Boov[] LayOutAboveTheIce()
+	{
+		Boov[] row = LayOut(CommonColor(), 3);
+		for (int i = 0; i < row.Length; i++)
+			row[i].transform.position = new Vector3(-1f + i * 0.95f, -7.05f, 0f);
+		return row;
+	}
+
+	[Fact]
+	public void LinksNextToTheIceCrackItThenBreakItAndBreakingAllWinsLevel4()
+	{
+		EnterLevel("Levels/Level4");
+		Play();
+		List<Frozen> ice = Level.Objects.OfType<Frozen>().ToList();
+		Assert.Equal(3, ice.Count);
+
+		Drag(LayOutAboveTheIce());
+		Frames(10);
+		Assert.All(ice, i => Assert.Equal(1, i.CachedDamageable.HP));
+		Assert.Equal(0, Level.Level.Goals[0].GetCompletedValue());
+
+		Drag(LayOutAboveTheIce());
+		Frames(10);
+		Assert.Equal(3, Level.Level.Goals[0].GetCompletedValue());
+		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "LevelPassMenu", 30f));
+	}
 }
