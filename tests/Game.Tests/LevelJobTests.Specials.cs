@@ -243,4 +243,24 @@ public partial class LevelJobTests
 		Assert.Equal(3, Level.Level.Goals[0].GetCompletedValue());
 		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "LevelPassMenu", 30f));
 	}
+
+	[Fact]
+	public void TheMagneticPowerUpClearsTheLinkedColourAllOverTheScreen()
+	{
+		EnterLevel("Levels/Level2", () => { HomePlayerProfile.Powerup.SetPowerUpUnlocked("MagneticPowerup", true); HomePlayerProfile.Powerup.IncrementPowerUpCount("MagneticPowerup", 1); });
+		Play();
+		Boov[] boovs = LayOut(Boov.Colors.Red, 5);
+		boovs[3].transform.position = new Vector3(2f, -9f, 0f);
+		boovs[4].transform.position = new Vector3(-2f, -9.5f, 0f);
+		PowerUp magnetic = Object.FindObjectOfType<MagneticPowerup>();
+		int count = magnetic.Count;
+
+		Program.Click("HUD/Powerups/Magnetic");
+		Drag(boovs[0], boovs[1], boovs[2]);
+		Frames(30);
+
+		Assert.Equal(count - 1, magnetic.Count);
+		Assert.Equal(5, Level.Level.Goals[0].GetCompletedValue());
+		Assert.Equal(1, Level.MoveCounter);
+	}
 }
