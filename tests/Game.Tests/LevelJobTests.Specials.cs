@@ -263,4 +263,23 @@ public partial class LevelJobTests
 		Assert.Equal(5, Level.Level.Goals[0].GetCompletedValue());
 		Assert.Equal(1, Level.MoveCounter);
 	}
+
+	[Fact]
+	public void ALinkThroughASwitchClearsItAndTheOtherSwitchTakesItsNextColour()
+	{
+		EnterLevel("Levels/Level5");
+		Play();
+		List<Switch> switches = Level.Objects.OfType<Switch>().ToList();
+		Assert.Equal(2, switches.Count);
+		Boov[] pair = LayOut(switches[0].Color, 2);
+		switches[0].transform.position = pair[1].transform.position + new Vector3(0.95f, 0f, 0f);
+		switches[1].transform.position = new Vector3(2f, -9f, 0f);
+		Boov.Colors before = switches[1].Color;
+
+		Drag(pair[0], pair[1], switches[0]);
+		Frames(10);
+
+		Assert.Equal(1, Level.Level.Goals[0].GetCompletedValue());
+		Assert.NotEqual(before, switches[1].Color);
+	}
 }
