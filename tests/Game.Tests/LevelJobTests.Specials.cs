@@ -282,4 +282,21 @@ public partial class LevelJobTests
 		Assert.Equal(1, Level.Level.Goals[0].GetCompletedValue());
 		Assert.NotEqual(before, switches[1].Color);
 	}
+
+	[Fact]
+	public void LinkingTheBoovsHeldInTarFreesThemAndCountsTheGoal()
+	{
+		EnterLevel("Levels/Level6");
+		Play();
+		BoovCluster cluster = Object.FindObjectOfType<BoovCluster>();
+		Boov[] tarred = cluster.GetComponentsInChildren<Boov>();
+		Assert.Equal(3, tarred.Length);
+		Assert.All(tarred, b => Assert.True(b.IsInCluster));
+
+		Drag(tarred);
+		Frames(10);
+
+		Assert.Equal(3, Level.Level.Goals[0].GetCompletedValue());
+		Assert.True(cluster == null);
+	}
 }
