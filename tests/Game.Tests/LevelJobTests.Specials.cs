@@ -299,4 +299,24 @@ public partial class LevelJobTests
 		Assert.Equal(3, Level.Level.Goals[0].GetCompletedValue());
 		Assert.True(cluster == null);
 	}
+
+	[Fact]
+	public void AfterAMoveTheFreezingSourceTurnsABoovBesideItIntoIce()
+	{
+		EnterLevel("Levels/Level7");
+		Play();
+		FreezingSource source = Object.FindObjectOfType<FreezingSource>();
+		Boov beside = LayOut(CommonColor(), 1)[0];
+		Boov[] link = LayOut(Level.Objects.OfType<Boov>().Select(b => b.Color).First(c => c != beside.Color && c != Boov.Colors.Rainbow), 3);
+		beside.transform.position = source.transform.position + new Vector3(0f, 0.95f, 0f);
+		Vector3 there = beside.transform.position;
+
+		Drag(link);
+		Frames(10);
+
+		Frozen ice = Level.Objects.OfType<Frozen>().Single();
+		Assert.False(beside.gameObject.activeSelf);
+		Assert.Equal((Vector2)there, (Vector2)ice.transform.position);
+		Assert.Equal(2, ice.CachedDamageable.HP);
+	}
 }
