@@ -319,4 +319,21 @@ public partial class LevelJobTests
 		Assert.Equal((Vector2)there, (Vector2)ice.transform.position);
 		Assert.Equal(2, ice.CachedDamageable.HP);
 	}
+
+	[Fact]
+	public void ALinkBesideABabyFreesItToTheGoalAndFreeingItWinsLevel8()
+	{
+		EnterLevel("Levels/Level8");
+		Play();
+		BoovBaby baby = Level.Objects.OfType<BoovBaby>().Single();
+		Boov[] link = LayOut(CommonColor(), 3);
+		for (int i = 0; i < link.Length; i++)
+			link[i].transform.position = baby.transform.position + new Vector3(-0.95f + i * 0.95f, 0.95f, 0f);
+
+		Drag(link);
+
+		Assert.True(AppStart.RunUntil(() => Level.Level.Goals[0].GetCompletedValue() == 1, 10f));
+		Assert.DoesNotContain(baby, Level.Objects);
+		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "LevelPassMenu", 30f));
+	}
 }
