@@ -336,4 +336,28 @@ public partial class LevelJobTests
 		Assert.DoesNotContain(baby, Level.Objects);
 		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "LevelPassMenu", 30f));
 	}
+
+	// No animator controller runs here: the defeat state its "Defeated" bool leads to is played as it would be.
+	[Fact]
+	public void LinksBesideTheGorgShipHitItAndBringingItDownWinsLevel9()
+	{
+		EnterLevel("Levels/Level9");
+		Play();
+		Gorg gorg = Level.Objects.OfType<Gorg>().Single();
+		for (int move = 0; move < 2; move++)
+		{
+			Boov[] link = LayOut(CommonColor(), 3);
+			for (int i = 0; i < link.Length; i++)
+				link[i].transform.position = gorg.transform.position + new Vector3(-0.95f + i * 0.95f, 0.95f, 0f);
+			Drag(link);
+			Frames(30);
+			Assert.Equal(1 - move, gorg.CachedDamageable.HP);
+		}
+
+		Animator body = gorg.GetComponentInChildren<Animator>();
+		Assert.True(body.GetBool("Defeated"));
+		body.Play("Defeated");
+		Assert.Equal(1, Level.Level.Goals[0].GetCompletedValue());
+		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "LevelPassMenu", 30f));
+	}
 }
