@@ -360,4 +360,25 @@ public partial class LevelJobTests
 		Assert.Equal(1, Level.Level.Goals[0].GetCompletedValue());
 		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "LevelPassMenu", 30f));
 	}
+
+	[Fact]
+	public void EachMoveStepsTheMovingWallsAndAWallClearsTheBoovInItsWay()
+	{
+		EnterLevel("Levels/Level10");
+		Play();
+		Transform slider = Object.FindObjectOfType<Translator>().transform;
+		Transform turner = Object.FindObjectOfType<Rotator>().transform;
+		Transform grower = Object.FindObjectOfType<ScaleAnimator>().transform;
+		Boov[] link = LayOut(CommonColor(), 4);
+		Boov inTheWay = link[3];
+		inTheWay.transform.position = slider.position + new Vector3(1f, 0f, 0f);
+
+		Drag(link[0], link[1], link[2]);
+		Frames(60);
+
+		Assert.Equal(-2f, slider.position.x, 3);
+		Assert.Equal(90f, turner.eulerAngles.z, 1);
+		Assert.Equal(1.5f, grower.localScale.x, 3);
+		Assert.False(inTheWay.gameObject.activeSelf);
+	}
 }
