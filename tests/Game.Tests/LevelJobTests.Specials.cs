@@ -381,4 +381,22 @@ public partial class LevelJobTests
 		Assert.Equal(1.5f, grower.localScale.x, 3);
 		Assert.False(inTheWay.gameObject.activeSelf);
 	}
+
+	[Fact]
+	public void BabiesAreSpawnedUpToWhatTheGoalStillNeedsOnScreen()
+	{
+		EnterLevel("Levels/Level11");
+		Play();
+		List<BoovBaby> babies = Level.Objects.OfType<BoovBaby>().ToList();
+		Assert.Equal(2, babies.Count);
+		babies[0].transform.position = new Vector3(0f, -9f, 0f);
+		Boov[] link = LayOut(CommonColor(), 3);
+		for (int i = 0; i < link.Length; i++)
+			link[i].transform.position = babies[0].transform.position + new Vector3(-0.95f + i * 0.95f, 0.95f, 0f);
+
+		Drag(link);
+
+		Assert.True(AppStart.RunUntil(() => Level.Level.Goals[0].GetCompletedValue() == 1, 10f));
+		Assert.Equal(2, Level.Objects.OfType<BoovBaby>().Count(b => b.gameObject.activeSelf));
+	}
 }
