@@ -301,7 +301,7 @@ public partial class LevelJobTests
 	}
 
 	[Fact]
-	public void AfterAMoveTheFreezingSourceTurnsABoovBesideItIntoIce()
+	public void AfterAMoveTheFreezingSourceTurnsABoovBesideItIntoIceUnlessItsIceWasHit()
 	{
 		EnterLevel("Levels/Level7");
 		Play();
@@ -318,6 +318,19 @@ public partial class LevelJobTests
 		Assert.False(beside.gameObject.activeSelf);
 		Assert.Equal((Vector2)there, (Vector2)ice.transform.position);
 		Assert.Equal(2, ice.CachedDamageable.HP);
+
+		// A link beside the ice cracks it, and that move nothing freezes, though a boov sits beside the source.
+		beside = LayOut(CommonColor(), 1)[0];
+		link = LayOut(Level.Objects.OfType<Boov>().Select(b => b.Color).First(c => c != beside.Color && c != Boov.Colors.Rainbow), 3);
+		beside.transform.position = source.transform.position + new Vector3(0.95f, 0f, 0f);
+		for (int i = 0; i < link.Length; i++)
+			link[i].transform.position = ice.transform.position + new Vector3(-1.9f + i * 0.95f, 0.95f, 0f);
+		Drag(link);
+		Frames(10);
+
+		Assert.Equal(1, ice.CachedDamageable.HP);
+		Assert.Single(Level.Objects.OfType<Frozen>());
+		Assert.True(beside.gameObject.activeSelf);
 	}
 
 	[Fact]
