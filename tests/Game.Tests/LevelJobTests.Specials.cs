@@ -412,4 +412,23 @@ public partial class LevelJobTests
 		Assert.True(AppStart.RunUntil(() => Level.Level.Goals[0].GetCompletedValue() == 1, 10f));
 		Assert.Equal(2, Level.Objects.OfType<BoovBaby>().Count(b => b.gameObject.activeSelf));
 	}
+
+	// The emptied cluster still counts until the cluster manager's next frame, so the next one comes with
+	// the spawns of the next move.
+	[Fact]
+	public void ClustersOfTarAreSpawnedWhileTheGoalNeedsThem()
+	{
+		EnterLevel("Levels/Level12");
+		Play();
+		BoovCluster cluster = Object.FindObjectsOfType<BoovCluster>().Single();
+		cluster.transform.position = new Vector3(0f, -8f, 0f);
+
+		Drag(cluster.GetComponentsInChildren<Boov>());
+		Frames(10);
+		Assert.Equal(3, Level.Level.Goals[0].GetCompletedValue());
+		Assert.True(cluster == null);
+		Drag(LayOut(CommonColor(), 3));
+
+		Assert.Equal(3, Object.FindObjectsOfType<BoovCluster>().Single().GetComponentsInChildren<Boov>().Length);
+	}
 }
