@@ -431,4 +431,24 @@ public partial class LevelJobTests
 
 		Assert.Equal(3, Object.FindObjectsOfType<BoovCluster>().Single().GetComponentsInChildren<Boov>().Length);
 	}
+
+	[Fact]
+	public void ASpawnedSwitchCanBeABombTooAndItsCountdownLosesTheLevel()
+	{
+		EnterLevel("Levels/Level13");
+		Play();
+		Switch tile = Level.Objects.OfType<Switch>().Single();
+		Assert.True(tile.IsBomb());
+		Assert.Equal(2, tile.DetonationCounter);
+		tile.transform.position = new Vector3(2f, -9f, 0f);
+		Boov.Colors color = tile.Color;
+
+		Drag(LayOut(color == Boov.Colors.Red ? Boov.Colors.Blue : Boov.Colors.Red, 3));
+		Assert.Equal(1, tile.DetonationCounter);
+		Assert.NotEqual(color, tile.Color);
+		Drag(LayOut(tile.Color == Boov.Colors.Red ? Boov.Colors.Blue : Boov.Colors.Red, 3));
+
+		Assert.True(Level.BombExploded);
+		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "LevelFailContinue", 20f));
+	}
 }
