@@ -451,4 +451,22 @@ public partial class LevelJobTests
 		Assert.True(Level.BombExploded);
 		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "LevelFailContinue", 20f));
 	}
+
+	[Fact]
+	public void AHitGorgShipFliesToItsNextPlaceAndAsksForAReshuffle()
+	{
+		EnterLevel("Levels/Level14");
+		Play();
+		Gorg gorg = Level.Objects.OfType<Gorg>().Single();
+		Vector3 start = gorg.transform.position;
+		Boov[] link = LayOut(CommonColor(), 3);
+		for (int i = 0; i < link.Length; i++)
+			link[i].transform.position = start + new Vector3(-0.95f + i * 0.95f, 0.95f, 0f);
+
+		Drag(link);
+
+		Assert.True(AppStart.RunUntil(() => Level.CurrentState == LevelManager.GameLogicStates.Reshuffling, 10f));
+		Assert.Equal(start.x + 2f, gorg.transform.position.x, 3);
+		Assert.Equal(2, gorg.CachedDamageable.HP);
+	}
 }
