@@ -246,8 +246,8 @@ public class GameFlowManager : MonoBehaviour
 
                 AudioController.PlayMusic("mu_theme");
 
-                // The regional splash shows at most once per run; the disclaimer or main menu is
-                // then expected to follow from that view.
+                // The regional splash shows at most once per run; the disclaimer or main menu then
+                // follows from that view.
                 if (!_alreadyShownSplash && AppPersistentData.General.IsQuadelioSplash)
                 {
                     _alreadyShownSplash = true;
