@@ -112,7 +112,8 @@ public class HomePlayerProfile : MonoBehaviour
     }
 
     /// <summary>
-    /// Pages changed since their last local save are written every frame.
+    /// Pages changed since their last local save are written every frame, unless the profile was
+    /// written by a newer build: its file stays as it was.
     /// </summary>
     void Update()
     {
@@ -122,7 +123,7 @@ public class HomePlayerProfile : MonoBehaviour
     static void SaveLocal(PlayerProfile profile)
     {
         List<PlayerProfilePage> outdated = profile.Pages.FindAll(page => page.IsOutdated(PlayerProfile.ProviderTypes.Local));
-        if (outdated.Count > 0)
+        if (outdated.Count > 0 && profile.SchemaVersion <= PlayerProfile.kSchemaVersion)
         {
             profile.SavePages(outdated, PlayerProfile.ProviderTypes.Local, null);
         }

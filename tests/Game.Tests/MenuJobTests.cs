@@ -210,13 +210,17 @@ public class MenuJobTests : IDisposable
 		return new OnlineCopy { SchemaVersion = PlayerProfile.kSchemaVersion + 1, Blobs = new Dictionary<string, string> { { "Player", "{}" } } };
 	}
 
-	// Job 7: a profile saved online by a newer version of the game is not loaded; the update is forced:
-	// no Play, no close button, Next opens the download page and Back quits.
+	// Job 7: a guest profile saved on the device by a newer version of the game is neither loaded nor
+	// written over; the update is forced: no Play, no close button, Next opens the download page and
+	// Back quits.
 	[Fact]
 	public void AProfileFromANewerVersionForcesTheUpdate()
 	{
 		AppStart.Fresh();
-		PlayerProfile.OnlineProvider = NewerOnlineCopy();
+		string file = PlayerProfileLocalProvider.GetPath(HomePlayerProfile.kLocalUserProfileId);
+		Directory.CreateDirectory(AppStart.DataFolder);
+		string saved = "{\"v\":" + (PlayerProfile.kSchemaVersion + 1) + ",\"p\":{\"Player\":\"{\\\"c\\\":7}\"}}";
+		File.WriteAllText(file, saved);
 		Scenes.Start();
 		Application.RegisterLogCallback((text, stack, type) => _log.Add(text));
 
@@ -229,6 +233,7 @@ public class MenuJobTests : IDisposable
 		EngineHost.PressKey(KeyCode.Escape);
 		Scenes.Run(0.5f);
 		Assert.True(EngineHost.QuitRequested);
+		Assert.Equal(saved, File.ReadAllText(file));
 	}
 
 	// Job 8: once level 3 is done, the map's end cloud offers more levels, and the next start downloads
