@@ -173,7 +173,7 @@ public class LevelManager : MonoBehaviour
         get
         {
             // User has not started playing yet if he has not made his first match and is on a level that has no time limit.
-            return MoveCounter > 0 || (Level.RestrictionSelected != Level.RestrictionType.LimitedMoves && _updateTime);
+            return MoveCounter > 0 || (Level.RestrictionSelected != Level.RestrictionType.LimitedMoves && _timeSinceLevelStarted > 0);
         }
     }
 

@@ -171,11 +171,11 @@ public partial class LevelJobTests
 		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "MapScreen", 30f));
 	}
 
-	// Plays one move of level 1, then lets its 30 seconds run out.
+	// Touches a piece of level 1 without a link, then lets its 30 seconds run out.
 	static void LoseLevel1()
 	{
 		Play();
-		Drag(LayOut(CommonColor(), 3));
+		Drag(LayOut(CommonColor(), 1));
 		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "LevelFailContinue", 40f));
 	}
 
