@@ -13,6 +13,7 @@ public class BundleManager : MonoBehaviour {
 	#region attributes
 
 	public List<int> TextureHashIndex; //to know what texture is attached to the current material
+	public List<string> TextureMaterialNames; //the material of each TextureKeyList entry, hashed into TextureHashIndex at Awake
 
 	/// <summary>
 	/// Entry i matches the material hash at TextureHashIndex[i].
@@ -615,6 +616,13 @@ public class BundleManager : MonoBehaviour {
 		_Lock(false, null); //reset the lock
 		
 		yield break;
+	}
+
+	// A string's hash changes from one run to the next, so the names are hashed here rather than
+	// kept as numbers in the prefab.
+	void Awake()
+	{
+		TextureHashIndex = TextureMaterialNames.ConvertAll(name => name.GetHashCode());
 	}
 
 	// Use this for initialization

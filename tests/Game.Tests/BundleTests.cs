@@ -6,33 +6,27 @@ using UnityEngine;
 using Xunit;
 using Status = BundleManager.BundlesStatus;
 
-// Job 8: BundleManager fetches the dictionary and the bundles from the address in BUNDLE_SERVER_PATH (here a
-// file:// folder the test writes) into persistentDataPath.
+// Job 8: BundleManager, set up by the project's Resources/BundleManager.json, fetches the dictionary and the
+// bundles from the address in BUNDLE_SERVER_PATH (here a file:// folder the test writes) into persistentDataPath.
 public class BundleTests : IDisposable
 {
-	static readonly string[] Settings = { "UNITY_RESOURCES_PATH", "UNITY_PERSISTENT_DATA_PATH", "BUNDLE_SERVER_PATH" };
+	static readonly string[] Settings = { "UNITY_PERSISTENT_DATA_PATH", "BUNDLE_SERVER_PATH" };
 	readonly Dictionary<string, string> _saved = new Dictionary<string, string>();
 	readonly string _root = Path.Combine(Path.GetTempPath(), "bundle-test-" + Guid.NewGuid().ToString("N"));
 	readonly List<Status> _statuses = new List<Status>();
 
+	// A guest who has completed level 3, after which the level 4 bundle is fetched.
 	public BundleTests()
 	{
 		EngineHost.Reset();
 		foreach (string name in Settings)
 			_saved[name] = Environment.GetEnvironmentVariable(name);
 		Directory.CreateDirectory(Path.Combine(_root, "server"));
-		Directory.CreateDirectory(Path.Combine(_root, "res"));
-		File.WriteAllText(Path.Combine(_root, "res", "BundleManager.json"), @"{""components"": [{""type"": ""BundleManager"",
-			""MasterBundleList"": [""World2""], ""SubBundleList"": [{""Value"": [""World2Map""]}],
-			""DictionaryName"": ""dictionary.txt"", ""BundleExtention"": "".unity3d"",
-			""CustomBundleData"": [{""MasterBundleName"": ""World2"", ""LastLevel"": 40}],
-			""CustomGameSetting"": {""LastLevelWithoutBundle"": 20},
-			""TextureHashIndex"": [" + "World2Mat".GetHashCode() + @"],
-			""TextureKeyList"": [{""Value"": [{""TextureName"": ""World2Map"", ""VariableTag"": ""_MainTex""}]}]}]}");
-		File.WriteAllText(Path.Combine(_root, "server", "dictionary.txt"), "world2|24\n-\nWorld2Map|0\n-\n");
-		Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", Path.Combine(_root, "res"));
+		File.WriteAllText(Path.Combine(_root, "server", "Dictionary.json"), "wheelofsmek|30\n-\nWheelOfSmekTextures|0\n-\n");
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(_root, "device"));
 		Environment.SetEnvironmentVariable("BUNDLE_SERVER_PATH", new Uri(Path.Combine(_root, "server")).AbsoluteUri);
+		new GameObject("PlayerProfile").AddComponent<HomePlayerProfile>();
+		HomePlayerProfile.Progression.SetLevelIsCompleted("Level 3", true);
 		BundleManager.SetStatus(Status.Initing);
 		BundleManager.OnBundleManagerStatusChange += OnStatus;
 	}
@@ -61,18 +55,19 @@ public class BundleTests : IDisposable
 	[Fact]
 	public void DownloadsTheBundlesOfTheProgression()
 	{
-		File.WriteAllText(Path.Combine(_root, "server", "world2.unity3d"), @"{""World2Map"": ""world2.png""}");
-		var material = new Material((Shader)null) { name = "World2Mat" };
+		File.WriteAllText(Path.Combine(_root, "server", "wheelofsmek.unity3d"), @"{""WheelOfSmekTextures"": ""level4.png""}");
+		Level level4 = Resources.Load<Level>("Levels/Level4");
+		Material material = Resources.Load<GameObject>(level4.ObstaclePacks[0].Path).GetComponentInChildren<MeshRenderer>().sharedMaterial;
 
 		RunUntilUpdated();
 		BundleManager.UpdateAllLoadedMaterial();
 
 		Assert.Equal(new[] { Status.ValidatingDatabase, Status.NeedDownloading, Status.FinishedDownloading, Status.FinishedUpdating }, _statuses);
-		Assert.True(BundleManager.IsMasterBundleDownloaded("World2"));
-		Assert.True(File.Exists(Path.Combine(_root, "device", "Bundlr", "bundles", "world2.unity3d")));
+		Assert.True(BundleManager.IsMasterBundleDownloaded("WheelOfSmek"));
+		Assert.True(File.Exists(Path.Combine(_root, "device", "Bundlr", "bundles", "wheelofsmek.unity3d")));
 		int lastLevel;
-		Assert.Equal(40, BundleData.GetMaxLevelFromDownloadedBundle(out lastLevel));
-		Assert.Equal("World2Map", material.GetTexture("_MainTex").name);
+		Assert.Equal(4, BundleData.GetMaxLevelFromDownloadedBundle(out lastLevel));
+		Assert.Equal("WheelOfSmekTextures", material.GetTexture("_MainTex").name);
 	}
 
 	[Fact]
@@ -81,9 +76,9 @@ public class BundleTests : IDisposable
 		RunUntilUpdated();
 
 		Assert.Equal(new[] { Status.ValidatingDatabase, Status.NeedDownloading, Status.ErrorDownloadingBundle, Status.FinishedDownloading, Status.FinishedUpdating }, _statuses);
-		Assert.False(BundleManager.IsMasterBundleDownloaded("World2"));
+		Assert.False(BundleManager.IsMasterBundleDownloaded("WheelOfSmek"));
 		int lastLevel;
-		Assert.Equal(20, BundleData.GetMaxLevelFromDownloadedBundle(out lastLevel));
+		Assert.Equal(3, BundleData.GetMaxLevelFromDownloadedBundle(out lastLevel));
 	}
 
 	[Fact]
@@ -94,7 +89,7 @@ public class BundleTests : IDisposable
 		RunUntilUpdated();
 
 		Assert.Equal(new[] { Status.ValidatingDatabase, Status.FailedToContactCDN, Status.FinishedUpdating }, _statuses);
-		Assert.False(BundleManager.IsMasterBundleDownloaded("World2"));
+		Assert.False(BundleManager.IsMasterBundleDownloaded("WheelOfSmek"));
 	}
 
 	[Fact]
