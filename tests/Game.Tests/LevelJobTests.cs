@@ -93,6 +93,9 @@ public partial class LevelJobTests
 		Assert.Equal(15, ((LimitedMoves)Level.Level.Restriction).MovesLeft);
 		Assert.Equal(1, HomePlayerProfile.Stats.GamesStarted);
 		Assert.Contains(Events(), e => e.Contains("\"gameplay.level.start\""));
+		Assert.Equal("12", Program.Find("GoalBanner/MatchGoalUI/Text").GetComponent<tk2dTextMesh>().text);
+		Assert.Equal(Boov.GetColorFromBoovColors(Boov.Colors.Red), Program.Find("GoalBanner/MatchGoalUI/Icon").GetComponent<tk2dSprite>().color);
+		Assert.NotNull(Level.BackgroundMeshRenderer.material.mainTexture);
 	}
 
 	[Fact]
@@ -154,9 +157,11 @@ public partial class LevelJobTests
 	public void MeetingTheGoalsWinsTheLevelWithStarsBestScoreAndThePassMenu()
 	{
 		EnterLevel("Levels/Level1");
+		Assert.Equal("0/300", Program.Find("GoalBanner/EarnMinimumScoreUI/Text").GetComponent<tk2dTextMesh>().text);
 		Play();
 
 		PlayToTheScoreGoal();
+		Assert.Equal(Level.CurrentScore + "/300", Program.Find("HUD/EarnMinimumScoreUI/Text").GetComponent<tk2dTextMesh>().text);
 
 		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "LevelPassMenu", 30f));
 		Assert.Equal(LevelManager.GameCompletionStates.Completed, Level.CompletionState);
