@@ -14,7 +14,8 @@ public static class FB
 	public static string AccessToken { get; private set; }
 
 	// Test hook: when set, answers each call ("login <scope>", "api <METHOD> <query>",
-	// "apprequest <message>", "deeplink"); a null answer keeps the stand-in's own.
+	// "apprequest <message>", "apprequest <message> object <object id>" for an Open Graph
+	// object, "deeplink"); a null answer keeps the stand-in's own.
 	public static Func<string, FBResult> TestAnswer;
 
 	// Test hook: a test logs a user in.
@@ -64,12 +65,12 @@ public static class FB
 
 	public static void AppRequest(string message, OGActionType actionType, string objectId, string[] to, string data = "", string title = "", FacebookDelegate callback = null)
 	{
-		Answer("apprequest " + message, NotAvailable(), callback);
+		Answer("apprequest " + message + " object " + objectId, NotAvailable(), callback);
 	}
 
 	public static void AppRequest(string message, OGActionType actionType, string objectId, List<object> filters = null, string[] excludeIds = null, int? maxRecipients = null, string data = "", string title = "", FacebookDelegate callback = null)
 	{
-		Answer("apprequest " + message, NotAvailable(), callback);
+		Answer("apprequest " + message + " object " + objectId, NotAvailable(), callback);
 	}
 
 	public static void AppRequest(string message, string[] to = null, List<object> filters = null, string[] excludeIds = null, int? maxRecipients = null, string data = "", string title = "", FacebookDelegate callback = null)

@@ -396,7 +396,7 @@ public class SocialJobTests : IDisposable
 			if (call == "deeplink")
 				return new FBResult("https://apps.example/game/?request_ids=111&ref=send");
 			if (call.StartsWith("api GET 111?"))
-				return new FBResult("{\"id\": \"111\", \"to\": {\"id\": \"me\"}, \"object\": {\"id\": \"life-object\"}, \"from\": {\"id\": \"" + friendId + "\"}}");
+				return new FBResult("{\"id\": \"111\", \"to\": {\"id\": \"me\"}, \"object\": {\"id\": \"local-life-object\"}, \"from\": {\"id\": \"" + friendId + "\"}}");
 			if (call.StartsWith("api GET " + friendId + "?"))
 				return new FBResult("{\"id\": \"" + friendId + "\", \"name\": \"" + friendName + "\", \"picture\": {\"data\": {\"url\": \"http://pictures.example/f.png\"}}}");
 			return null;
@@ -404,14 +404,12 @@ public class SocialJobTests : IDisposable
 		return calls;
 	}
 
-	const string LifeObject = "\"config\": {\"item_class\": \"configuration\", \"life_facebook_id\": \"life-object\"}";
-
 	// Job 33: a life a friend sent, opened from a deep link while lives are full, waits in the inbox,
 	// and is taken from there only once a life is missing.
 	[Fact]
 	public void AFriendsLifeFromADeepLinkWaitsInTheInboxUntilThereIsRoom()
 	{
-		WriteABData("{" + MessageCenterOn + ", " + LifeObject + "}");
+		WriteABData("{" + MessageCenterOn + "}");
 		AppStart.Fresh();
 		StartWith(() =>
 		{
@@ -438,7 +436,7 @@ public class SocialJobTests : IDisposable
 	[Fact]
 	public void AFriendsGateKeyFromADeepLinkAnswersTheGate()
 	{
-		WriteABData("{" + MessageCenterOn + ", \"config\": {\"item_class\": \"configuration\", \"progression_gate_key_facebook_id\": \"gate-key\"}}");
+		WriteABData("{" + MessageCenterOn + "}");
 		AppStart.ToMainMenu();
 		ReturningPlayer();
 		ProgressionGateManager.Instance.TriggerProgressionGate("ProgressionGate_01");
@@ -448,7 +446,7 @@ public class SocialJobTests : IDisposable
 		{
 			FB.TestLogIn("me", "token");
 			FB.TestAnswer = call => call == "deeplink" ? new FBResult("https://apps.example/game/?request_ids=111&ref=send")
-				: call.StartsWith("api GET 111?") ? new FBResult("{\"id\": \"111\", \"to\": {\"id\": \"me\"}, \"object\": {\"id\": \"gate-key\"}, \"from\": {\"id\": \"f1\", \"name\": \"Ann\"}}")
+				: call.StartsWith("api GET 111?") ? new FBResult("{\"id\": \"111\", \"to\": {\"id\": \"me\"}, \"object\": {\"id\": \"local-gate-key-object\"}, \"from\": {\"id\": \"f1\", \"name\": \"Ann\"}}")
 				: null;
 		});
 		ReturningPlayer();
@@ -467,7 +465,6 @@ public class SocialJobTests : IDisposable
 	[Fact]
 	public void ADeepLinkWithoutAFacebookLoginReceivesNothing()
 	{
-		WriteABData("{" + LifeObject + "}");
 		List<string> calls = null;
 		AppStart.Fresh();
 		StartWith(() => calls = AnswerLifeRequestFrom("f1", "Ann"));
@@ -477,18 +474,19 @@ public class SocialJobTests : IDisposable
 		Assert.Empty(HomePlayerProfile.Messages.GetMessages());
 	}
 
-	// Job 33: lives sent to and asked of friends are kept for the friends Facebook's request
-	// reached; a request Facebook refuses keeps nothing.
+	// Job 33: lives sent to and asked of friends carry the life object and are kept for the friends
+	// Facebook's request reached; a request Facebook refuses keeps nothing.
 	[Theory]
 	[InlineData(true)]
 	[InlineData(false)]
 	public void LivesSentAndAskedAreKeptForTheFriendsFacebookReached(bool loggedIn)
 	{
 		AppStart.ToMainMenu();
+		List<string> calls = new List<string>();
 		if (loggedIn)
 		{
 			FB.TestLogIn("me", "token");
-			FB.TestAnswer = call => call.StartsWith("apprequest") ? new FBResult("{\"request\": \"9\", \"to\": [\"f1\", \"f2\"]}") : null;
+			FB.TestAnswer = call => { calls.Add(call); return call.StartsWith("apprequest") ? new FBResult("{\"request\": \"9\", \"to\": [\"f1\", \"f2\"]}") : null; };
 		}
 
 		ServerCommandManager.Instance.SendLivesToFriends(new List<string> { "f1", "f2" });
@@ -497,6 +495,7 @@ public class SocialJobTests : IDisposable
 		long now = DateTime.UtcNow.Ticks;
 		Assert.Equal(loggedIn, HomePlayerProfile.LifeGifting.IsAlreadySendToId("f2", now, 1));
 		Assert.Equal(loggedIn ? new[] { "f1", "f2" } : new string[0], HomePlayerProfile.LifeGifting.GetAlreadyAskedForIds(now).OrderBy(id => id).ToArray());
+		Assert.Equal(loggedIn ? 2 : 0, calls.Count(c => c.EndsWith(" object local-life-object")));
 	}
 
 	// Job 34: the leaderboard of a level won offline ranks the player first with the best score.
