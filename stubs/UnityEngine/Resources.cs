@@ -5,7 +5,8 @@
 //                "components": [{"type": "Transform", "localPosition": {"x": 0, "y": 1, "z": 0}},
 //                               {"type": "SomeScript", "Speed": 2, "Label": "#Child/Text", "Prefab": "Other/Path"}],
 //                "children": [{...the same shape...}]}
-//   data asset: {"type": "Level", "name": "Level1", "SomeField": 3, ...}   (a ScriptableObject)
+//   data asset: {"type": "Level", "name": "Level1", "SomeField": 3, ...}   (a ScriptableObject, or an engine asset
+//               such as a Texture2D: its blank object with the fields given)
 // Only the fields that differ from the code's defaults need be given (public, [SerializeField] or private
 // fields, or settable properties); numbers, strings and booleans as such; enums by name or number; structs
 // (Vector3, Color, Rect ...) and [Serializable] classes as objects of their fields; lists and arrays as arrays.
@@ -196,19 +197,23 @@ namespace UnityEngine
 			}
 		}
 
-		static ScriptableObject BuildAsset(JObject json, string path, Context ctx, bool cache)
+		static Object BuildAsset(JObject json, string path, Context ctx, bool cache)
 		{
 			Type type = EngineHost.FindType((string)json["type"]);
-			if (type == null || !typeof(ScriptableObject).IsAssignableFrom(type) || type.IsAbstract)
+			if (type == null || !typeof(Object).IsAssignableFrom(type) || typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject) || type.IsAbstract)
 			{
 				Debug.LogError("Resources: " + ctx.Path + ": '" + json["type"] + "' is not a data asset type");
 				return null;
 			}
-			ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
-			so.name = json["name"] != null ? (string)json["name"] : LastPart(path);
+			// Any other engine asset (a texture, a material) is its blank object with the fields the file gives.
+			ScriptableObject so = typeof(ScriptableObject).IsAssignableFrom(type) ? (ScriptableObject)Activator.CreateInstance(type, true) : null;
+			Object asset = so != null ? so : Blank(LastPart(path), type);
+			asset.name = json["name"] != null ? (string)json["name"] : LastPart(path);
 			if (cache)
-				s_Cache[path] = so;
-			Populate(so, json, ctx);
+				s_Cache[path] = asset;
+			Populate(asset, json, ctx);
+			if (so == null)
+				return asset;
 			FillSerialized(so, null, 0);
 			ScriptableObject.Wake(so);
 			return so;
