@@ -121,6 +121,10 @@ public class RewardFeedBackManager : MonoBehaviour
                     title = SellariaLocalization.Instance.GetValue("UnlockSystem_TitleWheel");
                     name = SellariaLocalization.Instance.GetValue("UnlockSystem_WheelName");
                     break;
+                case UnlockableItem.Type.MysteryBox:
+                    title = SellariaLocalization.Instance.GetValue("UnlockSystem_TitleMysteryBox");
+                    name = SellariaLocalization.Instance.GetValue("UnlockSystem_MysteryBoxName");
+                    break;
                 default:
                     break;
             }
