@@ -249,18 +249,19 @@ public class EconomyJobTests
 	{
 		ToMapWithFeatures(() =>
 		{
-			HomePlayerProfile.WheelOfSmek.SetAsUnlocked();
 			File.WriteAllText(Path.Combine(AppStart.DataFolder, "Bundlr", "masterbundles.txt"), "WheelOfSmek\n");
 			HomePlayerProfile.WheelOfSmek.RewardSelection = new List<string> { "Life1", "Coins50", "Coins10", "Rainbowfy1" };
 			HomePlayerProfile.WheelOfSmek.TargetSlot = 1;
 		}, "WheelOfSmek");
+		LevelJobTests.WinFirst("Levels/Level5");
+		int coins = HomePlayerProfile.Player.VirtualCurrency;
 		Click("MapScreen/WheelOfSmekButton");
 		Assert.True(AppStart.RunUntil(() => Program.Find("WheelOfSmekManager/PlayButton") != null && WheelHUD.Instance != null, 15f));
 		AppStart.RunUntil(() => false, 3f);
 		Click("WheelOfSmekManager/PlayButton");
 		Assert.True(AppStart.RunUntil(() => HomePlayerProfile.WheelOfSmek.AvailabilityTimerStart != DateTime.MinValue, 60f));
 
-		Assert.Equal(50, HomePlayerProfile.Player.VirtualCurrency);
+		Assert.Equal(coins + 50, HomePlayerProfile.Player.VirtualCurrency);
 		Assert.Empty(HomePlayerProfile.WheelOfSmek.RewardSelection);
 		Click("WheelHUD/ExitButton");
 		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "MapScreen", 15f));
@@ -276,13 +277,13 @@ public class EconomyJobTests
 		ToMapWithFeatures(() =>
 		{
 			HomePlayerProfile.Progression.AddTriggeredProgressionGate("ProgressionGate_01");
-			if (unlocked)
-				HomePlayerProfile.WheelOfSmek.SetAsUnlocked();
 			if (downloaded)
 				File.WriteAllText(Path.Combine(AppStart.DataFolder, "Bundlr", "masterbundles.txt"), "WheelOfSmek\n");
 			if (spunNow)
 				HomePlayerProfile.WheelOfSmek.SetAsUnavailable();
 		}, "WheelOfSmek");
+		if (unlocked)
+			LevelJobTests.WinFirst("Levels/Level5");
 		Click("MapScreen/WheelOfSmekButton");
 
 		Assert.Equal(view, AppStart.CurrentViewName());
@@ -300,8 +301,8 @@ public class EconomyJobTests
 		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "LevelPassMenu", 30f));
 	}
 
-	// Job 30: once the mystery box is unlocked, its first box comes in the next level; winning that level gives one of
-	// the box's gifts (10 coins, or a life, which goes to the inbox when lives are full).
+	// Job 30: winning level 4 unlocks the mystery box; its first box comes in the next level, and
+	// winning that level gives one of the box's gifts (10 coins, or a life, which goes to the inbox when lives are full).
 	// Without the box, a win gives nothing.
 	[Theory]
 	[InlineData(true)]
@@ -310,13 +311,15 @@ public class EconomyJobTests
 	{
 		ToMap(() =>
 		{
-			HomePlayerProfile.Progression.SetLevelIsCompleted("Level 1", true);
-			if (unlocked)
-				HomePlayerProfile.MysteryBox.SetAsUnlocked();
+			for (int level = 1; level <= 3; level++)
+				HomePlayerProfile.Progression.SetLevelIsCompleted("Level " + level, true);
 		});
+		if (unlocked)
+			LevelJobTests.WinFirst("Levels/Level4");
+		int coins = HomePlayerProfile.Player.VirtualCurrency;
 		WinLevel(2);
 
-		int gifts = HomePlayerProfile.Player.VirtualCurrency / 10 + HomePlayerProfile.Messages.GetMessages().Count;
+		int gifts = (HomePlayerProfile.Player.VirtualCurrency - coins) / 10 + HomePlayerProfile.Messages.GetMessages().Count;
 		Assert.Equal(unlocked ? 1 : 0, gifts);
 		Assert.False(HomePlayerProfile.MysteryBox.MysteryBoxNeedsToBeForced);
 	}

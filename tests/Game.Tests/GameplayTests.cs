@@ -15,17 +15,19 @@ public class GameplayTests
 		EngineHost.Frame(1f / 30f);
 	}
 
-	// Job 17: a tap on the HUD button activates Rainbowfy, a tap on a bubble makes it a rainbow and
-	// spends the power-up, which is back after its cooldown and is recharged for coins.
+	// Job 17: Rainbowfy, unlocked with one in stock by winning level 8: a tap on the HUD button activates
+	// it, a tap on a bubble makes it a rainbow and spends the power-up, which is back after its cooldown
+	// and is recharged for coins.
 	[Fact]
 	public void RainbowfyTurnsTheTappedBubbleIntoARainbowCoolsDownAndIsRecharged()
 	{
-		AppStart.Fresh();
-		Scenes.Start("Main");
-		AppStart.RunUntil(() => AppStart.CurrentViewName() == "GoalBanner", 10f);
+		AppStart.ToMainMenu();
+		LevelJobTests.WinFirst("Levels/Level8");
+		GameFlowManager.Instance.SelectedLevel = Resources.Load<Level>("Levels/Level2");
+		GameFlowManager.Instance.EnterSelectedLevel();
+		AppStart.RunUntil(() => AppStart.CurrentViewName() == "GoalBanner", 30f);
 		Program.Click("GoalBanner/PlayButton");
 		Assert.True(AppStart.RunUntil(() => LevelManager.Instance.CurrentState == LevelManager.GameLogicStates.Playing, 10f));
-		HomePlayerProfile.Powerup.SetPowerUpUnlocked("Rainbowfy", true);
 		Rainbowfy rainbowfy = LevelManager.Instance.PowerUpOneUI.GetComponent<Rainbowfy>();
 		// As the debug menu does, so the board's hint timer does not run out meanwhile.
 		rainbowfy.CoolDownInSeconds = 1f;

@@ -35,29 +35,38 @@ public partial class LevelJobTests
 		Assert.NotEqual(colors, Level.Objects.OfType<Boov>().Select(b => b.Color).ToList());
 	}
 
+	// Oh's move, unlocked by winning level 9, fills after 16 linked pieces; its own clears don't refill it,
+	// a bought refill does.
 	[Fact]
-	public void BuyingARefillAndUsingOhsGravityGizmoClearsAColour()
+	public void OhsMeterFillsByLinksItsGravityGizmoClearsAColourAndARefillIsBought()
 	{
 		EnterLevel("Levels/Level2", () =>
 		{
-			HomePlayerProfile.BoovMoves.SetBoovMoveUnlocked(Character.kOhSpecialAbility, true);
 			HomePlayerProfile.BoovMoves.SetBoovMoveFTUEDone(Character.kOhSpecialAbility, true);
+			WinFirst("Levels/Level9");
 			HomePlayerProfile.Player.AddVirtualCurrency(5);
 		});
 		Play();
-
-		Program.Click("HUD/SpecialMoveMeter");
-		Frames(30);
-		Program.Click("CharacterMoveBuyPrompt/Button");
-		Frames(2);
-		Assert.Equal(0, HomePlayerProfile.Player.VirtualCurrency);
-		Assert.Equal(1f, Level.CurrentCharacter.SpecialMoveRatio);
+		for (int i = 0; i < 3; i++)
+			Drag(LayOut(CommonColor(), 5));
+		Assert.Equal(15f / 16f, Level.CurrentCharacter.SpecialMoveRatio);
+		Assert.False(Level.CurrentCharacter.ButtonSpecialMove.activeSelf);
+		Drag(LayOut(CommonColor(), 3));
+		Assert.True(Level.CurrentCharacter.ButtonSpecialMove.activeSelf);
 
 		UseGravityGizmo();
 
 		Assert.False(Level.PreventMatching);
 		Assert.True(Level.CurrentScore > 0);
 		Assert.Equal(1, HomePlayerProfile.Achievements.UseACharacterAbilityCounter);
+		Assert.InRange(Level.CurrentCharacter.SpecialMoveRatio, 0f, 0.99f);
+		int coins = HomePlayerProfile.Player.VirtualCurrency;
+		Program.Click("HUD/SpecialMoveMeter");
+		Frames(30);
+		Program.Click("CharacterMoveBuyPrompt/Button");
+		Frames(2);
+		Assert.Equal(coins - 5, HomePlayerProfile.Player.VirtualCurrency);
+		Assert.Equal(1f, Level.CurrentCharacter.SpecialMoveRatio);
 	}
 
 	static Boov Piece(string name)
@@ -138,7 +147,7 @@ public partial class LevelJobTests
 	[Fact]
 	public void CrossClearBlastsTheRowAndColumnOfTheTappedBoov()
 	{
-		EnterLevel("Levels/Level2", () => { HomePlayerProfile.Powerup.SetPowerUpUnlocked("CrossClear", true); HomePlayerProfile.Powerup.IncrementPowerUpCount("CrossClear", 1); });
+		EnterLevel("Levels/Level2", () => WinFirst("Levels/Level11"));
 		Play();
 		Boov[] row = LayOut(Boov.Colors.Red, 1).Concat(LayOut(Boov.Colors.Blue, 1)).Concat(LayOut(Boov.Colors.Green, 1)).ToArray();
 		for (int i = 0; i < row.Length; i++)
@@ -175,7 +184,7 @@ public partial class LevelJobTests
 	[Fact]
 	public void ANewlyUnlockedMoveIsTaughtBeforeTheGoalBanner()
 	{
-		EnterLevel("Levels/Level2", () => HomePlayerProfile.BoovMoves.SetBoovMoveUnlocked(Character.kOhSpecialAbility, true),
+		EnterLevel("Levels/Level2", () => WinFirst("Levels/Level9"),
 			() => Object.FindObjectOfType<UsingOhSpecialAbility>() != null);
 		Assert.True(Level.InTutorial);
 
@@ -187,16 +196,42 @@ public partial class LevelJobTests
 		Assert.Contains(Events(), e => e.Contains("25_use_his_ability"));
 	}
 
+	// A finger on the character carousel moved sideways by the given screen pixels, then lifted; the
+	// carousel runs on and settles.
+	static void Swipe(float pixels)
+	{
+		Vector3 at = ViewManager.Instance.Camera.WorldToScreenPoint(Object.FindObjectOfType<Carousel>().transform.position);
+		EngineHost.SetMousePosition(at);
+		EngineHost.PressMouseButton(0);
+		for (int i = 1; i <= 20; i++)
+		{
+			Frames(1);
+			EngineHost.SetMousePosition(at + new Vector3(pixels * i / 20f, 0f, 0f));
+		}
+		Frames(1);
+		EngineHost.ReleaseMouseButton(0);
+		Frames(150);
+	}
+
+	// Winning level 2 unlocks Tip with his move full; on the map a swipe on the carousel picks Tip, one
+	// back picks Oh, and Tip, picked again, plays his move.
 	[Fact]
 	public void TipsMusicalMixUpRecoloursBoovsUntilATapStopsIt()
 	{
-		EnterLevel("Levels/Level2", () =>
-		{
-			GameFlowManager.Instance.SelectedCharacter = "Tip";
-			HomePlayerProfile.BoovMoves.SetBoovMoveUnlocked(Character.kTipSpecialAbility, true);
-			HomePlayerProfile.BoovMoves.SetBoovMoveFTUEDone(Character.kTipSpecialAbility, true);
-			HomePlayerProfile.BoovMoves.SetBoovMoveRatio(Character.kTipSpecialAbility, 1f);
-		});
+		AppStart.ToMainMenu();
+		HomePlayerProfile.BoovMoves.SetBoovMoveFTUEDone(Character.kTipSpecialAbility, true);
+		Assert.Equal("Boov move unlocked: Musical Mix-Up", WinFirst("Levels/Level2")[0]);
+		Program.Click("MapScreen/Level2");
+		SelectCharacter popup = (SelectCharacter)ViewManager.Instance.CurrentView;
+		Swipe(-200f);
+		Assert.Equal("Tip", popup.Characters[popup.CurrentCharacterIndex]);
+		Swipe(200f);
+		Assert.Equal("Oh", popup.Characters[popup.CurrentCharacterIndex]);
+		Swipe(-200f);
+		UnityEngine.Random.seed = 7;
+		Program.Click("SelectCharacterPopup/PlayButton");
+		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "GoalBanner", 30f));
+		Frames(30);
 		Play();
 		Vector3 centre = Level.GameCamera.transform.position;
 		List<Boov> board = Level.Objects.OfType<Boov>().Where(b => !b.IsRainbow()).Take(15).ToList();
@@ -248,7 +283,7 @@ public partial class LevelJobTests
 	[Fact]
 	public void TheMagneticPowerUpClearsTheLinkedColourAllOverTheScreen()
 	{
-		EnterLevel("Levels/Level2", () => { HomePlayerProfile.Powerup.SetPowerUpUnlocked("MagneticPowerup", true); HomePlayerProfile.Powerup.IncrementPowerUpCount("MagneticPowerup", 1); });
+		EnterLevel("Levels/Level2", () => WinFirst("Levels/Level12"));
 		Play();
 		Boov[] boovs = LayOut(Boov.Colors.Red, 5);
 		boovs[3].transform.position = new Vector3(2f, -9f, 0f);

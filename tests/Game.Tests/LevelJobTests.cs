@@ -29,6 +29,31 @@ public partial class LevelJobTests
 		Frames(30);
 	}
 
+	// A level the player won before (the debug menu's win), entered as EnterLevel does; back on the map,
+	// the reward popups it brings are read ("title: name") and closed with Next.
+	internal static List<string> WinFirst(string path)
+	{
+		HomePlayerProfile.Progression.FirstTimeEver = false;
+		GameFlowManager.Instance.StartGameSession();
+		GameFlowManager.Instance.SelectedLevel = Resources.Load<Level>(path);
+		GameFlowManager.Instance.EnterSelectedLevel();
+		Assert.True(AppStart.RunUntil(() => GameFlowManager.Instance.CurrentState == GameFlowManager.GameFlowStates.InLevel, 30f));
+		Frames(90);
+		Level.ForceWin();
+		Assert.True(AppStart.RunUntil(() => Program.Find("LevelPassMenu/NextButton") != null, 30f));
+		Program.Click("LevelPassMenu/NextButton");
+		Assert.True(AppStart.RunUntil(() => GameFlowManager.Instance.CurrentState == GameFlowManager.GameFlowStates.InMenus, 30f));
+		List<string> rewards = new List<string>();
+		while (AppStart.RunUntil(() => AppStart.CurrentViewName() == "RewardItemPopup", 5f))
+		{
+			RewardItemPopup popup = (RewardItemPopup)ViewManager.Instance.CurrentView;
+			rewards.Add(popup.Title.text + ": " + popup.ItemName.text);
+			Program.Click("RewardItemPopup/NextButton");
+			Frames(30);
+		}
+		return rewards;
+	}
+
 	// Closes the goal banner with its Play button and waits until the board is filled and playing.
 	static void Play()
 	{
@@ -110,23 +135,16 @@ public partial class LevelJobTests
 		Assert.Equal(40, Level.Objects.Count);
 	}
 
-	// The boosters as the rewards of earlier levels leave them: the menu and every booster unlocked.
-	static void UnlockBoosters()
-	{
-		HomePlayerProfile.Boosters.SetBoosterMenuUnlocked(true);
-		foreach (string id in new[] { "ExtraMovesBooster", "ExtraTimeBooster", "SpawnRainbowsBooster", "BoovPowerBooster" })
-			HomePlayerProfile.Boosters.SetBoosterUnlocked(id, true);
-	}
-
 	[Fact]
 	public void BuyingTheMovesBoosterOnTheGoalBannerSpendsCoinsAndAddsMoves()
 	{
-		EnterLevel("Levels/Level2", () => { UnlockBoosters(); HomePlayerProfile.Player.AddVirtualCurrency(10); });
+		EnterLevel("Levels/Level2", () => { WinFirst("Levels/Level10"); HomePlayerProfile.Player.AddVirtualCurrency(10); });
+		int coins = HomePlayerProfile.Player.VirtualCurrency;
 
 		Program.Click("GoalBanner/Booster1");
 		Frames(60);
 
-		Assert.Equal(4, HomePlayerProfile.Player.VirtualCurrency);
+		Assert.Equal(coins - 6, HomePlayerProfile.Player.VirtualCurrency);
 		Assert.Equal(18, ((LimitedMoves)Level.Level.Restriction).MovesLeft);
 		Assert.Contains(Events(), e => e.Contains("\"usage.booster\""));
 	}
@@ -134,7 +152,7 @@ public partial class LevelJobTests
 	[Fact]
 	public void ABoosterWithoutEnoughCoinsOpensTheCoinStoreAndGivesNothing()
 	{
-		EnterLevel("Levels/Level2", UnlockBoosters);
+		EnterLevel("Levels/Level2", () => WinFirst("Levels/Level10"));
 
 		Program.Click("GoalBanner/Booster1");
 		Frames(5);
@@ -312,17 +330,18 @@ public partial class LevelJobTests
 	{
 		EnterLevel("Levels/Level2", () =>
 		{
-			UnlockBoosters();
-			HomePlayerProfile.BoovMoves.SetBoovMoveUnlocked(Character.kOhSpecialAbility, true);
 			HomePlayerProfile.BoovMoves.SetBoovMoveFTUEDone(Character.kOhSpecialAbility, true);
+			WinFirst("Levels/Level9");
+			WinFirst("Levels/Level10");
 			HomePlayerProfile.Player.AddVirtualCurrency(8);
 		});
 		Assert.Equal(0f, Level.CurrentCharacter.SpecialMoveRatio);
+		int coins = HomePlayerProfile.Player.VirtualCurrency;
 
 		Program.Click("GoalBanner/Booster3");
 		Play();
 
-		Assert.Equal(0, HomePlayerProfile.Player.VirtualCurrency);
+		Assert.Equal(coins - 8, HomePlayerProfile.Player.VirtualCurrency);
 		Assert.Equal(1f, Level.CurrentCharacter.SpecialMoveRatio);
 	}
 }
