@@ -252,6 +252,34 @@ public partial class LevelJobTests
 		Assert.Equal(1, HomePlayerProfile.Achievements.UseACharacterAbilityCounter);
 	}
 
+	// A returning player with levels 1 and 2 won on three stars (Smek's bundle on the device) wins level 4:
+	// six stars unlock Smek with his move full; picked on the carousel, his button starts the move.
+	[Fact]
+	public void SmeksButtonStartsHisShushStick()
+	{
+		AppStart.ToMainMenu();
+		for (int level = 1; level <= 2; level++)
+		{
+			HomePlayerProfile.Progression.SetLevelIsCompleted("Level " + level, true);
+			HomePlayerProfile.Progression.SetLevelStarRating("Level " + level, 3);
+		}
+		HomePlayerProfile.BoovMoves.SetBoovMoveFTUEDone(Character.kSmekSpecialAbility, true);
+		System.IO.File.WriteAllText(System.IO.Path.Combine(AppStart.DataFolder, "Bundlr", "masterbundles.txt"), "WheelOfSmek\n");
+		WinFirst("Levels/Level4");
+		Program.Click("MapScreen/Level2");
+		Swipe(-400f);
+		Program.Click("SelectCharacterPopup/PlayButton");
+		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "GoalBanner", 30f));
+		Frames(30);
+		Play();
+
+		Program.Click("Smek/ButtonSpecialMove");
+
+		Assert.Equal("Smek", Level.CurrentCharacter.name);
+		Assert.True(Level.CurrentCharacter.IsSpecialActivated);
+		Assert.True(Level.PreventMatching);
+	}
+
 	// Three boovs of a colour laid out in a row just above level 4's row of ice.
 	static Boov[] LayOutAboveTheIce()
 	{
