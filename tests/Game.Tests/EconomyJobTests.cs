@@ -169,7 +169,7 @@ public class EconomyJobTests
 		Assert.Equal(0, HomePlayerProfile.Player.VirtualCurrency);
 	}
 
-	// Job 27: with the feature on and its minimum level completed, the map offers the starter pack.
+	// Job 27: with the feature on and its minimum level completed, the map offers the starter pack and its text.
 	[Fact]
 	public void TheStarterPackButtonOnTheMapShowsTheOffer()
 	{
@@ -177,6 +177,7 @@ public class EconomyJobTests
 		Click("MapScreen/StarterPackButton");
 
 		Assert.Equal("GetStarterPack", AppStart.CurrentViewName());
+		Assert.Equal("Coins and power-ups to get you started", Program.Find("GetStarterPack/Description").GetComponent<tk2dTextMesh>().text);
 	}
 
 	// Buying the offer: paid by the test's own call, it gives its contents, counts the purchase and hides the map's

@@ -1,10 +1,11 @@
+using System.Linq;
 using Xunit;
 
-// Job 12: the settings menu's music and sound buttons.
+// Job 12: the settings menu's music and sound buttons, and its About showing the credits.
 public class SettingsTests
 {
 	[Fact]
-	public void MusicAndSoundButtonsTurnTheMusicOffAndMuteTheSoundsAndSaveIt()
+	public void MusicAndSoundButtonsAreSavedAndAboutShowsTheCredits()
 	{
 		AppStart.ToMainMenu();
 		AudioController audio = UnitySingleton<AudioController>.GetSingleton();
@@ -20,5 +21,11 @@ public class SettingsTests
 		Assert.True(audio.SoundMuted);
 		Assert.False(AppPersistentData.Settings.MusicOn);
 		Assert.False(AppPersistentData.Settings.SoundOn);
+
+		Program.Click("Settings/AboutButton");
+		Scenes.Run(2f);
+		string[] credits = Program.Find("About/Credits").GetComponentsInChildren<tk2dTextMesh>().Select(t => t.text).ToArray();
+		Assert.Contains("Development team", credits);
+		Assert.DoesNotContain(credits, t => t.Contains("Credits_"));
 	}
 }
