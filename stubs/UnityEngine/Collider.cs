@@ -25,6 +25,8 @@ namespace UnityEngine
 			Matrix4x4 toLocal = transform.worldToLocalMatrix;
 			Vector3 dir = toLocal.MultiplyVector(ray.direction);
 			float scale = dir.magnitude;
+			// A box scaled flat to nothing has no inverse (all zeros): the engine's ray never hits it.
+			if (scale == 0f) { distance = 0f; return false; }
 			Ray local = new Ray(toLocal.MultiplyPoint3x4(ray.origin), dir);
 			if (!new Bounds(center, size).IntersectRay(local, out distance))
 				return false;

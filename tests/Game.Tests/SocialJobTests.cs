@@ -361,18 +361,38 @@ public class SocialJobTests : IDisposable
 		Assert.DoesNotContain(Swrve.QueuedEvents, e => e.Contains("main_start_screen"));
 	}
 
-	// Job 42: the debug menu lists its sections' actions; its buttons change the profile and open
-	// the message center.
+	// A press and release where the camera shows the world point.
+	static void Tap(Camera camera, Vector3 world)
+	{
+		EngineHost.SetMousePosition(camera.WorldToScreenPoint(world));
+		EngineHost.PressMouseButton(0);
+		Wait(0.1f);
+		EngineHost.ReleaseMouseButton(0);
+		Wait(1f);
+	}
+
+	// Job 42: the debug menu lists its sections' fields; a tap on a folded header unfolds it, its
+	// sliders and buttons change the profile and open the message center, and it runs on into a
+	// level with Oh.
 	[Fact]
-	public void TheDebugMenuButtonsChangeTheProfile()
+	public void TheDebugMenuChangesTheProfileAndRunsInALevel()
 	{
 		AppStart.ToMainMenu();
+		List<string> exceptions = new List<string>();
+		Application.RegisterLogCallback((text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text); });
 		UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Debug/DebugMenu"));
 		Wait(0.5f);
 		int coins = HomePlayerProfile.Player.VirtualCurrency;
 		Assert.Null(Program.Find("DebugMenu/GeneratedMenu"));
 
 		Click("DebugMenu/DebugButton");
+		Wait(4f);
+		DebugFieldHeader[] headers = UnityEngine.Object.FindObjectsOfType<DebugFieldHeader>();
+		DebugFieldHeader global = headers.Single(h => h.LabelName.text == "Global");
+		Tap(global.UnityCamera, global.transform.position);
+		Assert.Equal(new[] { global }, headers.Where(h => h.FieldsParent.localScale.y > 0.5f));
+		DebugFieldSlider unlockLevels = UnityEngine.Object.FindObjectsOfType<DebugFieldSlider>().Single(s => s.LabelName.text == "UnlockLevels");
+		Tap(unlockLevels.UnityCamera, unlockLevels.ProgressBar.Bar.transform.TransformPoint(new Vector3(90, 0, 0)));
 		DebugFieldButton[] buttons = UnityEngine.Object.FindObjectsOfType<DebugFieldButton>();
 		Func<string, tk2dUIItem> button = name => buttons.Single(b => b.LabelName.text == name).GetComponent<tk2dUIItem>();
 		button("AddSmekCoin").SimulateClick();
@@ -380,10 +400,17 @@ public class SocialJobTests : IDisposable
 		button("ShowMessageCenter").SimulateClick();
 		Wait(0.5f);
 
+		Assert.True(HomePlayerProfile.Progression.DebugAllLevelsUnlocked);
 		Assert.Equal(coins + 50, HomePlayerProfile.Player.VirtualCurrency);
 		Assert.Contains(HomePlayerProfile.Messages.GetMessages(), m => m.Type == (int)MessageData.MessageType.LifeReceived && m.ShortText == "John Doe");
 		Assert.Equal("MessageCenterPopup", AppStart.CurrentViewName());
 		Assert.NotNull(Program.Find("MessageCenterPopup/LifeReceivedMessageButton"));
+
+		Click("MessageCenterPopup/CloseButton");
+		Click("MainMenu/PlayButton");
+		Assert.True(AppStart.RunUntil(() => LevelManager.Instance != null && LevelManager.Instance.CurrentCharacter is Oh, 30f));
+		Wait(2f);
+		Assert.Empty(exceptions);
 	}
 
 	// Facebook's answers to a friend's life request opened from a deep link; the calls made are kept.
