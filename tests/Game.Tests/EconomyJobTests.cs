@@ -321,13 +321,19 @@ public class EconomyJobTests
 		Assert.False(HomePlayerProfile.MysteryBox.MysteryBoxNeedsToBeForced);
 	}
 
-	// Job 32: a level ending at the gate (the level end's call) shows the gate on the map, starts its six-day
-	// clock and the first challenge; clicking the gate opens its popup.
+	// Jobs 9 and 32: with the wheel's bundle on the device, levels 1 to 4 won in turn each lead back to the map; level
+	// 4's win reaches the gate: shown on the map with its six-day clock and first challenge; clicking it opens its popup.
 	[Fact]
-	public void ReachingTheGateShowsItOnTheMapWithItsPopup()
+	public void WinningLevel4ReachesTheGateOnTheMapWithItsPopup()
 	{
-		ToMap();
-		ProgressionGateManager.Instance.TriggerProgressionGate("ProgressionGate_01");
+		ToMap(() => File.WriteAllText(Path.Combine(AppStart.DataFolder, "Bundlr", "masterbundles.txt"), "WheelOfSmek\n"));
+		for (int level = 1; level <= 4; level++)
+		{
+			WinLevel(level);
+			AppStart.RunUntil(() => Program.Find("LevelPassMenu/NextButton") != null, 10f);
+			Click("LevelPassMenu/NextButton");
+			Assert.True(AppStart.RunUntil(() => Program.Find("MapScreen/Level" + level) != null, 30f));
+		}
 		Click("MapScreen/ProgressionGate_01");
 
 		Assert.True(HomePlayerProfile.Progression.ProgressionGate);
