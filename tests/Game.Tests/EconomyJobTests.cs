@@ -345,6 +345,33 @@ public class EconomyJobTests
 		Assert.Contains(Swrve().QueuedEvents, e => e.StartsWith("event ") && e.Contains("ProgressionGate_01"));
 	}
 
+	// Job 32 by coins: "unlock now" in the gate popup, short of its price, opens the coin store; a pack bought there
+	// (paid by the test's own call) closes the store, pays the price and opens the gate, closing both popups.
+	[Fact]
+	public void UnlockingTheGateNowWithCoinsBoughtInTheStoreOpensIt()
+	{
+		ToMap(() =>
+		{
+			HomePlayerProfile.Progression.ProgressionGate = true;
+			HomePlayerProfile.Progression.ProgressionGateId = "ProgressionGate_01";
+			HomePlayerProfile.Progression.AddTriggeredProgressionGate("ProgressionGate_01");
+			HomePlayerProfile.Progression.ProgressionGateAutoUnlockTick = DateTime.UtcNow.AddDays(5).Ticks;
+		});
+		Click("MapScreen/ProgressionGate_01");
+		Click("ProgressionGatePopupNoFBRequest/UnlockGateNowButton");
+		Click("UnlockGateNowPopup/UnlockButton");
+		Assert.Equal("GetCoinsMenu", AppStart.CurrentViewName());
+		Assert.True(HomePlayerProfile.Progression.ProgressionGate);
+
+		InAppPurchasesManager.Instance.TestPayNextPurchase = true;
+		Click("GetCoinsMenu/Item2/BuyButton");
+		Click("IAPResultPopup/CloseButton");
+
+		Assert.False(HomePlayerProfile.Progression.ProgressionGate);
+		Assert.Equal(120 - 15, HomePlayerProfile.Player.VirtualCurrency);
+		Assert.Null(Program.Find("ProgressionGatePopupNoFBRequest/UnlockGateNowButton"));
+	}
+
 	// A gate opens by itself when the session starts after its auto-unlock time, not before.
 	[Theory]
 	[InlineData(-1, false)]

@@ -2,8 +2,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Power-ups, unlocks after a level, the inbox's extra-life button, unlocking a gate now and the view
-// stack, through the scenes the start places.
+// Power-ups, unlocks after a level, the inbox's extra-life button and the view stack, through the
+// scenes the start places.
 public class GameplayTests
 {
 	static void Tap(Vector3 screenPosition)
@@ -97,36 +97,6 @@ public class GameplayTests
 		Assert.False(HomePlayerProfile.Messages.ContainsMessage(message.Id));
 		Assert.Equal(HomePlayerProfile.Player.MaxLives, HomePlayerProfile.Player.Lives);
 		Assert.Null(Program.Find("MessageCenterPopup/ExtraLifeMessageButton"));
-	}
-
-	// Job 32: from the gate popup, "unlock now" opens the gate for its price and closes both popups;
-	// short of coins it opens the coin store and the gate stays.
-	[Fact]
-	public void UnlockingAGateNowCostsItsPriceAndOpensTheGate()
-	{
-		AppStart.ToMainMenu();
-		HomePlayerProfile.Progression.ProgressionGate = true;
-		HomePlayerProfile.Progression.ProgressionGateId = "Gate1";
-		ProgressionGatePopup gatePopup = ViewManager.Instance.ShowView("ProgressionGatePopupNoFBRequest") as ProgressionGatePopup;
-
-		gatePopup.UnlockNow();
-		Program.Click("UnlockGateNowPopup/UnlockButton");
-		Scenes.Run(1f);
-		Assert.Equal("GetCoinsMenu", ViewManager.Instance.CurrentView.Name);
-		Assert.True(HomePlayerProfile.Progression.ProgressionGate);
-
-		ViewManager.Instance.CurrentView.Close();
-		Scenes.Run(1f);
-		int coins = HomePlayerProfile.Player.VirtualCurrency;
-		HomePlayerProfile.Player.AddVirtualCurrency(20);
-		UnlockGateNowPopup unlockPopup = ViewManager.Instance.CurrentView as UnlockGateNowPopup;
-		Program.Click("UnlockGateNowPopup/UnlockButton");
-		Scenes.Run(1f);
-
-		Assert.True(unlockPopup.UnlockedGate);
-		Assert.False(HomePlayerProfile.Progression.ProgressionGate);
-		Assert.Equal(coins + 20 - 15, HomePlayerProfile.Player.VirtualCurrency);
-		Assert.Equal("MainMenu", ViewManager.Instance.CurrentView.Name);
 	}
 
 	// A popup opens over the screen, a screen hides the one below it, and closing either brings the
