@@ -242,6 +242,13 @@ public class EconomyJobTests
 		Assert.Contains(Swrve().QueuedEvents, e => e.StartsWith("event ") && e.Contains("video_ad.level"));
 	}
 
+	// A tap on the wheel button's spot: the button's item answers wherever it sits, only while it is shown.
+	static void TapWheelButton()
+	{
+		Program.Find("MapScreen/WheelOfSmekButton").GetComponentsInChildren<tk2dUIItem>(true)[0].SimulateClick();
+		AppStart.RunUntil(() => false, 1f);
+	}
+
 	// Job 29: the wheel button on the map (the wheel's bundle on the device) opens the wheel; a spin lands on the saved target slot, gives its
 	// reward and starts the cooldown.
 	[Fact]
@@ -254,7 +261,7 @@ public class EconomyJobTests
 			HomePlayerProfile.WheelOfSmek.RewardSelection = new List<string> { "Life1", "Coins50", "Coins10", "Rainbowfy1" };
 			HomePlayerProfile.WheelOfSmek.TargetSlot = 1;
 		}, "WheelOfSmek");
-		Click("MapScreen/WheelOfSmekButton");
+		TapWheelButton();
 		Assert.True(AppStart.RunUntil(() => Program.Find("WheelOfSmekManager/PlayButton") != null && WheelHUD.Instance != null, 15f));
 		AppStart.RunUntil(() => false, 3f);
 		Click("WheelOfSmekManager/PlayButton");
@@ -266,16 +273,19 @@ public class EconomyJobTests
 		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "MapScreen", 15f));
 	}
 
-	// The wheel button's other states: cooling down after a spin, locked behind the first gate, or its bundle not on the device.
+	// The wheel button's other states: cooling down after a spin, locked behind the first gate, its bundle not on the device,
+	// or hidden before the first gate (a tap on its spot does nothing).
 	[Theory]
 	[InlineData(true, true, true, "GenericPopup")]
 	[InlineData(false, false, false, "UnlockWheelOfSmekPopup")]
 	[InlineData(true, false, false, "CDN_MoreLevel")]
+	[InlineData(false, false, false, "MapScreen")]
 	public void TheWheelButtonKeepsThePlayerOutUntilTheWheelIsAvailable(bool unlocked, bool downloaded, bool spunNow, string view)
 	{
 		ToMapWithFeatures(() =>
 		{
-			HomePlayerProfile.Progression.AddTriggeredProgressionGate("ProgressionGate_01");
+			if (view != "MapScreen")
+				HomePlayerProfile.Progression.AddTriggeredProgressionGate("ProgressionGate_01");
 			if (unlocked)
 				HomePlayerProfile.WheelOfSmek.SetAsUnlocked();
 			if (downloaded)
@@ -283,10 +293,10 @@ public class EconomyJobTests
 			if (spunNow)
 				HomePlayerProfile.WheelOfSmek.SetAsUnavailable();
 		}, "WheelOfSmek");
-		Click("MapScreen/WheelOfSmekButton");
+		TapWheelButton();
 
 		Assert.Equal(view, AppStart.CurrentViewName());
-		Assert.Equal("Menus", Application.loadedLevelName);
+		Assert.Equal(GameFlowManager.GameFlowStates.InMenus, GameFlowManager.Instance.CurrentState);
 	}
 
 	// Jobs 30-31 enter a level from the map with the first character and win it (the debug menu's win).
