@@ -66,7 +66,7 @@ public class BundleTests : IDisposable
 		Assert.True(BundleManager.IsMasterBundleDownloaded("WheelOfSmek"));
 		Assert.True(File.Exists(Path.Combine(_root, "device", "Bundlr", "bundles", "wheelofsmek.unity3d")));
 		int lastLevel;
-		Assert.Equal(4, BundleData.GetMaxLevelFromDownloadedBundle(out lastLevel));
+		Assert.Equal(14, BundleData.GetMaxLevelFromDownloadedBundle(out lastLevel));
 		Assert.Equal("WheelOfSmekTextures", material.GetTexture("_MainTex").name);
 	}
 

@@ -243,6 +243,13 @@ public class EconomyJobTests
 		Assert.Contains(Swrve().QueuedEvents, e => e.StartsWith("event ") && e.Contains("video_ad.level"));
 	}
 
+	// A tap on the wheel button's spot: the button's item answers wherever it sits, only while it is shown.
+	static void TapWheelButton()
+	{
+		Program.Find("MapScreen/WheelOfSmekButton").GetComponentsInChildren<tk2dUIItem>(true)[0].SimulateClick();
+		AppStart.RunUntil(() => false, 1f);
+	}
+
 	// Job 29: the wheel button on the map (the wheel's bundle on the device) opens the wheel; a spin lands on the saved target slot, gives its
 	// reward and starts the cooldown.
 	[Fact]
@@ -256,7 +263,7 @@ public class EconomyJobTests
 		}, "WheelOfSmek");
 		LevelJobTests.WinFirst("Levels/Level5");
 		int coins = HomePlayerProfile.Player.VirtualCurrency;
-		Click("MapScreen/WheelOfSmekButton");
+		TapWheelButton();
 		Assert.True(AppStart.RunUntil(() => Program.Find("WheelOfSmekManager/PlayButton") != null && WheelHUD.Instance != null, 15f));
 		AppStart.RunUntil(() => false, 3f);
 		Click("WheelOfSmekManager/PlayButton");
@@ -268,16 +275,19 @@ public class EconomyJobTests
 		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "MapScreen", 15f));
 	}
 
-	// The wheel button's other states: cooling down after a spin, locked behind the first gate, or its bundle not on the device.
+	// The wheel button's other states: cooling down after a spin, locked behind the first gate, its bundle not on the device,
+	// or hidden before the first gate (a tap on its spot does nothing).
 	[Theory]
 	[InlineData(true, true, true, "GenericPopup")]
 	[InlineData(false, false, false, "UnlockWheelOfSmekPopup")]
 	[InlineData(true, false, false, "CDN_MoreLevel")]
+	[InlineData(false, false, false, "MapScreen")]
 	public void TheWheelButtonKeepsThePlayerOutUntilTheWheelIsAvailable(bool unlocked, bool downloaded, bool spunNow, string view)
 	{
 		ToMapWithFeatures(() =>
 		{
-			HomePlayerProfile.Progression.AddTriggeredProgressionGate("ProgressionGate_01");
+			if (view != "MapScreen")
+				HomePlayerProfile.Progression.AddTriggeredProgressionGate("ProgressionGate_01");
 			if (downloaded)
 				File.WriteAllText(Path.Combine(AppStart.DataFolder, "Bundlr", "masterbundles.txt"), "WheelOfSmek\n");
 			if (spunNow)
@@ -285,10 +295,10 @@ public class EconomyJobTests
 		}, "WheelOfSmek");
 		if (unlocked)
 			LevelJobTests.WinFirst("Levels/Level5");
-		Click("MapScreen/WheelOfSmekButton");
+		TapWheelButton();
 
 		Assert.Equal(view, AppStart.CurrentViewName());
-		Assert.Equal("Menus", Application.loadedLevelName);
+		Assert.Equal(GameFlowManager.GameFlowStates.InMenus, GameFlowManager.Instance.CurrentState);
 	}
 
 	// Jobs 30-31 enter a level from the map with the first character and win it (the debug menu's win).
@@ -325,13 +335,19 @@ public class EconomyJobTests
 		Assert.False(HomePlayerProfile.MysteryBox.MysteryBoxNeedsToBeForced);
 	}
 
-	// Job 32: a level ending at the gate (the level end's call) shows the gate on the map, starts its six-day
-	// clock and the first challenge; clicking the gate opens its popup.
+	// Jobs 9 and 32: with the wheel's bundle on the device, levels 1 to 4 won in turn each lead back to the map; level
+	// 4's win reaches the gate: shown on the map with its six-day clock and first challenge; clicking it opens its popup.
 	[Fact]
-	public void ReachingTheGateShowsItOnTheMapWithItsPopup()
+	public void WinningLevel4ReachesTheGateOnTheMapWithItsPopup()
 	{
-		ToMap();
-		ProgressionGateManager.Instance.TriggerProgressionGate("ProgressionGate_01");
+		ToMap(() => File.WriteAllText(Path.Combine(AppStart.DataFolder, "Bundlr", "masterbundles.txt"), "WheelOfSmek\n"));
+		for (int level = 1; level <= 4; level++)
+		{
+			WinLevel(level);
+			AppStart.RunUntil(() => Program.Find("LevelPassMenu/NextButton") != null, 10f);
+			Click("LevelPassMenu/NextButton");
+			Assert.True(AppStart.RunUntil(() => Program.Find("MapScreen/Level" + level) != null, 30f));
+		}
 		Click("MapScreen/ProgressionGate_01");
 
 		Assert.True(HomePlayerProfile.Progression.ProgressionGate);
@@ -341,6 +357,33 @@ public class EconomyJobTests
 		Assert.True(Program.Find("ProgressionGate_01/Gate") != null);
 		Assert.Equal("ProgressionGatePopupNoFBRequest", AppStart.CurrentViewName());
 		Assert.Contains(Swrve().QueuedEvents, e => e.StartsWith("event ") && e.Contains("ProgressionGate_01"));
+	}
+
+	// Job 32 by coins: "unlock now" in the gate popup, short of its price, opens the coin store; a pack bought there
+	// (paid by the test's own call) closes the store, pays the price and opens the gate, closing both popups.
+	[Fact]
+	public void UnlockingTheGateNowWithCoinsBoughtInTheStoreOpensIt()
+	{
+		ToMap(() =>
+		{
+			HomePlayerProfile.Progression.ProgressionGate = true;
+			HomePlayerProfile.Progression.ProgressionGateId = "ProgressionGate_01";
+			HomePlayerProfile.Progression.AddTriggeredProgressionGate("ProgressionGate_01");
+			HomePlayerProfile.Progression.ProgressionGateAutoUnlockTick = DateTime.UtcNow.AddDays(5).Ticks;
+		});
+		Click("MapScreen/ProgressionGate_01");
+		Click("ProgressionGatePopupNoFBRequest/UnlockGateNowButton");
+		Click("UnlockGateNowPopup/UnlockButton");
+		Assert.Equal("GetCoinsMenu", AppStart.CurrentViewName());
+		Assert.True(HomePlayerProfile.Progression.ProgressionGate);
+
+		InAppPurchasesManager.Instance.TestPayNextPurchase = true;
+		Click("GetCoinsMenu/Item2/BuyButton");
+		Click("IAPResultPopup/CloseButton");
+
+		Assert.False(HomePlayerProfile.Progression.ProgressionGate);
+		Assert.Equal(120 - 15, HomePlayerProfile.Player.VirtualCurrency);
+		Assert.Null(Program.Find("ProgressionGatePopupNoFBRequest/UnlockGateNowButton"));
 	}
 
 	// A gate opens by itself when the session starts after its auto-unlock time, not before.
