@@ -198,7 +198,7 @@ public partial class LevelJobTests
 
 	// A finger on the character carousel moved sideways by the given screen pixels, then lifted; the
 	// carousel runs on and settles.
-	static void Swipe(float pixels)
+	internal static void Swipe(float pixels)
 	{
 		Vector3 at = ViewManager.Instance.Camera.WorldToScreenPoint(Object.FindObjectOfType<Carousel>().transform.position);
 		EngineHost.SetMousePosition(at);

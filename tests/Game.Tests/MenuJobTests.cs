@@ -351,7 +351,8 @@ public class MenuJobTests : IDisposable
 		HomePlayerProfile.Player.RemoveLives(HomePlayerProfile.Player.Lives - lives);
 		Click("MapScreen/Level2");
 		SelectCharacter popup = (SelectCharacter)ViewManager.Instance.CurrentView;
-		popup.CurrentCharacterIndex = popup.Characters.IndexOf(character);
+		LevelJobTests.Swipe(-200f * popup.Characters.IndexOf(character));
+		Assert.Equal(character, popup.Characters[popup.CurrentCharacterIndex]);
 		Assert.Equal(character != "Tip", Program.Find("SelectCharacterPopup/PlayButton") != null);
 
 		Program.Click("SelectCharacterPopup/PlayButton");
