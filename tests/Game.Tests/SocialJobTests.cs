@@ -207,7 +207,7 @@ public class SocialJobTests : IDisposable
 		MessageData message = HomePlayerProfile.Messages.GetMessages().Single(m => m.Id == "gate");
 		Assert.Equal("Open the gate now", message.ShortText);
 		Assert.Equal("open_unlock_gate", message.ActionType);
-		ProgressionGateManager.Instance.TriggerProgressionGate("ProgressionGate_01");
+		LevelJobTests.WinFirst("Levels/Level4");
 		Click("MapScreen/TopBar/MessageCenter");
 		Click("MessageCenterPopup/SwrveInAppMessageButton");
 		Assert.Equal("UnlockGateNowPopup", AppStart.CurrentViewName());
@@ -293,7 +293,7 @@ public class SocialJobTests : IDisposable
 		Assert.Equal(HomeLocalNotificationManager.kLifeRefillNotificationId, refill.Id);
 		Assert.InRange(refill.DelaySeconds, 1, (int)(LifeSystem.Instance.NewLifeEveryXMinutes * 60 * HomePlayerProfile.Player.MaxLives));
 		Assert.Equal("Lives refilled", refill.Title);
-		ProgressionGateManager.Instance.TriggerProgressionGate("ProgressionGate_01");
+		LevelJobTests.WinFirst("Levels/Level4");
 		NotificationLocalManager.Notification gate = NotificationLocalManager.Instance.Scheduled.Single(n => n.Id == HomeLocalNotificationManager.kProgressionGateAutoUnlockNotificationId);
 		Assert.InRange(gate.DelaySeconds, 6 * 24 * 3600 - 60, 6 * 24 * 3600);
 	}
@@ -309,7 +309,7 @@ public class SocialJobTests : IDisposable
 		PlayToMap();
 
 		Click("NotificationConfirmationPopup/NoButton");
-		ProgressionGateManager.Instance.TriggerProgressionGate("ProgressionGate_01");
+		LevelJobTests.WinFirst("Levels/Level4");
 		HomeLocalNotificationManager.Instance.RecreateAllNotifications();
 
 		Assert.Equal("MapScreen", AppStart.CurrentViewName());
@@ -466,7 +466,7 @@ public class SocialJobTests : IDisposable
 		WriteABData("{" + MessageCenterOn + "}");
 		AppStart.ToMainMenu();
 		ReturningPlayer();
-		ProgressionGateManager.Instance.TriggerProgressionGate("ProgressionGate_01");
+		LevelJobTests.WinFirst("Levels/Level4");
 		HomePlayerProfile.Instance.SaveAllOnline();
 		AppStart.Restart();
 		StartWith(() =>
