@@ -360,7 +360,8 @@ public class EconomyJobTests
 	}
 
 	// Job 32 by coins: "unlock now" in the gate popup, short of its price, opens the coin store; a pack bought there
-	// (paid by the test's own call) closes the store, pays the price and opens the gate, closing both popups.
+	// (paid by the test's own call) closes the store, pays the price and opens the gate, closing both popups; level 5
+	// is then played from the map.
 	[Fact]
 	public void UnlockingTheGateNowWithCoinsBoughtInTheStoreOpensIt()
 	{
@@ -370,6 +371,7 @@ public class EconomyJobTests
 			HomePlayerProfile.Progression.ProgressionGateId = "ProgressionGate_01";
 			HomePlayerProfile.Progression.AddTriggeredProgressionGate("ProgressionGate_01");
 			HomePlayerProfile.Progression.ProgressionGateAutoUnlockTick = DateTime.UtcNow.AddDays(5).Ticks;
+			File.WriteAllText(Path.Combine(AppStart.DataFolder, "Bundlr", "masterbundles.txt"), "WheelOfSmek\n");
 		});
 		Click("MapScreen/ProgressionGate_01");
 		Click("ProgressionGatePopupNoFBRequest/UnlockGateNowButton");
@@ -384,6 +386,8 @@ public class EconomyJobTests
 		Assert.False(HomePlayerProfile.Progression.ProgressionGate);
 		Assert.Equal(120 - 15, HomePlayerProfile.Player.VirtualCurrency);
 		Assert.Null(Program.Find("ProgressionGatePopupNoFBRequest/UnlockGateNowButton"));
+		Click("MapScreen/Level5");
+		Assert.Equal("SelectCharacterPopup", AppStart.CurrentViewName());
 	}
 
 	// A gate opens by itself when the session starts after its auto-unlock time, not before.
@@ -431,7 +435,8 @@ public class EconomyJobTests
 	}
 
 	// Job 32 by challenges: the second challenge, due since yesterday, opens in the gate popup; its challenge popup
-	// plays it, and winning its level opens the gate.
+	// plays it, and winning its level opens the gate. Back on the map, once the car has left the island (its animation's
+	// event, the engine's part), the map takes taps again and level 5 is played.
 	[Fact]
 	public void WinningTheSecondChallengeOpensTheGate()
 	{
@@ -443,6 +448,7 @@ public class EconomyJobTests
 			HomePlayerProfile.Progression.ProgressionGateAutoUnlockTick = DateTime.UtcNow.AddDays(5).Ticks;
 			HomePlayerProfile.Progression.SetSlushiousChallenge("Challenge1", true, DateTime.UtcNow.AddDays(-1).Ticks, true, true);
 			HomePlayerProfile.Progression.SetSlushiousChallenge("Challenge2", false, DateTime.UtcNow.AddHours(-1).Ticks, false, false);
+			File.WriteAllText(Path.Combine(AppStart.DataFolder, "Bundlr", "masterbundles.txt"), "WheelOfSmek\n");
 		});
 		Click("MapScreen/ProgressionGate_01");
 		Assert.True(HomePlayerProfile.Progression.IsSlushiousChallengeUnlocked("Challenge2"));
@@ -459,5 +465,14 @@ public class EconomyJobTests
 		Assert.False(HomePlayerProfile.Progression.ProgressionGate);
 		Assert.True(ProgressionGateManager.Instance.LastGateUnlockedWithSlushious);
 		Assert.Contains(Swrve().QueuedEvents, e => e.StartsWith("event ") && e.Contains("ProgressionGate_01") && e.Contains("unlock"));
+		Assert.True(AppStart.RunUntil(() => Program.Find("LevelPassSlushiousMenu/NextButton") != null, 10f));
+		Click("LevelPassSlushiousMenu/NextButton");
+		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "NewWorldUnlockedPopup", 30f));
+		Click("NewWorldUnlockedPopup/CloseButton");
+		AppStart.RunUntil(() => false, 1f);
+		Program.Find("ProgressionGate_01/CarLeaving").GetComponent<LevelIslandCarLeaving>().EndReveal();
+		Assert.True(AppStart.RunUntil(() => !MapScreen.Instance.Blocker.enabled, 10f));
+		Click("MapScreen/Level5");
+		Assert.Equal("SelectCharacterPopup", AppStart.CurrentViewName());
 	}
 }
