@@ -298,8 +298,8 @@ public class SocialJobTests : IDisposable
 		Assert.InRange(gate.DelaySeconds, 6 * 24 * 3600 - 60, 6 * 24 * 3600);
 	}
 
-	// A refused permission is kept: nothing is scheduled then or when the notifications are made
-	// again at the next start.
+	// A refused permission is kept: nothing is scheduled then, when level 4's win reaches the gate
+	// (its popup shows, not the permission's), or when the notifications are made again.
 	[Fact]
 	public void ARefusedNotificationPermissionSchedulesNothing()
 	{
@@ -312,7 +312,7 @@ public class SocialJobTests : IDisposable
 		LevelJobTests.WinFirst("Levels/Level4");
 		HomeLocalNotificationManager.Instance.RecreateAllNotifications();
 
-		Assert.Equal("MapScreen", AppStart.CurrentViewName());
+		Assert.Equal("ProgressionGatePopupNoFBRequest", AppStart.CurrentViewName());
 		Assert.Empty(NotificationLocalManager.Instance.Scheduled);
 		Assert.False(AppPersistentData.Permissions.MustAskNotificationPermission(AppPersistentDataPages.PagePermissions.NotificationPermission.LifeRefill));
 	}
