@@ -261,7 +261,7 @@ public class EconomyJobTests
 			HomePlayerProfile.WheelOfSmek.RewardSelection = new List<string> { "Life1", "Coins50", "Coins10", "Rainbowfy1" };
 			HomePlayerProfile.WheelOfSmek.TargetSlot = 1;
 		}, "WheelOfSmek");
-		LevelJobTests.WinFirst("Levels/Level5");
+		Assert.Contains("Wheel unlocked: Wheel of Smek", LevelJobTests.WinFirst("Levels/Level5"));
 		int coins = HomePlayerProfile.Player.VirtualCurrency;
 		TapWheelButton();
 		Assert.True(AppStart.RunUntil(() => Program.Find("WheelOfSmekManager/PlayButton") != null && WheelHUD.Instance != null, 15f));
@@ -326,7 +326,7 @@ public class EconomyJobTests
 				HomePlayerProfile.Progression.SetLevelIsCompleted("Level " + level, true);
 		});
 		if (unlocked)
-			LevelJobTests.WinFirst("Levels/Level4");
+			Assert.Contains("Mystery box unlocked: Mystery box", LevelJobTests.WinFirst("Levels/Level4"));
 		int coins = HomePlayerProfile.Player.VirtualCurrency;
 		WinLevel(2);
 

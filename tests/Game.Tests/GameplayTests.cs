@@ -22,7 +22,7 @@ public class GameplayTests
 	public void RainbowfyTurnsTheTappedBubbleIntoARainbowCoolsDownAndIsRecharged()
 	{
 		AppStart.ToMainMenu();
-		LevelJobTests.WinFirst("Levels/Level8");
+		Assert.Contains("Power-up unlocked: Rainbowfy", LevelJobTests.WinFirst("Levels/Level8"));
 		GameFlowManager.Instance.SelectedLevel = Resources.Load<Level>("Levels/Level2");
 		GameFlowManager.Instance.EnterSelectedLevel();
 		AppStart.RunUntil(() => AppStart.CurrentViewName() == "GoalBanner", 30f);

@@ -184,7 +184,7 @@ public partial class LevelJobTests
 	[Fact]
 	public void ANewlyUnlockedMoveIsTaughtBeforeTheGoalBanner()
 	{
-		EnterLevel("Levels/Level2", () => WinFirst("Levels/Level9"),
+		EnterLevel("Levels/Level2", () => Assert.Contains("Boov move unlocked: Gravity Gizmo", WinFirst("Levels/Level9")),
 			() => Object.FindObjectOfType<UsingOhSpecialAbility>() != null);
 		Assert.True(Level.InTutorial);
 

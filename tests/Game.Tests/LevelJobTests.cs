@@ -155,7 +155,7 @@ public partial class LevelJobTests
 	[Fact]
 	public void ABoosterWithoutEnoughCoinsOpensTheCoinStoreAndGivesNothing()
 	{
-		EnterLevel("Levels/Level2", () => WinFirst("Levels/Level10"));
+		EnterLevel("Levels/Level2", () => Assert.Contains("Booster unlocked: Extra moves", WinFirst("Levels/Level10")));
 
 		Program.Click("GoalBanner/Booster1");
 		Frames(5);
