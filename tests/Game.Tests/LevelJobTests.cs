@@ -266,7 +266,8 @@ public partial class LevelJobTests
 	[Fact]
 	public void ContinuingAfterALossBuysTimeAndGivesTheLifeBack()
 	{
-		EnterLevel("Levels/Level1", () => HomePlayerProfile.Player.AddVirtualCurrency(10));
+		// One life short of full, so that a life given back that was never taken would show.
+		EnterLevel("Levels/Level1", () => { HomePlayerProfile.Player.AddVirtualCurrency(10); HomePlayerProfile.Player.RemoveLives(1); });
 		int lives = HomePlayerProfile.Player.Lives;
 		LoseLevel1();
 
