@@ -51,6 +51,12 @@ public static class AppStart
 		return condition();
 	}
 
+	/// <summary>The device already holds the WheelOfSmek bundle (levels 4 to 14 and the wheel).</summary>
+	public static void WheelOfSmekBundleOnDevice()
+	{
+		File.WriteAllText(Path.Combine(DataFolder, "Bundlr", "masterbundles.txt"), "WheelOfSmek\n");
+	}
+
 	/// <summary>The name of the view on top, or null.</summary>
 	public static string CurrentViewName()
 	{

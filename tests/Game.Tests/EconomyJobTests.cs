@@ -257,7 +257,7 @@ public class EconomyJobTests
 	{
 		ToMapWithFeatures(() =>
 		{
-			File.WriteAllText(Path.Combine(AppStart.DataFolder, "Bundlr", "masterbundles.txt"), "WheelOfSmek\n");
+			AppStart.WheelOfSmekBundleOnDevice();
 			HomePlayerProfile.WheelOfSmek.RewardSelection = new List<string> { "Life1", "Coins50", "Coins10", "Rainbowfy1" };
 			HomePlayerProfile.WheelOfSmek.TargetSlot = 1;
 		}, "WheelOfSmek");
@@ -289,7 +289,7 @@ public class EconomyJobTests
 			if (view != "MapScreen")
 				HomePlayerProfile.Progression.AddTriggeredProgressionGate("ProgressionGate_01");
 			if (downloaded)
-				File.WriteAllText(Path.Combine(AppStart.DataFolder, "Bundlr", "masterbundles.txt"), "WheelOfSmek\n");
+				AppStart.WheelOfSmekBundleOnDevice();
 			if (spunNow)
 				HomePlayerProfile.WheelOfSmek.SetAsUnavailable();
 		}, "WheelOfSmek");
@@ -340,7 +340,7 @@ public class EconomyJobTests
 	[Fact]
 	public void WinningLevel4ReachesTheGateOnTheMapWithItsPopup()
 	{
-		ToMap(() => File.WriteAllText(Path.Combine(AppStart.DataFolder, "Bundlr", "masterbundles.txt"), "WheelOfSmek\n"));
+		ToMap(AppStart.WheelOfSmekBundleOnDevice);
 		for (int level = 1; level <= 4; level++)
 		{
 			WinLevel(level);
@@ -367,11 +367,8 @@ public class EconomyJobTests
 	{
 		ToMap(() =>
 		{
-			HomePlayerProfile.Progression.ProgressionGate = true;
-			HomePlayerProfile.Progression.ProgressionGateId = "ProgressionGate_01";
-			HomePlayerProfile.Progression.AddTriggeredProgressionGate("ProgressionGate_01");
-			HomePlayerProfile.Progression.ProgressionGateAutoUnlockTick = DateTime.UtcNow.AddDays(5).Ticks;
-			File.WriteAllText(Path.Combine(AppStart.DataFolder, "Bundlr", "masterbundles.txt"), "WheelOfSmek\n");
+			AtTheGate(5);
+			AppStart.WheelOfSmekBundleOnDevice();
 		});
 		Click("MapScreen/ProgressionGate_01");
 		Click("ProgressionGatePopupNoFBRequest/UnlockGateNowButton");
@@ -390,6 +387,15 @@ public class EconomyJobTests
 		Assert.Equal("SelectCharacterPopup", AppStart.CurrentViewName());
 	}
 
+	// A returning player stopped at the first gate, which opens by itself in the given days.
+	static void AtTheGate(int daysLeft)
+	{
+		HomePlayerProfile.Progression.ProgressionGate = true;
+		HomePlayerProfile.Progression.ProgressionGateId = "ProgressionGate_01";
+		HomePlayerProfile.Progression.AddTriggeredProgressionGate("ProgressionGate_01");
+		HomePlayerProfile.Progression.ProgressionGateAutoUnlockTick = DateTime.UtcNow.AddDays(daysLeft).Ticks;
+	}
+
 	// A gate opens by itself when the session starts after its auto-unlock time, not before.
 	[Theory]
 	[InlineData(-1, false)]
@@ -398,10 +404,7 @@ public class EconomyJobTests
 	{
 		ToMap(() =>
 		{
-			HomePlayerProfile.Progression.ProgressionGate = true;
-			HomePlayerProfile.Progression.ProgressionGateId = "ProgressionGate_01";
-			HomePlayerProfile.Progression.AddTriggeredProgressionGate("ProgressionGate_01");
-			HomePlayerProfile.Progression.ProgressionGateAutoUnlockTick = DateTime.UtcNow.AddDays(daysLeft).Ticks;
+			AtTheGate(daysLeft);
 		});
 
 		Assert.Equal(stillClosed, HomePlayerProfile.Progression.ProgressionGate);
@@ -442,13 +445,10 @@ public class EconomyJobTests
 	{
 		ToMap(() =>
 		{
-			HomePlayerProfile.Progression.ProgressionGate = true;
-			HomePlayerProfile.Progression.ProgressionGateId = "ProgressionGate_01";
-			HomePlayerProfile.Progression.AddTriggeredProgressionGate("ProgressionGate_01");
-			HomePlayerProfile.Progression.ProgressionGateAutoUnlockTick = DateTime.UtcNow.AddDays(5).Ticks;
+			AtTheGate(5);
 			HomePlayerProfile.Progression.SetSlushiousChallenge("Challenge1", true, DateTime.UtcNow.AddDays(-1).Ticks, true, true);
 			HomePlayerProfile.Progression.SetSlushiousChallenge("Challenge2", false, DateTime.UtcNow.AddHours(-1).Ticks, false, false);
-			File.WriteAllText(Path.Combine(AppStart.DataFolder, "Bundlr", "masterbundles.txt"), "WheelOfSmek\n");
+			AppStart.WheelOfSmekBundleOnDevice();
 		});
 		Click("MapScreen/ProgressionGate_01");
 		Assert.True(HomePlayerProfile.Progression.IsSlushiousChallengeUnlocked("Challenge2"));

@@ -264,7 +264,7 @@ public partial class LevelJobTests
 			HomePlayerProfile.Progression.SetLevelStarRating("Level " + level, 3);
 		}
 		HomePlayerProfile.BoovMoves.SetBoovMoveFTUEDone(Character.kSmekSpecialAbility, true);
-		System.IO.File.WriteAllText(System.IO.Path.Combine(AppStart.DataFolder, "Bundlr", "masterbundles.txt"), "WheelOfSmek\n");
+		AppStart.WheelOfSmekBundleOnDevice();
 		WinFirst("Levels/Level4");
 		Program.Click("MapScreen/Level2");
 		Swipe(-400f);
