@@ -3,6 +3,7 @@
 // answer through the test hooks below.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Facebook;
 using UnityEngine;
 
@@ -13,7 +14,8 @@ public static class FB
 	public static string UserId { get; private set; }
 	public static string AccessToken { get; private set; }
 
-	// Test hook: when set, answers each call ("login <scope>", "api <METHOD> <query>",
+	// Test hook: when set, answers each call ("login <scope>", "api <METHOD> <query>" followed by
+	// " key=value" for each form field,
 	// "apprequest <message>", "apprequest <message> object <object id>" for an Open Graph
 	// object, "deeplink"); a null answer keeps the stand-in's own.
 	public static Func<string, FBResult> TestAnswer;
@@ -60,7 +62,8 @@ public static class FB
 
 	public static void API(string query, HttpMethod method, FacebookDelegate callback = null, Dictionary<string, string> formData = null)
 	{
-		Answer("api " + method + " " + query, NotAvailable(), callback);
+		string fields = formData == null ? string.Empty : string.Concat(formData.Select(field => " " + field.Key + "=" + field.Value));
+		Answer("api " + method + " " + query + fields, NotAvailable(), callback);
 	}
 
 	public static void AppRequest(string message, OGActionType actionType, string objectId, string[] to, string data = "", string title = "", FacebookDelegate callback = null)

@@ -1,5 +1,5 @@
 // Stands in for UnityEngine.AndroidJavaObject, AndroidJavaClass and AndroidJavaRunnable: there is no Java
-// side, so calls do nothing and every Java object asked for is null.
+// side, so calls do nothing and every Java object asked for is null. Each class asked for is logged.
 using System;
 
 namespace UnityEngine
@@ -16,6 +16,6 @@ namespace UnityEngine
 
 	public class AndroidJavaClass : AndroidJavaObject
 	{
-		public AndroidJavaClass(string className) { }
+		public AndroidJavaClass(string className) { Debug.Log("AndroidJavaClass: " + className); }
 	}
 }

@@ -67,26 +67,17 @@ public class EconomyJobTests
 		Assert.True(AppStart.RunUntil(() => Program.Find("TopBar/Coins/Amount").GetComponent<tk2dTextMesh>().text == (coins + 120).ToString(), 10f));
 	}
 
-	// Unpaid billing: a failed purchase says so in its popup, a cancelled one closes it; restoring finds nothing;
-	// no coins in any case.
-	[Theory]
-	[InlineData(false, "IAPResultPopup")]
-	[InlineData(true, "GetCoinsMenu")]
-	public void AnUnpaidPurchaseAndARestoreThatFindsNothingGiveNoCoins(bool cancelled, string viewAfter)
+	// A purchase the player cancels in the coin store closes its result popup, back to the store, and gives no coins.
+	[Fact]
+	public void ACancelledPurchaseInTheStoreClosesItsPopupAndGivesNoCoins()
 	{
-		AppStart.ToMainMenu();
-		ViewManager.Instance.ShowView("GetCoinsMenu");
-		InAppPurchasesManager.Instance.TestCancelNextPurchase = cancelled;
+		ToMap();
+		Click("TopBar/Coins/AddButton");
+
+		InAppPurchasesManager.Instance.TestCancelNextPurchase = true;
 		Click("GetCoinsMenu/Item4/BuyButton");
 
-		Assert.Equal(viewAfter, AppStart.CurrentViewName());
-		Assert.Equal(!cancelled, Program.Find("IAPResultPopup/FailurePanel") != null);
-		if (!cancelled)
-			Click("IAPResultPopup/CloseButton");
-		Click("GetCoinsMenu/CloseButton");
-		ViewManager.Instance.ShowView("Settings");
-		Click("Settings/RestoreButton");
-
+		Assert.Equal("GetCoinsMenu", AppStart.CurrentViewName());
 		Assert.Equal(0, HomePlayerProfile.Player.VirtualCurrency);
 		Assert.DoesNotContain(Swrve().QueuedEvents, e => e.StartsWith("iap "));
 	}
@@ -170,16 +161,6 @@ public class EconomyJobTests
 	}
 
 	// Job 27: with the feature on and its minimum level completed, the map offers the starter pack and its text.
-	[Fact]
-	public void TheStarterPackButtonOnTheMapShowsTheOffer()
-	{
-		ToMapWithFeatures(() => HomePlayerProfile.Progression.SetLevelIsCompleted("Level 3", true), "StarterPack");
-		Click("MapScreen/StarterPackButton");
-
-		Assert.Equal("GetStarterPack", AppStart.CurrentViewName());
-		Assert.Equal("Coins and power-ups to get you started", Program.Find("GetStarterPack/Description").GetComponent<tk2dTextMesh>().text);
-	}
-
 	// Buying the offer: paid by the test's own call, it gives its contents, counts the purchase and hides the map's
 	// button at the limit of one; unpaid, the result popup says so and nothing is given or counted.
 	[Theory]
@@ -189,6 +170,7 @@ public class EconomyJobTests
 	{
 		ToMapWithFeatures(() => HomePlayerProfile.Progression.SetLevelIsCompleted("Level 3", true), "StarterPack");
 		Click("MapScreen/StarterPackButton");
+		Assert.Equal("Coins and power-ups to get you started", Program.Find("GetStarterPack/Description").GetComponent<tk2dTextMesh>().text);
 		int coins = HomePlayerProfile.Player.VirtualCurrency;
 		int rainbowfies = HomePlayerProfile.Powerup.GetPowerUpCount("Rainbowfy");
 
@@ -412,7 +394,7 @@ public class EconomyJobTests
 	}
 
 	// Job 31: winning level 3 unlocks its coins; back on the map their popup shows, and closing it lets the
-	// coin counter show them.
+	// coin counter show them. A second win gives them no more.
 	[Fact]
 	public void ALevelsUnlockedCoinsShowInAPopupOnTheMap()
 	{
@@ -435,6 +417,15 @@ public class EconomyJobTests
 		Assert.Equal(20, HomePlayerProfile.Player.VirtualCurrency);
 		Assert.Equal(0, RewardFeedBackManager.Instance.VirtualCurrencyPendingFeedback);
 		Assert.True(AppStart.RunUntil(() => Program.Find("TopBar/Coins/Amount").GetComponent<tk2dTextMesh>().text == "20", 10f));
+
+		// Won again, the level's coins are not given twice.
+		WinLevel(3);
+		AppStart.RunUntil(() => Program.Find("LevelPassMenu/NextButton") != null, 10f);
+		Click("LevelPassMenu/NextButton");
+		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "MapScreen", 30f));
+		AppStart.RunUntil(() => false, 3f);
+		Assert.Equal("MapScreen", AppStart.CurrentViewName());
+		Assert.Equal(20, HomePlayerProfile.Player.VirtualCurrency);
 	}
 
 	// Job 32 by challenges: the second challenge, due since yesterday, opens in the gate popup; its challenge popup

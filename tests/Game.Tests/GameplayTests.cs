@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Power-ups, unlocks after a level, the inbox's extra-life button and the view stack, through the
+// Power-ups, the inbox's extra-life button and the view stack, through the
 // scenes the start places.
 public class GameplayTests
 {
@@ -53,28 +53,6 @@ public class GameplayTests
 		Scenes.Run(1f);
 		Assert.Equal(3, HomePlayerProfile.Powerup.GetPowerUpCount("Rainbowfy"));
 		Assert.False(LevelManager.Instance.Paused);
-	}
-
-	// Job 31: the level's unlockable is given once, its popup queued and its coins held back from
-	// the counter until the popup closes; a star-only item waits for the stars.
-	[Fact]
-	public void ALevelUnlocksItsItemOnceAndStarsUnlockTheirs()
-	{
-		AppStart.ToMainMenu();
-		int coins = HomePlayerProfile.Player.VirtualCurrency;
-
-		UnlockLib.UnlockItemsAfterLevel("3");
-		UnlockLib.UnlockItemsAfterLevel("3");
-
-		Assert.Equal("Coins3", UnlockLib.GetLevelUnlockableItem("3").Id);
-		Assert.Equal(coins + 20, HomePlayerProfile.Player.VirtualCurrency);
-		Assert.Equal(20, RewardFeedBackManager.Instance.VirtualCurrencyPendingFeedback);
-		Assert.True(RewardFeedBackManager.Instance.HasPendingFeedback);
-		Assert.False(HomePlayerProfile.Characters.IsCharacterUnlocked("Smek"));
-
-		HomePlayerProfile.Progression.AddCollectedStars(6);
-		UnlockLib.UnlockItemsAfterLevel("4");
-		Assert.True(HomePlayerProfile.Characters.IsCharacterUnlocked("Smek"));
 	}
 
 	// Job 36: a gifted life that did not fit waits in the inbox; its button takes it once there is

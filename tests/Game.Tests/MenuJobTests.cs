@@ -50,8 +50,8 @@ public class MenuJobTests : IDisposable
 		Assert.DoesNotContain(_log, line => line.StartsWith("Exception"));
 	}
 
-	// Job 3: the helper is made once at start, outlives the scene loads and re-applies the mode when the
-	// app comes back (there is no Java side here, so the calls themselves do nothing).
+	// Job 3: the helper is made once at start and outlives the scene loads; the app coming back to the front
+	// (resumed or focused) re-applies the mode through the Android player, going away does not.
 	[Fact]
 	public void ImmersiveModeIsKeptAcrossScenesAndReappliedOnResume()
 	{
@@ -59,12 +59,16 @@ public class MenuJobTests : IDisposable
 		SellariaImmersionModeForAndroid helper = SellariaImmersionModeForAndroid.Instance;
 		Click("MapScreen/Level2");
 		Click("SelectCharacterPopup/PlayButton", 3f);
+		_log.Clear();
+		EngineHost.SendToAll("OnApplicationPause", true);
+		EngineHost.SendToAll("OnApplicationFocus", false);
 		EngineHost.SendToAll("OnApplicationPause", false);
 		EngineHost.SendToAll("OnApplicationFocus", true);
 
 		Assert.Equal("Main", Application.loadedLevelName);
 		Assert.True(helper != null && helper == SellariaImmersionModeForAndroid.Instance);
 		Assert.Single(UnityEngine.Object.FindObjectsOfType<SellariaImmersionModeForAndroid>());
+		Assert.Equal(2, _log.FindAll(line => line == "AndroidJavaClass: com.unity3d.player.UnityPlayer").Count);
 		AssertNoException();
 	}
 

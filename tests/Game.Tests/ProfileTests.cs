@@ -147,24 +147,4 @@ public class ProfileTests : IDisposable
 
         Assert.True(HomePlayerProfile.Instance.PendingLoadedProfileHasSchemaConflicts);
     }
-
-    // Job 12, and job 4's profile loading: the music turned off in the settings is still off when
-    // the app starts again, and the main menu loads the same profile from the device.
-    [Fact]
-    public void MusicTurnedOffInTheSettingsStaysOffAfterARestart()
-    {
-        AppStart.ToMainMenu();
-        Assert.True(AppStart.RunUntil(() => AppPersistentData.General.LatestProfile == "Local", 10f));
-        ViewManager.Instance.ShowView("Settings");
-        Scenes.Run(1f);
-        Program.Click("Settings/MusicButton");
-        Scenes.Run(0.1f);
-
-        AppStart.Restart();
-        Scenes.Start();
-        Assert.True(AppStart.RunUntil(() => HomePlayerProfile.Stats.SessionCount == 2, 30f));
-
-        Assert.False(AppPersistentData.Settings.MusicOn);
-        Assert.True(AppPersistentData.Settings.SoundOn);
-    }
 }

@@ -1,7 +1,7 @@
 using System.Linq;
 using Xunit;
 
-// Job 12: the settings menu's music and sound buttons, and its About showing the credits.
+// Job 12: the settings menu's music and sound buttons, still off after a restart, and its About showing the credits.
 public class SettingsTests
 {
 	[Fact]
@@ -27,5 +27,11 @@ public class SettingsTests
 		string[] credits = Program.Find("About/Credits").GetComponentsInChildren<tk2dTextMesh>().Select(t => t.text).ToArray();
 		Assert.Contains("Development team", credits);
 		Assert.DoesNotContain(credits, t => t.Contains("Credits_"));
+
+		AppStart.Restart();
+		Scenes.Start();
+		Assert.True(AppStart.RunUntil(() => HomePlayerProfile.Stats.SessionCount == 2, 30f));
+		Assert.False(AppPersistentData.Settings.MusicOn);
+		Assert.False(AppPersistentData.Settings.SoundOn);
 	}
 }

@@ -572,7 +572,7 @@ public class SocialJobTests : IDisposable
 		ServerCommandManager.Instance.PostOpenGraphHighscoreToWall(1500, "Level 1", (ok, _) => success = ok);
 
 		Assert.Equal(posted, success);
-		Assert.Equal(posted, calls.Contains("api POST me/homebooviepop:new_highscore"));
+		Assert.Equal(posted, calls.Exists(call => call.StartsWith("api POST") && call.Contains(" highscore_number=1500") && call.Contains(" highscore_level=Level 1")));
 		Assert.Equal(status != "granted", calls.Contains("login publish_actions"));
 	}
 }
