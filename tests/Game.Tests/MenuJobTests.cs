@@ -60,15 +60,17 @@ public class MenuJobTests : IDisposable
 		Click("MapScreen/Level2");
 		Click("SelectCharacterPopup/PlayButton", 3f);
 		_log.Clear();
+		Func<int> reapplied = () => _log.FindAll(line => line == "AndroidJavaClass: com.unity3d.player.UnityPlayer").Count;
 		EngineHost.SendToAll("OnApplicationPause", true);
 		EngineHost.SendToAll("OnApplicationFocus", false);
+		Assert.Equal(0, reapplied());
 		EngineHost.SendToAll("OnApplicationPause", false);
 		EngineHost.SendToAll("OnApplicationFocus", true);
 
 		Assert.Equal("Main", Application.loadedLevelName);
 		Assert.True(helper != null && helper == SellariaImmersionModeForAndroid.Instance);
 		Assert.Single(UnityEngine.Object.FindObjectsOfType<SellariaImmersionModeForAndroid>());
-		Assert.Equal(2, _log.FindAll(line => line == "AndroidJavaClass: com.unity3d.player.UnityPlayer").Count);
+		Assert.Equal(2, reapplied());
 		AssertNoException();
 	}
 
