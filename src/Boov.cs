@@ -875,9 +875,9 @@ public class Boov : LevelObject
                     BoovCustomVFX boovCustomVFXFoomping = FxFoomping.Fx.GetComponent<BoovCustomVFX>();
 
                     // The effect grows for each adjacent Bomb-power boov; with no bomb neighbours,
-                    // bombScale stays 0.
+                    // it keeps the plain BombRadius.
                     float numberOfCoarupts = 0;
-                    float bombScale = 0;
+                    float bombScale = FXHelper.Instance.BombRadius;
 
                     foreach (var lvlObj in LevelManager.Instance.Objects)
                     {

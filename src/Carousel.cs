@@ -17,8 +17,7 @@ public class Carousel : MonoBehaviour
 	private const float _kNormalLockingSpeedRatio = 0.000000001f;
 	private const float _kSlowLockingSpeedRatio = 0.01f;
 	/// <summary>
-	/// Holds at most five samples; when full, only slot 0 is overwritten, so the others keep their
-	/// earliest values.
+	/// Holds at most five samples, the latest frames: when full, the oldest is dropped.
 	/// </summary>
 	private List<FrameDeltaInfo> _touchLastDeltas = new List<FrameDeltaInfo>(5);
 	/// <summary>
@@ -267,14 +266,10 @@ public class Carousel : MonoBehaviour
 	{
 		if (this._touchLastDeltas.Count == 5)
 		{
-			// Replaces only the first sample; the average then mixes this new delta with four
-			// older ones.
-			this._touchLastDeltas[0] = new FrameDeltaInfo(deltaX, Time.deltaTime);
+			// Drops the oldest sample, so the average is over the last five frames.
+			this._touchLastDeltas.RemoveAt(0);
 		}
-		else
-		{
-			this._touchLastDeltas.Add(new FrameDeltaInfo(deltaX, Time.deltaTime));
-		}
+		this._touchLastDeltas.Add(new FrameDeltaInfo(deltaX, Time.deltaTime));
 	}
 
 	/// <summary>

@@ -1432,7 +1432,6 @@ public class LevelManager : MonoBehaviour
         _activeGoalIndex = 0;
 
         _lastLowestBombCounter = int.MaxValue;
-        IsRestarting = false;
 
         // Restores the physics solver iteration counts that OnLevelEnd lowers to 1 for the win
         // sequence.
@@ -2059,6 +2058,7 @@ public class LevelManager : MonoBehaviour
             // The mystery box may spawn unless it was already grabbed and this is a restart.
             _mysteryBoxCanBeSpawned = (!MysteryBoxGrabbed || !IsRestarting) && HomePlayerProfile.MysteryBox.IsMysteryBoxUnlocked;
         }
+        IsRestarting = false;
     }
 
     private IEnumerator ShowGoalBannerAndCharacter()
@@ -2211,7 +2211,7 @@ public class LevelManager : MonoBehaviour
                         _obstacleMatches[name] = 0;
                     }
 
-                    if (instantiatedLevelObjects[i] is Bomb)
+                    if (instantiatedLevelObjects[i] is Bomb && (instantiatedLevelObjects[i] as Bomb).IsBomb())
                     {
                         _bombs.Add(instantiatedLevelObjects[i] as Bomb);
                     }
@@ -2219,10 +2219,6 @@ public class LevelManager : MonoBehaviour
                     Switch switchObj = instantiatedLevelObjects[i] as Switch;
                     if (switchObj != null)
                     {
-                        if (switchObj.IsBomb())
-                        {
-                            _bombs.Add(switchObj);
-                        }
                         if (switchObj.RandomColor)
                         {
                             switchObj.SetOriginalColor(GetNextColor());

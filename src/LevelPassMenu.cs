@@ -354,7 +354,7 @@ public class LevelPassMenu : View
 
 					if(!AppPersistentData.General.IsAgeMinor)
 					{
-						StartCoroutine( ShowShareButton( false ) );
+						StartCoroutine( ShowShareButton( true ) );
 					}
                	}
 			}
@@ -391,7 +391,7 @@ public class LevelPassMenu : View
 			}
 			else
 			{
-				HighscoreButton.SetActive( false );
+				HighscoreButton.SetActive( true );
 				_buttonVisible = true;
 			}
 

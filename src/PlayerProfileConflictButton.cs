@@ -27,7 +27,7 @@ public class PlayerProfileConflictButton : MonoBehaviour
 			if (!this.Body.activeSelf)
 			{
 				this.Body.SetActive(true);
-				// The same call runs on both show and hide, so it is made once per state change.
+				// Called once per state change: activated on show, deactivated on hide.
 				MapScreen.Instance.ActivateSpecialButton(MapScreen.SpecialButtonsIndex.ProfileConflict);
 			}
 			this._cachedBodyTransform.localScale = Vector3.Scale(this._originalBodyScale, new Vector3(num, num, 1f));
@@ -35,7 +35,7 @@ public class PlayerProfileConflictButton : MonoBehaviour
 		else if (this.Body.activeSelf)
 		{
 			this.Body.SetActive(false);
-			MapScreen.Instance.ActivateSpecialButton(MapScreen.SpecialButtonsIndex.ProfileConflict);
+			MapScreen.Instance.DeactivateSpecialButton(MapScreen.SpecialButtonsIndex.ProfileConflict);
 		}
 		// The collider follows visibility, so hidden buttons cannot be clicked.
 		this._cachedCollider.enabled = this.Body.activeSelf;

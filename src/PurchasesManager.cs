@@ -354,8 +354,8 @@ public class PurchasesManager : MonoBehaviour {
 				HomePlayerProfile.Powerup.IncrementPowerUpCount("MagneticPowerup", value);
 				break;
 			case PurchasablesData.PurchasableItemType.UnlockProgressionGate:
-				ProgressionGateManager.Instance.UnlockCurrentProgressionGate();
 				AnalyticsService.Instance.LogEvent(new GateUnlocked(HomePlayerProfile.Progression.ProgressionGateId, GateUnlocked.Vias.PayingFee));
+				ProgressionGateManager.Instance.UnlockCurrentProgressionGate();
 				break;
 			case PurchasablesData.PurchasableItemType.CharacterMoveRefill:
 				LevelManager.Instance.CurrentCharacter.RefillSpecialMove();

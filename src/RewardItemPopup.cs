@@ -60,6 +60,7 @@ public class RewardItemPopup : View
         _name = name;
         _description = description;
         _isMysteryBox = isMysteryBox;
+        _alreadyClicked = false;
 
         // A mystery box is always treated as a gift.
         _isGift = isGift || isMysteryBox;

@@ -210,6 +210,9 @@ public class RewardSystemLib : MonoBehaviour
             case GivableItem.Type.TipBoovMove:
                 HomePlayerProfile.BoovMoves.SetBoovMoveRatio("MusicalMixUp", 1);
                 break;
+            case GivableItem.Type.SmekBoovMove:
+                HomePlayerProfile.BoovMoves.SetBoovMoveRatio("ShushStick", 1);
+                break;
             case GivableItem.Type.WheelOfSmekSpin:
                 HomePlayerProfile.WheelOfSmek.SetAsAvailable();
                 break;

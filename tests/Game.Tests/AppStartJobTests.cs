@@ -17,7 +17,8 @@ public class AppStartJobTests
 
 	// Job 2: on a device set to the regional splash (as the debug menu's UseQuadelioSplash sets it),
 	// the start shows the splash, which leads on after its time, or a tap, to the main menu, or to
-	// the disclaimer on a device that has not seen it (offline, the splash choice is not looked up).
+	// the disclaimer on a device that has not seen it (offline, the splash choice is not looked up),
+	// whose OK leads on to the main menu.
 	[Theory]
 	[InlineData(true, false, "MainMenu")]
 	[InlineData(false, true, "IAPDisclaimer")]
@@ -39,5 +40,15 @@ public class AppStartJobTests
 		if (tap)
 			Program.Click("SplashScreenQuadelio");
 		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == next, tap ? 0.1f : 5f));
+		if (disclaimerSeen)
+			return;
+
+		// The disclaimer stays up on Back; OK marks it seen and goes on to the main menu.
+		EngineHost.PressKey(KeyCode.Escape);
+		Scenes.Run(0.5f);
+		Assert.Equal("IAPDisclaimer", AppStart.CurrentViewName());
+		Program.Click("IAPDisclaimer/OkButton");
+		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "MainMenu", 1f));
+		Assert.True(AppPersistentData.General.IAPDisclaimerHasBeenSeen);
 	}
 }

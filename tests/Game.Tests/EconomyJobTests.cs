@@ -364,6 +364,7 @@ public class EconomyJobTests
 
 		Assert.False(HomePlayerProfile.Progression.ProgressionGate);
 		Assert.Equal(120 - 15, HomePlayerProfile.Player.VirtualCurrency);
+		Assert.Contains(Swrve().QueuedEvents, e => e.Contains("gameplay.gate.unlocked.ProgressionGate_01"));
 		Assert.Null(Program.Find("ProgressionGatePopupNoFBRequest/UnlockGateNowButton"));
 		Click("MapScreen/Level5");
 		Assert.Equal("SelectCharacterPopup", AppStart.CurrentViewName());

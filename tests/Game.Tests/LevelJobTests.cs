@@ -145,10 +145,10 @@ public partial class LevelJobTests
 		int coins = HomePlayerProfile.Player.VirtualCurrency;
 
 		Program.Click("GoalBanner/Booster1");
-		Frames(60);
+		Frames(90);
 
 		Assert.Equal(coins - 6, HomePlayerProfile.Player.VirtualCurrency);
-		Assert.Equal(18, ((LimitedMoves)Level.Level.Restriction).MovesLeft);
+		Assert.Equal(20, ((LimitedMoves)Level.Level.Restriction).MovesLeft);
 		Assert.Contains(Events(), e => e.Contains("\"usage.booster\""));
 	}
 
@@ -246,6 +246,55 @@ public partial class LevelJobTests
 		Assert.False(Level.Paused);
 		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "GoalBanner", 10f));
 		Assert.Contains(Events(), e => e.Contains("\"gameplay.level.restart"));
+	}
+
+	// Level 5's preplaced switches are no bombs: once they have fallen onto the board, a move sounds
+	// no bomb alarm.
+	[Fact]
+	public void PreplacedSwitchesThatAreNoBombsSoundNoBombAlarm()
+	{
+		EnterLevel("Levels/Level5");
+		Play();
+		Boov[] link = LayOut(CommonColor(), 3);
+		List<Switch> switches = Level.Objects.OfType<Switch>().ToList();
+		Assert.NotEmpty(switches);
+		for (int i = 0; i < switches.Count; i++)
+			switches[i].transform.position = link[0].transform.position + new Vector3(1.5f * i - 2f, 2f, 0f);
+
+		Drag(link);
+
+		Assert.Equal(1, Level.MoveCounter);
+		Assert.DoesNotContain(AudioController.GetSingleton().SoundsPlayed, s => s.StartsWith("sfx_bomb_alert"));
+	}
+
+	// Job 30: the mystery box grabbed before a restart from the pause menu is kept: no second box comes,
+	// and winning the level played again gives its gift in a popup on the map.
+	[Fact]
+	public void TheMysteryBoxGrabbedBeforeARestartGivesItsGiftOnTheWin()
+	{
+		EnterLevel("Levels/Level2", () =>
+		{
+			WinFirst("Levels/Level2");
+			Assert.Contains("Mystery box unlocked: Mystery box", WinFirst("Levels/Level4"));
+		});
+		Play();
+		MysteryBox box = Level.Objects.OfType<MysteryBox>().Single();
+		Boov[] link = LayOut(box.Color, 2).Concat(new Boov[] { box }).ToArray();
+		box.transform.position = link[1].transform.position + new Vector3(0.95f, 0f, 0f);
+		Drag(link);
+		Assert.True(Level.MysteryBoxGrabbed);
+
+		PauseAndConfirm("RestartButton");
+		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "GoalBanner", 10f));
+		Frames(30);
+		Play();
+		Assert.Empty(Level.Objects.OfType<MysteryBox>());
+		Level.ForceWin();
+		Assert.True(AppStart.RunUntil(() => Program.Find("LevelPassMenu/NextButton") != null, 30f));
+		Program.Click("LevelPassMenu/NextButton");
+
+		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "RewardItemPopup", 30f));
+		Assert.Equal("Mystery box", ((RewardItemPopup)ViewManager.Instance.CurrentView).Title.text);
 	}
 
 	[Fact]

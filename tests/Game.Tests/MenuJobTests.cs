@@ -370,6 +370,35 @@ public class MenuJobTests : IDisposable
 		AssertNoException();
 	}
 
+	// Job 10: a swipe that moves, then holds still before the finger lifts, leaves the carousel on the
+	// item under the finger: it does not fly on past it.
+	[Fact]
+	public void ASwipeHeldStillBeforeReleaseStopsOnTheItemUnderTheFinger()
+	{
+		ToMap();
+		Click("MapScreen/Level2");
+		Carousel carousel = ((SelectCharacter)ViewManager.Instance.CurrentView).Carousel;
+		Vector3 at = ViewManager.Instance.Camera.WorldToScreenPoint(carousel.transform.position);
+		EngineHost.SetMousePosition(at);
+		EngineHost.PressMouseButton(0);
+		for (int i = 1; i <= 14; i++)
+		{
+			EngineHost.Frame(1f / 30f);
+			EngineHost.SetMousePosition(at + new Vector3(-200f * Mathf.Min(i, 4) / 4f, 0f, 0f));
+		}
+		EngineHost.ReleaseMouseButton(0);
+		float tip = -carousel.Items[1].CachedTransform.localPosition.x;
+		float farthest = 0f;
+		for (int i = 0; i < 30; i++)
+		{
+			EngineHost.Frame(1f / 30f);
+			farthest = Mathf.Max(farthest, Mathf.Abs(carousel.ItemContainer.transform.localPosition.x - tip));
+		}
+
+		Assert.Equal(1, carousel.SelectedIndex);
+		Assert.True(farthest < 0.01f, farthest.ToString());
+	}
+
 	// Job 11: the corner menu opens the settings, calls the exchange and goes home to the main menu.
 	[Fact]
 	public void TheCornerMenuOpensTheSettingsTheExchangeAndGoesHome()

@@ -545,15 +545,22 @@ public class SocialJobTests : IDisposable
 		Assert.Equal(1, me.Rank);
 	}
 
-	// Job 34: sharing a high score posts it when publishing is granted or the login grants it,
-	// and fails when the player refuses.
+	// Job 34: a guest who wins level 1 with a new best score sees the share and Facebook buttons on the
+	// pass menu; sharing signs in, then posts the score when publishing is granted or the login grants
+	// it, and fails when the player refuses.
 	[Theory]
 	[InlineData("granted", null, true)]
 	[InlineData("declined", null, true)]
 	[InlineData("declined", "cancelled", false)]
-	public void SharingAHighScorePostsItOnlyWithPublishPermission(string status, string loginError, bool posted)
+	public void SharingANewBestScorePostsItOnlyWithPublishPermission(string status, string loginError, bool posted)
 	{
 		AppStart.ToMainMenu();
+		PlayToMap();
+		WinLevel1();
+		Assert.True(AppStart.RunUntil(() => Program.Find("LevelPassMenu/ShareButton") != null, 15f));
+		// Once the win animation is over, the animator's controller brings Oh back to his stand.
+		LevelManager.Instance.CurrentCharacter.GetComponentInChildren<Animator>().Play("Oh_Stand");
+		Assert.True(AppStart.RunUntil(() => Program.Find("LevelPassMenu/HighscoreBanner/HighscoreButton") != null, 15f));
 		FB.TestLogIn("me", "token");
 		List<string> calls = new List<string>();
 		FB.TestAnswer = call =>
@@ -567,12 +574,12 @@ public class SocialJobTests : IDisposable
 				return new FBResult("{\"id\": \"5\"}");
 			return null;
 		};
-		bool? success = null;
 
-		ServerCommandManager.Instance.PostOpenGraphHighscoreToWall(1500, "Level 1", (ok, _) => success = ok);
+		Click("LevelPassMenu/ShareButton");
+		Wait(2f);
 
-		Assert.Equal(posted, success);
-		Assert.Equal(posted, calls.Exists(call => call.StartsWith("api POST") && call.Contains(" highscore_number=1500") && call.Contains(" highscore_level=Level 1")));
+		Assert.Equal(posted, calls.Exists(call => call.StartsWith("api POST") && call.Contains(" highscore_number=" + LevelManager.Instance.CurrentScore) && call.Contains(" highscore_level=Level 1")));
 		Assert.Equal(status != "granted", calls.Contains("login publish_actions"));
+		Assert.Equal(posted ? "High score shared" : "Share high score", Text("LevelPassMenu/ShareText"));
 	}
 }
