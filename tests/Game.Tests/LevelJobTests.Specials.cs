@@ -397,15 +397,22 @@ public partial class LevelJobTests
 		Assert.True(beside.gameObject.activeSelf);
 	}
 
+	// A link of three in a row one place above a piece, centred over it.
+	static Boov[] LayOutAbove(Vector3 piece)
+	{
+		Boov[] link = LayOut(CommonColor(), 3);
+		for (int i = 0; i < link.Length; i++)
+			link[i].transform.position = piece + new Vector3(-0.95f + i * 0.95f, 0.95f, 0f);
+		return link;
+	}
+
 	[Fact]
 	public void ALinkBesideABabyFreesItToTheGoalAndFreeingItWinsLevel8()
 	{
 		EnterLevel("Levels/Level8");
 		Play();
 		BoovBaby baby = Level.Objects.OfType<BoovBaby>().Single();
-		Boov[] link = LayOut(CommonColor(), 3);
-		for (int i = 0; i < link.Length; i++)
-			link[i].transform.position = baby.transform.position + new Vector3(-0.95f + i * 0.95f, 0.95f, 0f);
+		Boov[] link = LayOutAbove(baby.transform.position);
 
 		Drag(link);
 
@@ -423,9 +430,7 @@ public partial class LevelJobTests
 		Gorg gorg = Level.Objects.OfType<Gorg>().Single();
 		for (int move = 0; move < 2; move++)
 		{
-			Boov[] link = LayOut(CommonColor(), 3);
-			for (int i = 0; i < link.Length; i++)
-				link[i].transform.position = gorg.transform.position + new Vector3(-0.95f + i * 0.95f, 0.95f, 0f);
+			Boov[] link = LayOutAbove(gorg.transform.position);
 			Drag(link);
 			Frames(30);
 			Assert.Equal(1 - move, gorg.CachedDamageable.HP);
@@ -467,9 +472,7 @@ public partial class LevelJobTests
 		List<BoovBaby> babies = Level.Objects.OfType<BoovBaby>().ToList();
 		Assert.Equal(2, babies.Count);
 		babies[0].transform.position = new Vector3(0f, -9f, 0f);
-		Boov[] link = LayOut(CommonColor(), 3);
-		for (int i = 0; i < link.Length; i++)
-			link[i].transform.position = babies[0].transform.position + new Vector3(-0.95f + i * 0.95f, 0.95f, 0f);
+		Boov[] link = LayOutAbove(babies[0].transform.position);
 
 		Drag(link);
 
@@ -523,9 +526,7 @@ public partial class LevelJobTests
 		Play();
 		Gorg gorg = Level.Objects.OfType<Gorg>().Single();
 		Vector3 start = gorg.transform.position;
-		Boov[] link = LayOut(CommonColor(), 3);
-		for (int i = 0; i < link.Length; i++)
-			link[i].transform.position = start + new Vector3(-0.95f + i * 0.95f, 0.95f, 0f);
+		Boov[] link = LayOutAbove(start);
 
 		Drag(link);
 
