@@ -17,6 +17,7 @@ namespace Async
 		private class TaskImpl : IDisposable, AsyncFeedback, Task
 		{
 			private Job _job;
+			private bool _started;
 
 			public TaskImpl(Job job)
 			{
@@ -48,6 +49,7 @@ namespace Async
                 // The job receives only a narrow completer, not the task itself, so it can report
                 // progress and outcome but cannot change anything else.
                 TaskCompleter completer = new TaskCompleterImpl(this);
+                this._started = true;
                 var routine = this._job.Execute(completer);
                 return RoutineExecutor.StartRoutine(routine);
             }
@@ -93,7 +95,7 @@ namespace Async
             private IEnumerator WaitForStartRoutine()
             {
                 // Polls once per frame.
-                while (this.State == TaskState.Created)
+                while (!this._started && this.State == TaskState.Created)
                     yield return null;
             }
 
