@@ -9,8 +9,8 @@ using MirrorsPlayer;
 /// </summary>
 public class AvatarImageManager : MonoBehaviour
 {
-	private const string ATLAS_PATH = "/Temp/AvatarImageManager/Atlas.png";
-	private const string REPOSITORY_PATH = "/Temp/AvatarImageManager/Repository.json";
+	private const string ATLAS_PATH = "Temp/AvatarImageManager/Atlas.png";
+	private const string REPOSITORY_PATH = "Temp/AvatarImageManager/Repository.json";
 
 	#region Singleton
 	private static AvatarImageManager sInstance;
