@@ -22,6 +22,8 @@ public class BlurController : MonoBehaviour {
     
     private List<MeshRenderer>	 				_meshListToUpdate = new List<MeshRenderer>();
     
+    private RenderTexture _screenShot;
+    
     public static BlurController Instance
     {
 		get {return _instance;}
@@ -57,6 +59,12 @@ public class BlurController : MonoBehaviour {
 	void OnDestroy()
 	{
 		_instance = null;
+		if(_screenShot != null)
+		{
+			_screenShot.Release();
+			Destroy(_screenShot);
+			_screenShot = null;
+		}
 	}
     
     void Update()
@@ -109,8 +117,14 @@ public class BlurController : MonoBehaviour {
     {
 		//We take the right aspect ratio given the camera settings in addition to the screen ratio (takes it from the matte camera)
         Vector2 screen = GetCameraScale();
-        // A new render texture is made for every popup and never released here.
+        // The previous snapshot is released before a new render texture is made for this popup.
+        if(_screenShot != null)
+        {
+            _screenShot.Release();
+            Destroy(_screenShot);
+        }
         RenderTexture screenShot = new RenderTexture((int)screen.x, (int)screen.y, 0);
+        _screenShot = screenShot;
         _targetUnityCamera.targetTexture = screenShot;
         // The blur is on only for this one render, so the live camera stays sharp.
         _cachedBlur.enabled = true;

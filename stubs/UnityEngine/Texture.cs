@@ -69,5 +69,10 @@ namespace UnityEngine
 		}
 
 		public int depth { get; set; }
+
+		/// <summary>Nothing is drawn, so there is no GPU memory to free.</summary>
+		public void Release()
+		{
+		}
 	}
 }
