@@ -441,7 +441,7 @@ public class BoovVFX : MonoBehaviour
 			{
 				// Removing the Explosion bit after one second releases its rows and may fire the
 				// end callback; return skips the stale positions.
-				SetNewAdditiveEffect((int)VFX.Explosion, false);
+				SetNewAdditiveEffect((int)VFX.Explosion, false, _onEffectEnded);
 				return;
 			}
 
@@ -531,7 +531,7 @@ public class BoovVFX : MonoBehaviour
 			// Lasts the pop time plus the largest start delay, 1.1 * 1.3 = 1.43 seconds.
 			if (_deltaTimeCurrent > TweakerPopTime * (1.0f + TweakerPopDelayRatio))
 			{
-				SetNewAdditiveEffect((int)VFX.BubblePop, false);
+				SetNewAdditiveEffect((int)VFX.BubblePop, false, _onEffectEnded);
 				return;
 			}
 			
