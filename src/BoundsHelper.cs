@@ -28,7 +28,7 @@ public class BoundsHelper
 			Bounds bounds = sprite.GetBounds();
 			// Only the centre is moved to world space; the size keeps the sprite's local scale and
 			// rotation.
-			bounds.center = sprite.transform.localToWorldMatrix * bounds.center;
+			bounds.center = sprite.transform.localToWorldMatrix.MultiplyPoint(bounds.center);
 			result.Encapsulate(bounds);
 		}
 		return result;
