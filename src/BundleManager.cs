@@ -598,8 +598,8 @@ public class BundleManager : MonoBehaviour {
 	/// <param name="bundleName">Bundle name.</param>
 	private IEnumerator _DownloadBundle_Priv(string bundleName)
 	{
-		if(!MasterBundleList.Contains(bundleName)) yield break;
-		if(_localDeviceProvider == null) yield break;
+		if(!MasterBundleList.Contains(bundleName)) { _Lock(false, null); yield break; }
+		if(_localDeviceProvider == null) { _Lock(false, null); yield break; }
 		string[] BundleList = _localDeviceProvider.GetDownloadedMasterBundle ();
 
 		bool alreadyDownloaded = false;
@@ -612,7 +612,11 @@ public class BundleManager : MonoBehaviour {
 					yield break;
 			}
 		}
+		var callback = _callback;
+		_callback = null;
 		ForceBundleUpdate (new string[]{bundleName});
+		while(_lock) yield return null; //wait for the update coroutine to end
+		_callback = callback;
 		_Lock(false, null); //reset the lock
 		
 		yield break;
@@ -650,6 +654,8 @@ public class BundleManager : MonoBehaviour {
 			{
 				error = true;
 				SetStatus(BundlesStatus.FailedToContactCDN);
+				if(_localDeviceProvider != null)
+					ListAlreadyDownloadedMasterBundle = _localDeviceProvider.GetDownloadedMasterBundle ();
 			}
 			else
 				content = hs_post.text;
@@ -675,8 +681,8 @@ public class BundleManager : MonoBehaviour {
 			_provider = builder.Build();
 		}
 
-		// When the server request fails, ListAlreadyDownloadedMasterBundle is still null, so
-		// SetBundleLoaded_Priv ends at once with FinishedUpdating and no material data.
+		// When the server request fails, the master bundles already recorded on the device are
+		// applied, as in the offline path.
 		if(error || string.IsNullOrEmpty(content)) //if there is an error comming from the HTTP download
 			SetBundleLoaded_Priv(ListAlreadyDownloadedMasterBundle);
 		else
@@ -691,9 +697,10 @@ public class BundleManager : MonoBehaviour {
 				SetBundleLoaded_Priv((MasterBundleList == null || MasterBundleList.Count == 0) ? null : MasterBundleList.ToArray());
 			}
 		}
-		// On the success path the lock is released here while the update coroutine started by
-		// ForceBundleUpdate is still running.
-		_lock = false;
+		// On the success path the lock is released by SetBundleLoaded_Priv when the update
+		// coroutine started by ForceBundleUpdate ends.
+		if(error || string.IsNullOrEmpty(content))
+			_lock = false;
 		yield break;
 	}
 

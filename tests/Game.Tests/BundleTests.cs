@@ -68,6 +68,19 @@ public class BundleTests : IDisposable
 		int lastLevel;
 		Assert.Equal(14, BundleData.GetMaxLevelFromDownloadedBundle(out lastLevel));
 		Assert.Equal("WheelOfSmekTextures", material.GetTexture("_MainTex").name);
+
+		// The next start can't reach the server: the bundle on the device still textures the levels.
+		EngineHost.Reset();
+		Environment.SetEnvironmentVariable("BUNDLE_SERVER_PATH", new Uri(Path.Combine(_root, "nowhere")).AbsoluteUri);
+		new GameObject("PlayerProfile").AddComponent<HomePlayerProfile>();
+		material = Resources.Load<GameObject>(level4.ObstaclePacks[0].Path).GetComponentInChildren<MeshRenderer>().sharedMaterial;
+		BundleManager.SetStatus(Status.Initing);
+		_statuses.Clear();
+		RunUntilUpdated();
+		BundleManager.UpdateAllLoadedMaterial();
+
+		Assert.Equal(new[] { Status.ValidatingDatabase, Status.FailedToContactCDN, Status.FinishedUpdating }, _statuses);
+		Assert.Equal("WheelOfSmekTextures", material.GetTexture("_MainTex").name);
 	}
 
 	[Fact]
