@@ -215,7 +215,7 @@ namespace Bundlr.Dictionary
 			string[] parameters = serialized.Split('|');
 			
 			string name = parameters[0];
-			int size = Int32.Parse(parameters[1]);
+			long size = Int64.Parse(parameters[1]);
 			var bundle = new BundleDescriptionImpl(name, size);
 			return bundle;
 		}
