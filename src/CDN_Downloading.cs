@@ -28,6 +28,7 @@ public class CDN_Downloading : View
 
     protected override void OnShow()
     {
+        _disableCallback = false;
         if (BundleManager.GetStatus() != BundleManager.BundlesStatus.NeedDownloading)
         {
             // Nothing to download: close right away and ignore later status events.
