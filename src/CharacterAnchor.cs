@@ -35,6 +35,7 @@ public class CharacterAnchor : MonoBehaviour
 		{
 			return;
 		}
+		this._cachedCameraTransform = this.UnityCamera.transform;
 		// Pins the anchor to the viewport's bottom-right corner at depth 350, plus Offset.
 		Vector3 position = this.UnityCamera.ViewportToWorldPoint(new Vector3(1f, 0f, 350f));
 		position.x += this.Offset.x;
