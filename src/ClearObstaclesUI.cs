@@ -45,9 +45,8 @@ public class ClearObstaclesUI : GoalUI
 
     public override float GetHeight()
     {
-        // A default Bounds is centred at the origin, so the result also spans from the origin to
-        // both renderers, not just their own union.
-        Bounds allBounds = new Bounds();
+        // Starts from the icon's bounds, so the result spans only the union of both renderers.
+        Bounds allBounds = CachedIconRenderer.bounds;
     	allBounds.Encapsulate(CachedIconRenderer.bounds);
         allBounds.Encapsulate(CachedCompletionTextMeshRenderer.bounds);
     	return allBounds.extents.y * 2;
