@@ -227,7 +227,7 @@ public abstract class CoinStore : View
 		List<CoinStoreItemInfos> validItemInfos = new List<CoinStoreItemInfos>();
 
 		// remove elements without purchasable or item
-		for (int validIndex = 0; validIndex < infos.Count; validIndex++)
+		for (int validIndex = 0; validIndex < infos.Count && validIndex < StoreItemUIs.Count; validIndex++)
 		{
 			if (infos[validIndex].Purchasable != null && infos[validIndex].Purchasable.Item != null)
 				validItemInfos.Add(infos[validIndex]);
