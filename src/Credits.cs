@@ -51,9 +51,8 @@ public class Credits : MonoBehaviour
 
     void OnDisable()
     {
-        // StopCoroutine with a fresh iterator does not stop the running one; disabling the
-        // behaviour is what ends it.
-        StopCoroutine(ShowCredits());
+        // Disabling the behaviour alone does not end a running roll, so every roll is stopped here.
+        StopAllCoroutines();
         // Every visible line goes back to the pool so the roll restarts empty on the next enable.
         while (_activeGameObjects.Count > 0)
         {

@@ -40,6 +40,12 @@ namespace UnityEngine
 			Coroutines.Stop(this, null, routine);
 		}
 
+		/// <summary>Stops every coroutine of this behaviour.</summary>
+		public void StopAllCoroutines()
+		{
+			Coroutines.StopAll(this);
+		}
+
 		public void Invoke(string methodName, float time)
 		{
 			EngineHost.AddInvoke(this, methodName, time, -1f);
