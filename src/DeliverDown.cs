@@ -15,6 +15,12 @@ public class DeliverDown : LevelObject
 		LevelManager.Instance.OnMovePlayed -= OnMovePlayed;
 	}
 
+	public override void OnDestroy()
+	{
+		base.OnDestroy();
+		Destroy();
+	}
+
 	private void Update()
 	{
 		_timer += Time.deltaTime;
