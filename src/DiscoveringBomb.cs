@@ -179,11 +179,11 @@ public class DiscoveringBomb : FTUESequenceBase
                     _latestSelected = null;
                     _currentObj = null;
 
-					// Refreshes candidates after release; when the selection was cleared, the
-					// first green piece is marked again as the hint.
+					// Refreshes candidates after release; when the selection was cleared in part
+					// one, the first green piece is marked again as the hint.
 					_boovCandidateFinder.UpdateRotatingCandidates<Boov>(_boovs, _selectedObjs, true);
 
-					if (resetIndicator) _firstPartBoovs[0].IsCandidateRotating = true; 
+					if (resetIndicator && _firstPart) _firstPartBoovs[0].IsCandidateRotating = true; 
                 }
 
                 break;
