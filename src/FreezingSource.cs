@@ -177,12 +177,18 @@ public class FreezingSource : LevelObject
 		
 		// Hands master duty to the first remaining source so spreading goes on; with no sources
 		// left nothing is subscribed.
-		if (_isMaster && _sources.Count > 0)
+		if (_isMaster)
 		{
 			_isMaster = false;
-			LevelManager.Instance.OnMovePlayed -= SpreadFreeze;
+			if (LevelManager.Instance != null)
+			{
+				LevelManager.Instance.OnMovePlayed -= SpreadFreeze;
+			}
 			
-			_sources[0].RegisterAsMaster();
+			if (_sources.Count > 0)
+			{
+				_sources[0].RegisterAsMaster();
+			}
 		}
 		
 		base.OnDestroy();
