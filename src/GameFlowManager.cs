@@ -570,6 +570,7 @@ public class GameFlowManager : MonoBehaviour
                     _resolveConflictsWithOnlineOnReset = false;
                     HomePlayerProfile.Instance.ResolveConflicts(HomePlayerProfile.ConflictResolution.Online);
                 }
+                _resolveConflictsWithOnlineOnReset = false;
             }
 
             // The wheel scene leaves with the GoingUp transition over one second; others use the
