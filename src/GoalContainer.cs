@@ -27,6 +27,7 @@ public class GoalContainer : MonoBehaviour
 
     private Level _level;
     private bool _isFullFormat = true;
+    private float? _basePadding;
 
     private tk2dTextMesh _cachedScoreLabelText;
     private float _originalScoreScaling;
@@ -221,6 +222,12 @@ public class GoalContainer : MonoBehaviour
         float totalGoalsWidth = 0;
         float currentTransformX = 0;
 
+        if (_basePadding == null)
+        {
+            _basePadding = Padding;
+        }
+        Padding = _basePadding.Value;
+
         _goalUIs.Clear();
 
         GoalUI goalUI = null;
@@ -252,8 +259,8 @@ public class GoalContainer : MonoBehaviour
             newBackgroundDimensionsX = GetContainerWidth();
 
             // When the container is wider than the goals, the extra width is split evenly across
-            // the gaps. For example, 40 extra units with 3 goals adds 10 to each gap. Padding is a
-            // field, so this grows it for every later rebuild.
+            // the gaps. For example, 40 extra units with 3 goals adds 10 to each gap. Padding is
+            // restored to its original value at the start of every rebuild.
             if (newBackgroundDimensionsX > totalGoalsWidth)
             {
                 Padding += (newBackgroundDimensionsX - totalGoalsWidth) / (_goalUIs.Count + 1);
