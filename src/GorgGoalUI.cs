@@ -74,7 +74,7 @@ public class GorgGoalUI : GoalUI
 
     public override float GetHeight()
     {
-        Bounds allBounds = new Bounds();
+        Bounds allBounds = CachedIconRenderer.bounds;
         allBounds.Encapsulate(CachedIconRenderer.bounds);
         allBounds.Encapsulate(CachedCompletionTextMeshRenderer.bounds);
         return allBounds.extents.y * 2;
