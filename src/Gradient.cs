@@ -8,11 +8,11 @@ public abstract class BaseGradient : MonoBehaviour {
 	public Color StartColor = new Color(1,1,1,1);
 	public Color EndColor = new Color(1,1,1,1);
 	
-	tk2dClippedSprite _sprite;
+	tk2dBaseSprite _sprite;
 	Mesh _mesh;
 	
 	void Start () {
-		_sprite = GetComponent<tk2dClippedSprite>();
+		_sprite = GetComponent<tk2dBaseSprite>();
 		_mesh = GetComponent<MeshFilter>().sharedMesh;
 		UpdateGradient();
 	}
@@ -80,5 +80,5 @@ public abstract class BaseGradient : MonoBehaviour {
 [RequireComponent(typeof(tk2dClippedSprite))]
 public class ClippedSpriteGradient : BaseGradient {}
 	
-[RequireComponent(typeof(SpriteGradient))]
+[RequireComponent(typeof(tk2dSprite))]
 public class SpriteGradient : BaseGradient {}
