@@ -54,7 +54,7 @@ public class InGamePrompter : MonoBehaviour
         // A queued prompt cuts the current one short: it is hidden as soon as anything waits
         // behind it. When the queue is non-empty _currentPrompt is never null, because queuing
         // only happens while a prompt is current.
-        if ((_currentPrompt != null && _currentPromptShownTime > _currentPrompt.ShowTime) || _promptQueue.Count > 0)
+        if ((_currentPrompt != null && _currentPrompt.ShowTime >= 0 && _currentPromptShownTime > _currentPrompt.ShowTime) || _promptQueue.Count > 0)
         {
             _currentPrompt.Hide();
         }
