@@ -106,7 +106,7 @@ public class LevelPassSlushiousMenu : View
 		SlushIcon toActivateAtEnd = null;
 
 		// Only challenges 1 and 2 are handled. For any other number both ratios stay 0 and
-		// toActivateAtEnd stays null, so ActivateSlush at the end of the fill throws.
+		// toActivateAtEnd stays null, so no icon is activated at the end of the fill.
 		if (reachedSlushious == 1) {
 			startRatio = 0f;
 			destinationRatio = 0.5f;
@@ -133,7 +133,9 @@ public class LevelPassSlushiousMenu : View
 			SetMissionBarClip( currentRatio );
 		}
 
-		ActivateSlush( toActivateAtEnd, true );
+		if (toActivateAtEnd != null) {
+			ActivateSlush( toActivateAtEnd, true );
+		}
 
      	NextButton.SetActive( true );
 	}
