@@ -55,16 +55,17 @@ public class Loading : MonoBehaviour
     // skipping the whole fade.
     _elapsed += Mathf.Clamp(Time.unscaledDeltaTime, 0, Time.maximumDeltaTime);
 
-    // On completion the callback runs on every later Update until a new transition begins, because
-    // neither the elapsed time nor the delegate is reset. A fade-out deactivates the object, which
-    // stops further Updates.
+    // On completion the callback runs once and the delegate is then cleared. A fade-out deactivates
+    // the object, which stops further Updates.
     if (_elapsed >= _duration)
     {
       LoadingAnimationRatio = FadingIn ? 1.0f : 0.0f;
 
       if (_onAnimationFinishedDelegate != null)
       {
-        _onAnimationFinishedDelegate();
+        Action onFinished = _onAnimationFinishedDelegate;
+        _onAnimationFinishedDelegate = null;
+        onFinished();
       }
 
       if (!FadingIn)
@@ -124,8 +125,8 @@ public class Loading : MonoBehaviour
     LoadingAnimationRatio = 1.0f;
 
     SetAlpha(1);
-    // FinishLoading does not replace the delegate, so the onStarted callback from StartLoading is
-    // called again when the fade-out ends.
+    // FinishLoading does not replace the delegate, so an onStarted callback from StartLoading that
+    // has not yet run is called when the fade-out ends.
     SetAnimatorsLoadingCompletionParameter(outTransition, true);
     
     FadingIn = false;
