@@ -120,6 +120,8 @@ public class MapScreen : View
     private bool _dontShowLastLevelInfo = false;
 
     private bool _hasAskedForLivesNotification = false;
+
+    private bool _friendIconsShown = false;
     
     private bool _onlyShowFirstLevel = false;
 
@@ -207,7 +209,7 @@ public class MapScreen : View
             ServerCommandManager.Instance.OnPictureDownloaded += PictureDownloaded;
             // The picture may have arrived before the subscription, so the icons are shown at
             // once.
-            if (ServerCommandManager.Instance.IsPictureDownloaded())
+            if (ServerCommandManager.Instance.IsPictureDownloaded() && !_friendIconsShown)
             {           
                 PictureDownloaded(true);
             }
@@ -566,6 +568,10 @@ public class MapScreen : View
         {
             GCMPushNotification.Instance.RegisterToGCM();
         }
+        else
+        {
+            yield break;
+        }
        
         // The loop waits until either the local instance or the server reports registration, then
         // subscribes with the id.
@@ -602,6 +608,7 @@ public class MapScreen : View
         {
             yield return null;
         }
+        _friendIconsShown = true;
         // The shared material of the prefab is set, so every friend icon samples the avatar atlas.
         this.FriendIconPrefab.CachedRenderer.sharedMaterial.mainTexture = AvatarImageManager.Instance.Atlas;
 
