@@ -643,8 +643,8 @@ public class MatchingMechanicFirstPowerBoov : FTUESequenceBase
 			break;
 		case State.UsingLongMatchPower:
 			{
-				// Only one boov is activated before returning to MakingLongerMatch; any others
-				// remain queued until a later state drains them.
+				// Selected boovs are activated one per interval, front first, and the state
+				// returns to MakingLongerMatch once the queue is empty.
 				if ( Time.time - _cascadeTimer > _currentTimeBeforeCascade )
 		    	{
 		    		_cascadeTimer = Time.time;
@@ -657,9 +657,11 @@ public class MatchingMechanicFirstPowerBoov : FTUESequenceBase
 						}
 						_selectedObjs.RemoveAt(0);
 					}
-					
-					_currentState = State.MakingLongerMatch;
-					LevelManager.Instance.CurrentCharacter.PlayHappy();
+					else
+					{
+						_currentState = State.MakingLongerMatch;
+						LevelManager.Instance.CurrentCharacter.PlayHappy();
+					}
 		    	}
 			}
 			break;
@@ -696,7 +698,12 @@ public class MatchingMechanicFirstPowerBoov : FTUESequenceBase
 				yield return null;
 			}			
 			
-			yield return new WaitForSeconds(0.5f);
+			elapsedTime = 0.0f;
+			while (elapsedTime < 0.5f)
+			{
+				elapsedTime += Mathf.Min(Time.unscaledDeltaTime, Time.maximumDeltaTime);
+				yield return null;
+			}
 			
 			elapsedTime = 0.0f;
 			
