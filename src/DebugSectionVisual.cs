@@ -115,7 +115,7 @@ public class DebugSectionVisual : DebugSection
             case "ShowMemUsage":
                 if (MemoryUsage.Instance != null)
                 {
-                    MemoryUsage.Instance.gameObject.SetActive(this.ShowMemUsage);
+                    MemoryUsage.Instance.transform.parent.gameObject.SetActive(this.ShowMemUsage);
                     // Also stores the choice so the memory display starts in this state next time
                     // it is created.
                     MemoryUsage.StartActive = this.ShowMemUsage;

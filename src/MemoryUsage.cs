@@ -19,8 +19,9 @@ public class MemoryUsage : MonoBehaviour
 	
 	void Awake ()
 	{
-		// Starts with the parent hidden, so it stays off until something enables it.
-		gameObject.transform.parent.gameObject.SetActive (false);
+		Instance = this;
+		// Shows or hides the parent according to StartActive; hidden, it stays off until something enables it.
+		gameObject.transform.parent.gameObject.SetActive (StartActive);
 	}
 	// Use this for initialization
 	void Start ()
