@@ -84,7 +84,7 @@ public class MessageCenterMenu : View
     {
         if (Input.touchCount > 0)
         {
-            if (Input.GetTouch(0).phase == TouchPhase.Moved)
+            if (Input.GetTouch(0).phase == TouchPhase.Moved && ScrollableArea.ContentLength > 0)
             {
                 // A drag is scaled by content length, so longer lists scroll more slowly per
                 // pixel. For example, 10 px on 1000 units of content gives 10/1000*10 = 0.1. The
