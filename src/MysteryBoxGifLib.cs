@@ -14,8 +14,13 @@ public class MysteryBoxGifLib : MonoBehaviour
 	/// </summary>
 	public static void AwardMysteryBoxGift()
 	{
+		MysteryBoxData.MysteryBoxItem gift = RollForMysteryBoxGift(GetAvailableGifts());
+		if (gift == null)
+		{
+			return;
+		}
 		RewardablesData.GivableItem item = Database.Instance.RewardablesData.GetGivableItemByName(
-			RollForMysteryBoxGift(GetAvailableGifts()).LinkedGivableId);
+			gift.LinkedGivableId);
 		item.IsMysteryGift = true;
 		RewardFeedBackManager.Instance.EnqueuePendingFeedback(item);
 		RewardSystemLib.Give(item);
