@@ -99,7 +99,7 @@ public class ObjectDelivery : LevelObject
             case State.Normal:
                 // Only while falling slowly enough, measured against the manager threshold, does
                 // the delivery count as stable.
-                this._isStable = this.CachedRigidBody.velocity.y < LevelManager.Instance.DeliveryStabilityThreshold;
+                this._isStable = Mathf.Abs(this.CachedRigidBody.velocity.y) < LevelManager.Instance.DeliveryStabilityThreshold;
                 break;
             case State.Lifting:
                 // Lift lasts about 0.6 seconds at a rate of 1 per second before the flight to the
