@@ -727,8 +727,12 @@ public class Oh : Character
 			if (this._colors != null)
 			{
 				// The loop redraws until the colour differs from the one already shown, so two
-				// cycles in a row never repeat a colour.
-				while (this._currentStripeColor == this._randomColor)
+				// cycles in a row never repeat a colour when the level has more than one.
+				if (this._colors.Count == 1)
+				{
+					this._randomColor = this._colors[0];
+				}
+				while (this._currentStripeColor == this._randomColor && this._colors.Count > 1)
 				{
 					int index = UnityEngine.Random.Range(0, this._colors.Count);
 					this._randomColor = this._colors[index];
@@ -794,8 +798,8 @@ public class Oh : Character
 			material = this.BaseStripeMaterial;
 		}
 		Color color = new Color32(149, 149, 199, 255);
-		material.SetColor("Stripes Color", color);
-		material.SetColor("Main Color", color);
+		material.SetColor("_StripesColor", color);
+		material.SetColor("_Color", color);
 		this._time = 0f;
 		this._lerpRatio = 0f;
 		this._fadeDuration = 0.2f;

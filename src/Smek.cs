@@ -174,7 +174,7 @@ public class Smek : Character
 	{
 		Material material = SkinnedMeshRenderer.sharedMaterials[SkinMaterialIndex];
 		Color white = new Color32(0x95, 0x95, 199, 0xff);
-		material.SetColor("Main Color", white);
+		material.SetColor("_Color", white);
 		_time = 0f;
 		_lerpRatio = 0f;
 		_fadeDuration = 0.2f;
