@@ -174,7 +174,7 @@ namespace PlayerProfilePages
         {
             // Goes through AddLives so the listeners get the change; it does nothing when lives
             // are already at or above the max.
-            AddLives(Math.Max(0, MaxLives - Lives));
+            AddLives(Math.Max(0, MaxLives - Lives), true);
         }
 
         public bool HasEnoughLives(int amount)

@@ -138,12 +138,15 @@ public class EconomyJobTests
 		Assert.Equal("5", Program.Find("TopBar/Lives/Amount").GetComponent<tk2dTextMesh>().text);
 	}
 
-	// Extending the pool without enough coins sends the player to the coin store; with them, the pool grows and fills.
-	[Fact]
-	public void ExtendingTheLifePoolNeedsItsPriceInCoins()
+	// Extending the pool without enough coins sends the player to the coin store; with them, the pool grows and fills,
+	// and lives already above it are kept.
+	[Theory]
+	[InlineData(1, 8)]
+	[InlineData(10, 10)]
+	public void ExtendingTheLifePoolNeedsItsPriceInCoins(int lives, int livesAfter)
 	{
 		ToMap();
-		HomePlayerProfile.Player.Lives = 1;
+		HomePlayerProfile.Player.Lives = lives;
 		ViewManager.Instance.ShowView("BuyLivesMenu");
 		Click("BuyLivesMenu/LifePoolButton");
 		Click("GenericPopup/OkButton");
@@ -156,7 +159,7 @@ public class EconomyJobTests
 		Click("GenericPopup/OkButton");
 
 		Assert.Equal(8, HomePlayerProfile.Player.MaxLives);
-		Assert.Equal(8, HomePlayerProfile.Player.Lives);
+		Assert.Equal(livesAfter, HomePlayerProfile.Player.Lives);
 		Assert.Equal(0, HomePlayerProfile.Player.VirtualCurrency);
 	}
 
