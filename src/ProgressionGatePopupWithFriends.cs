@@ -76,7 +76,8 @@ public class ProgressionGatePopupWithFriends : ProgressionGatePopup
         // Closes before unlocking and logs the unlock afterwards, with the friends-help path
         // recorded in analytics.
         Close();
+        var gateId = HomePlayerProfile.Progression.ProgressionGateId;
         ProgressionGateManager.Instance.UnlockCurrentProgressionGate(false);
-        UnityService<AnalyticsService>.Instance.LogEvent(new Analytics.GateUnlocked(HomePlayerProfile.Progression.ProgressionGateId, Analytics.GateUnlocked.Vias.FriendsHelp));
+        UnityService<AnalyticsService>.Instance.LogEvent(new Analytics.GateUnlocked(gateId, Analytics.GateUnlocked.Vias.FriendsHelp));
     }
 }
