@@ -116,6 +116,7 @@ public class RewardItemPopup : View
         else
         {
             GiftOpenCollider.enabled = false;
+            Gift.SetActive(true);
             Gift.GetComponent<tk2dSprite>().SetSprite(icon);
             Icon.SetActive(false);
 
