@@ -92,7 +92,7 @@ public class ScaleAnimator : MonoBehaviour {
 
 	private void ScaleByAxis(ref int scaleCounter,ref float cumulatedSteps,ref float cumulatedInnerSteps,ref float step,ref float maximum, ref bool stopped, Axis axis)
 	{
-		if(scaleCounter > 0 && cumulatedSteps < maximum && cumulatedInnerSteps < step) {
+		if(!stopped && scaleCounter > 0 && cumulatedSteps < maximum && cumulatedInnerSteps < step) {
 			float delta = Speed * Time.deltaTime;
 			cumulatedInnerSteps += delta;
 			cumulatedSteps += delta;
