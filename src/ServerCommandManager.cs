@@ -458,7 +458,7 @@ public class ServerCommandManager : MonoBehaviour
 		}
 
 		System.Uri uri2 = new System.Uri(Uri.UnescapeDataString(uri));
-		string query = uri2.Query;
+		string query = uri2.Query + "&";
 
 		// If "request_ids" is absent, IndexOf returns -1 and the query[index] read below throws.
 		int index = query.IndexOf("request_ids");
@@ -469,8 +469,8 @@ public class ServerCommandManager : MonoBehaviour
 
 		// Scans the request_ids value character by character; a '%' (escaped separator) skips
 		// three characters and a ',' skips one, each closing the current id. The loop ends at the
-		// first character outside digits, lowercase letters, '=', '_', '%' and ','. If the query
-		// ends while still inside that set, indexing past its end throws.
+		// first character outside digits, lowercase letters, '=', '_', '%' and ','; the '&' appended
+		// to the query ends it after the last id.
 		while (c >= '0' && c <= '9' || c >= 'a' && c <= 'z' || c == '=' || c == '_' || c == '%' || c == ',') {
 			if(c == '%') {
 				requests.Add(temp);
@@ -1153,10 +1153,10 @@ public class ServerCommandManager : MonoBehaviour
 	public void PostOpenGraphHighscoreToWall(int highscore, string levelName, System.Action<bool, bool> callback) {
 		FB.API("/me/permissions", HttpMethod.GET, permissionsResult => {
 			bool hasPostPermissions = false;
-			// permissionsResult.Text is parsed without a null check, and the "permission" and
-			// "status" keys are indexed directly.
+			// A permissionsResult.Text that does not parse counts as no permission; the "permission"
+			// and "status" keys are indexed directly.
 			Dictionary<string, object> temp = Json.Deserialize(permissionsResult.Text) as Dictionary<string, object>;
-			if (temp.ContainsKey("data")) {
+			if (temp != null && temp.ContainsKey("data")) {
 				List<object> permissions = temp["data"] as List<object>;
 				if (permissions != null) {
 					foreach(object o in permissions) {

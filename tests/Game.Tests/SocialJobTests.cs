@@ -414,14 +414,14 @@ public class SocialJobTests : IDisposable
 	}
 
 	// Facebook's answers to a friend's life request opened from a deep link; the calls made are kept.
-	static List<string> AnswerLifeRequestFrom(string friendId, string friendName)
+	static List<string> AnswerLifeRequestFrom(string friendId, string friendName, string query = "request_ids=111&ref=send")
 	{
 		List<string> calls = new List<string>();
 		FB.TestAnswer = call =>
 		{
 			calls.Add(call);
 			if (call == "deeplink")
-				return new FBResult("https://apps.example/game/?request_ids=111&ref=send");
+				return new FBResult("https://apps.example/game/?" + query);
 			if (call.StartsWith("api GET 111?"))
 				return new FBResult("{\"id\": \"111\", \"to\": {\"id\": \"me\"}, \"object\": {\"id\": \"local-life-object\"}, \"from\": {\"id\": \"" + friendId + "\"}}");
 			if (call.StartsWith("api GET " + friendId + "?"))
@@ -432,16 +432,18 @@ public class SocialJobTests : IDisposable
 	}
 
 	// Job 33: a life a friend sent, opened from a deep link while lives are full, waits in the inbox,
-	// and is taken from there only once a life is missing.
-	[Fact]
-	public void AFriendsLifeFromADeepLinkWaitsInTheInboxUntilThereIsRoom()
+	// and is taken from there only once a life is missing; the link's request ids may come last.
+	[Theory]
+	[InlineData("request_ids=111&ref=send")]
+	[InlineData("ref=send&request_ids=111")]
+	public void AFriendsLifeFromADeepLinkWaitsInTheInboxUntilThereIsRoom(string query)
 	{
 		WriteABData("{" + MessageCenterOn + "}");
 		AppStart.Fresh();
 		StartWith(() =>
 		{
 			FB.TestLogIn("me", "token");
-			AnswerLifeRequestFrom("f1", "Ann");
+			AnswerLifeRequestFrom("f1", "Ann", query);
 		});
 		ReturningPlayer();
 		Assert.Contains(HomePlayerProfile.Messages.GetMessages(), m => m.Type == (int)MessageData.MessageType.LifeReceived && m.ShortText == "Ann" && m.FBFriendId == "f1");
@@ -547,9 +549,10 @@ public class SocialJobTests : IDisposable
 
 	// Job 34: a guest who wins level 1 with a new best score sees the share and Facebook buttons on the
 	// pass menu; sharing signs in, then posts the score when publishing is granted or the login grants
-	// it, and fails when the player refuses.
+	// it (also when the permissions can't be read), and fails when the player refuses.
 	[Theory]
 	[InlineData("granted", null, true)]
+	[InlineData(null, null, true)]
 	[InlineData("declined", null, true)]
 	[InlineData("declined", "cancelled", false)]
 	public void SharingANewBestScorePostsItOnlyWithPublishPermission(string status, string loginError, bool posted)
@@ -567,7 +570,7 @@ public class SocialJobTests : IDisposable
 		{
 			calls.Add(call);
 			if (call == "api GET /me/permissions")
-				return new FBResult("{\"data\": [{\"permission\": \"publish_actions\", \"status\": \"" + status + "\"}]}");
+				return status == null ? new FBResult("", "no network") : new FBResult("{\"data\": [{\"permission\": \"publish_actions\", \"status\": \"" + status + "\"}]}");
 			if (call == "login publish_actions")
 				return new FBResult("{}", loginError);
 			if (call.StartsWith("api POST"))
