@@ -78,9 +78,8 @@ public class SlushiousGoalUI : GoalUI {
     // for resizing the boxes
     public override float GetHeight()
     {
-        // A default Bounds is centred at the origin with zero size, so the height also reaches
-        // down or up to the origin.
-        UnityEngine.Bounds b = new UnityEngine.Bounds();
+        // Start from the icon's bounds so the height covers only the icon and the text.
+        UnityEngine.Bounds b = CachedIconRenderer.bounds;
 
         b.Encapsulate(CachedIconRenderer.bounds);
         b.Encapsulate(CachedCompletionTextMeshRenderer.bounds);
