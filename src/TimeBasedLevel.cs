@@ -67,7 +67,7 @@ public class TimeBasedLevel : FTUESequenceBase {
 			yield return null;
 		}
 
-		yield return new WaitForSeconds(0.8f);
+		yield return new WaitForSecondsRealtime(0.8f);
 
 		start = end;
 		end = new Vector3 (_scoreMeterPosition.x, _scoreMeterPosition.y, -50f);
@@ -84,7 +84,7 @@ public class TimeBasedLevel : FTUESequenceBase {
 			yield return null;
 		}
 
-		yield return new WaitForSeconds(1.5f);
+		yield return new WaitForSecondsRealtime(1.5f);
 
 		start = end;
 		end = start + new Vector3(0f, offScreenOffset, 0f);
@@ -119,6 +119,6 @@ public class TimeBasedLevel : FTUESequenceBase {
 		if (Input.GetMouseButton(0) && _cumulatedDeltaTimeBeforeClose > 1f) {
 			EndTutorial();
 		}
-		_cumulatedDeltaTimeBeforeClose += Time.deltaTime;
+		_cumulatedDeltaTimeBeforeClose += Time.unscaledDeltaTime;
 	}
 }

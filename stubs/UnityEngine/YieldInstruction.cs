@@ -1,5 +1,5 @@
 // Stands in for UnityEngine.YieldInstruction and what a coroutine may yield: WaitForSeconds (scaled time),
-// WaitForEndOfFrame, Coroutine (a running coroutine), AsyncOperation (a level loading).
+// WaitForSecondsRealtime (unscaled time, run as a nested routine), WaitForEndOfFrame, Coroutine (a running coroutine), AsyncOperation (a level loading).
 using System.Collections;
 using System.Collections.Generic;
 
@@ -16,6 +16,27 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds)
 		{
 			m_Seconds = seconds;
+		}
+	}
+
+	public sealed class WaitForSecondsRealtime : IEnumerator
+	{
+		readonly float m_WaitUntil;
+
+		public WaitForSecondsRealtime(float time)
+		{
+			m_WaitUntil = Time.realtimeSinceStartup + time;
+		}
+
+		public object Current { get { return null; } }
+
+		public bool MoveNext()
+		{
+			return Time.realtimeSinceStartup < m_WaitUntil;
+		}
+
+		public void Reset()
+		{
 		}
 	}
 
