@@ -115,6 +115,11 @@ public class UsingThirdPowerUp : UsingPowerUpBase
             LevelManager.Instance.EndFTUESequence();
         }
     }
+
+    private void OnDestroy()
+    {
+        _powerUp.OnUsed -= PowerUpUsed;
+    }
 	
     private void SetHandAndHalo()
     {
