@@ -61,7 +61,7 @@ public class VirtualCurrencyBox : MonoBehaviour
                 FXHelper.Instance.PlayInstantEffect(fx, startPos, fx.CachedTransform.rotation, null);
 
                 // Duration shrinks as the gain grows: a gain of 4 gives 1/4 + 0.8 = 1.05 seconds.
-                StartCoroutine(FlyEffectToTopHUD(fx, 1.0f / (_targetValue - _startAnimValue) + 0.8f, () => PulseCurrencyBox()));
+                StartCoroutine(FlyEffectToTopHUD(fx, 1.0f / Mathf.Abs(_targetValue - _startAnimValue) + 0.8f, () => PulseCurrencyBox()));
                 _coinsAreAnimating = true;
                 // At most 20 flying coins are created however large the gain.
                 _maxCoinsToCreate = Mathf.Min(_targetValue - _currentValue, 20);
