@@ -204,7 +204,7 @@ public class WheelOfSmekManager : MonoBehaviour
         HomePlayerProfile.WheelOfSmek.FirstTimeStarted = false;
         // A negative stored target means none was drawn yet. The drawn slot is saved so that
         // reopening the wheel lands on the same reward.
-        _targetSlotIndex = Mathf.Min(Slots.Count, HomePlayerProfile.WheelOfSmek.TargetSlot);
+        _targetSlotIndex = Mathf.Min(_rewardSelection.Count - 1, HomePlayerProfile.WheelOfSmek.TargetSlot);
         SmekAnimator.SetTrigger("Trigger_Dance");
         WheelHUD.Instance.HideExitButton();
         MainSlotPlayButton.SetActive(false);
@@ -212,7 +212,7 @@ public class WheelOfSmekManager : MonoBehaviour
         MainSlotRewardSprite.gameObject.SetActive(true);
 
         if (_targetSlotIndex < 0) {
-            _targetSlotIndex = UnityEngine.Random.Range(0, Slots.Count);
+            _targetSlotIndex = UnityEngine.Random.Range(0, _rewardSelection.Count);
             HomePlayerProfile.WheelOfSmek.TargetSlot = _targetSlotIndex;
         }
 
@@ -222,7 +222,7 @@ public class WheelOfSmekManager : MonoBehaviour
         // slots gives -2 + 5 = 3 extra slots.
         if (additionalSlotCount < 0)
         {
-            additionalSlotCount = Slots.Count + additionalSlotCount;
+            additionalSlotCount = _rewardSelection.Count + additionalSlotCount;
         }
 
         float additionalSpinDistanceToTargetSlot = additionalSlotCount * DistanceBetweenSlots;

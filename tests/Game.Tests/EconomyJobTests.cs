@@ -235,16 +235,18 @@ public class EconomyJobTests
 		AppStart.RunUntil(() => false, 1f);
 	}
 
-	// Job 29: the wheel button on the map (the wheel's bundle on the device) opens the wheel; a spin lands on the saved target slot, gives its
-	// reward and starts the cooldown.
-	[Fact]
-	public void SpinningTheWheelGivesTheRewardOfItsTargetSlot()
+	// Job 29: the wheel button on the map (the wheel's bundle on the device) opens the wheel; a spin lands on the saved target slot (the last
+	// reward's slot when the saved one lies past it), gives its reward and starts the cooldown.
+	[Theory]
+	[InlineData(1, "Rainbowfy1")]
+	[InlineData(5, "Coins50")]
+	public void SpinningTheWheelGivesTheRewardOfItsTargetSlot(int targetSlot, string lastReward)
 	{
 		ToMapWithFeatures(() =>
 		{
 			AppStart.WheelOfSmekBundleOnDevice();
-			HomePlayerProfile.WheelOfSmek.RewardSelection = new List<string> { "Life1", "Coins50", "Coins10", "Rainbowfy1" };
-			HomePlayerProfile.WheelOfSmek.TargetSlot = 1;
+			HomePlayerProfile.WheelOfSmek.RewardSelection = new List<string> { "Life1", "Coins50", "Coins10", lastReward };
+			HomePlayerProfile.WheelOfSmek.TargetSlot = targetSlot;
 		}, "WheelOfSmek");
 		Assert.Contains("Wheel unlocked: Wheel of Smek", LevelJobTests.WinFirst("Levels/Level5"));
 		int coins = HomePlayerProfile.Player.VirtualCurrency;
