@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 1 and 2: the app starts, creates its services and shows its first screen.
+// The app starts, creates its services and shows its first screen.
 public class AppStartJobTests
 {
 	[Fact]
@@ -15,7 +15,7 @@ public class AppStartJobTests
 		Assert.Equal(GameFlowManager.GameFlowStates.InMenus, GameFlowManager.Instance.CurrentState);
 	}
 
-	// Job 2: on a device set to the regional splash (as the debug menu's UseQuadelioSplash sets it),
+	// On a device set to the regional splash (as the debug menu's UseQuadelioSplash sets it),
 	// the start shows the splash, which leads on after its time, or a tap, to the main menu, or to
 	// the disclaimer on a device that has not seen it (offline, the splash choice is not looked up),
 	// whose OK leads on to the main menu.

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using Status = BundleManager.BundlesStatus;
 
-// Job 8: BundleManager, set up by the project's Resources/BundleManager.json, fetches the dictionary and the
+// BundleManager, set up by the project's Resources/BundleManager.json, fetches the dictionary and the
 // bundles from the address in BUNDLE_SERVER_PATH (here a file:// folder the test writes) into persistentDataPath.
 public class BundleTests : IDisposable
 {

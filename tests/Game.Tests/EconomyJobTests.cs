@@ -4,7 +4,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Jobs 24-32: the coin store, spending coins, lives, offers, video rewards, the wheel, the mystery box, rewards, gates.
+// The coin store, spending coins, lives, offers, video rewards, the wheel, the mystery box, rewards, gates.
 public class EconomyJobTests
 {
 	static SwrveSDK Swrve()
@@ -47,7 +47,7 @@ public class EconomyJobTests
 		AppStart.RunUntil(() => false, 1f);
 	}
 
-	// Job 24: the player opens the coin store and buys a pack; the test's own call pays for it.
+	// The player opens the coin store and buys a pack; the test's own call pays for it.
 	[Fact]
 	public void BuyingACoinPackInTheStoreAddsItsCoins()
 	{
@@ -82,7 +82,7 @@ public class EconomyJobTests
 		Assert.DoesNotContain(Swrve().QueuedEvents, e => e.StartsWith("iap "));
 	}
 
-	// Job 25: coins buy a virtual item, which is delivered; without enough coins nothing changes.
+	// Coins buy a virtual item, which is delivered; without enough coins nothing changes.
 	[Fact]
 	public void SpendingCoinsDeliversTheItemOnlyWhenThePlayerHasEnough()
 	{
@@ -98,7 +98,7 @@ public class EconomyJobTests
 		Assert.Single(Swrve().QueuedEvents.FindAll(e => e.StartsWith("purchase ")));
 	}
 
-	// Job 26: lives come back one every 20 minutes from the saved timer start, the leftover carried.
+	// Lives come back one every 20 minutes from the saved timer start, the leftover carried.
 	[Fact]
 	public void LivesRegenerateFromTheSavedTimer()
 	{
@@ -122,7 +122,7 @@ public class EconomyJobTests
 		Assert.False(HomePlayerProfile.Game.ShouldLoseLifeAtLaunch);
 	}
 
-	// Job 26: the lives menu refills the missing lives for coins, after the player confirms.
+	// The lives menu refills the missing lives for coins, after the player confirms.
 	[Fact]
 	public void RefillingLivesInTheLivesMenuCostsCoinsPerMissingLife()
 	{
@@ -163,7 +163,7 @@ public class EconomyJobTests
 		Assert.Equal(0, HomePlayerProfile.Player.VirtualCurrency);
 	}
 
-	// Job 27: with the feature on and its minimum level completed, the map offers the starter pack and its text.
+	// With the feature on and its minimum level completed, the map offers the starter pack and its text.
 	// Buying the offer: paid by the test's own call, it gives its contents, counts the purchase and hides the map's
 	// button at the limit of one; unpaid, the result popup says so and nothing is given or counted.
 	[Theory]
@@ -198,7 +198,7 @@ public class EconomyJobTests
 		Assert.Null(Program.Find("MapScreen/StarterPackButton"));
 	}
 
-	// Job 28: a watched video's reward (the message the video sends the map) gives coins and shows the reward popup.
+	// A watched video's reward (the message the video sends the map) gives coins and shows the reward popup.
 	[Fact]
 	public void AWatchedVideoOnTheMapGivesItsCoins()
 	{
@@ -211,7 +211,7 @@ public class EconomyJobTests
 		Assert.Contains(Swrve().QueuedEvents, e => e.StartsWith("currency_given ") && e.Contains("15"));
 	}
 
-	// Job 28 in a level: a video watched from the fail screen (its message to the screen) adds the fail reward's moves.
+	// In a level, a video watched from the fail screen (its message to the screen) adds the fail reward's moves.
 	[Fact]
 	public void AWatchedVideoOnTheFailScreenAddsMoves()
 	{
@@ -235,7 +235,7 @@ public class EconomyJobTests
 		AppStart.RunUntil(() => false, 1f);
 	}
 
-	// Job 29: the wheel button on the map (the wheel's bundle on the device) opens the wheel; a spin lands on the saved target slot (the last
+	// The wheel button on the map (the wheel's bundle on the device) opens the wheel; a spin lands on the saved target slot (the last
 	// reward's slot when the saved one lies past it), gives its reward and starts the cooldown.
 	[Theory]
 	[InlineData(1, "Rainbowfy1")]
@@ -288,7 +288,7 @@ public class EconomyJobTests
 		Assert.Equal(GameFlowManager.GameFlowStates.InMenus, GameFlowManager.Instance.CurrentState);
 	}
 
-	// Jobs 30-31 enter a level from the map with the first character and win it (the debug menu's win).
+	// Enters a level from the map with the first character and wins it (the debug menu's win).
 	static void WinLevel(int number)
 	{
 		Click("MapScreen/Level" + number);
@@ -299,7 +299,7 @@ public class EconomyJobTests
 		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "LevelPassMenu", 30f));
 	}
 
-	// Job 30: winning level 4 unlocks the mystery box; its first box comes in the next level, and
+	// Winning level 4 unlocks the mystery box; its first box comes in the next level, and
 	// winning that level gives one of the box's gifts (10 coins, or a life, which goes to the inbox when lives are full).
 	// Without the box, a win gives nothing.
 	[Theory]
@@ -322,7 +322,7 @@ public class EconomyJobTests
 		Assert.False(HomePlayerProfile.MysteryBox.MysteryBoxNeedsToBeForced);
 	}
 
-	// Jobs 9 and 32: with the wheel's bundle on the device, levels 1 to 4 won in turn each lead back to the map; level
+	// With the wheel's bundle on the device, levels 1 to 4 won in turn each lead back to the map; level
 	// 4's win reaches the gate: shown on the map with its six-day clock and first challenge; clicking it opens its popup.
 	[Fact]
 	public void WinningLevel4ReachesTheGateOnTheMapWithItsPopup()
@@ -346,7 +346,7 @@ public class EconomyJobTests
 		Assert.Contains(Swrve().QueuedEvents, e => e.StartsWith("event ") && e.Contains("ProgressionGate_01"));
 	}
 
-	// Job 32 by coins: "unlock now" in the gate popup, short of its price, opens the coin store; a pack bought there
+	// The gate by coins: "unlock now" in the gate popup, short of its price, opens the coin store; a pack bought there
 	// (paid by the test's own call) closes the store, pays the price and opens the gate, closing both popups; level 5
 	// is then played from the map.
 	[Fact]
@@ -399,7 +399,7 @@ public class EconomyJobTests
 		Assert.Equal(stillClosed ? "ProgressionGate_01" : "", HomePlayerProfile.Progression.ProgressionGateId);
 	}
 
-	// Job 31: winning level 3 unlocks its coins; back on the map their popup shows, and closing it lets the
+	// Winning level 3 unlocks its coins; back on the map their popup shows, and closing it lets the
 	// coin counter show them. A second win gives them no more.
 	[Fact]
 	public void ALevelsUnlockedCoinsShowInAPopupOnTheMap()
@@ -434,7 +434,7 @@ public class EconomyJobTests
 		Assert.Equal(20, HomePlayerProfile.Player.VirtualCurrency);
 	}
 
-	// Job 32 by challenges: the second challenge, due since yesterday, opens in the gate popup; its challenge popup
+	// The gate by challenges: the second challenge, due since yesterday, opens in the gate popup; its challenge popup
 	// plays it, and winning its level opens the gate. Back on the map, once the car has left the island (its animation's
 	// event, the engine's part), the map takes taps again and level 5 is played.
 	[Fact]

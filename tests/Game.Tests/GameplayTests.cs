@@ -15,7 +15,7 @@ public class GameplayTests
 		EngineHost.Frame(1f / 30f);
 	}
 
-	// Job 17: Rainbowfy, unlocked with one in stock by winning level 8: a tap on the HUD button activates
+	// Rainbowfy, unlocked with one in stock by winning level 8: a tap on the HUD button activates
 	// it, a tap on a bubble makes it a rainbow and spends the power-up, which is back after its cooldown
 	// and is recharged for coins.
 	[Fact]
@@ -55,7 +55,7 @@ public class GameplayTests
 		Assert.False(LevelManager.Instance.Paused);
 	}
 
-	// Job 36: a gifted life that did not fit waits in the inbox; its button takes it once there is
+	// A gifted life that did not fit waits in the inbox; its button takes it once there is
 	// room, and the inbox rebuilds without it.
 	[Fact]
 	public void AnExtraLifeInTheInboxIsTakenOnlyWhenThereIsRoom()

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 16-20 in a level: obstacles (bombs, ice, switches, tar, freezing sources, babies, the Gorg ship, moving
+// In a level: obstacles (bombs, ice, switches, tar, freezing sources, babies, the Gorg ship, moving
 // walls; levels 3-14 each show one), power-ups, the characters' special moves, hints,
 // reshuffles and shakes, and tutorials. The entry and input helpers are in LevelJobTests.cs.
 public partial class LevelJobTests

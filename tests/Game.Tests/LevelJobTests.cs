@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 13-23: a level of the "Main" scene, entered the way the map does (SelectedLevel, then
+// A level of the "Main" scene, entered the way the map does (SelectedLevel, then
 // EnterSelectedLevel) and played through the game's own mouse input over the boovs' screen points.
 public partial class LevelJobTests
 {
@@ -267,7 +267,7 @@ public partial class LevelJobTests
 		Assert.DoesNotContain(AudioController.GetSingleton().SoundsPlayed, s => s.StartsWith("sfx_bomb_alert"));
 	}
 
-	// Job 30: the mystery box grabbed before a restart from the pause menu is kept: no second box comes,
+	// The mystery box grabbed before a restart from the pause menu is kept: no second box comes,
 	// and winning the level played again gives its gift in a popup on the map.
 	[Fact]
 	public void TheMysteryBoxGrabbedBeforeARestartGivesItsGiftOnTheWin()

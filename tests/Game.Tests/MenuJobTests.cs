@@ -4,7 +4,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Jobs 3-11: the main menu, the account and version checks, the map, the level and character choice and
+// The main menu, the account and version checks, the map, the level and character choice and
 // the corner menu, from the start through the player's clicks.
 public class MenuJobTests : IDisposable
 {
@@ -50,7 +50,7 @@ public class MenuJobTests : IDisposable
 		Assert.DoesNotContain(_log, line => line.StartsWith("Exception"));
 	}
 
-	// Job 3: the helper is made once at start and outlives the scene loads; the app coming back to the front
+	// The helper is made once at start and outlives the scene loads; the app coming back to the front
 	// (resumed or focused) re-applies the mode through the Android player, going away does not.
 	[Fact]
 	public void ImmersiveModeIsKeptAcrossScenesAndReappliedOnResume()
@@ -74,7 +74,7 @@ public class MenuJobTests : IDisposable
 		AssertNoException();
 	}
 
-	// Job 4: once the version, bundle and profile checks are done, Play starts the session and opens the map.
+	// Once the version, bundle and profile checks are done, Play starts the session and opens the map.
 	[Fact]
 	public void PlayOnTheMainMenuStartsTheSessionAndOpensTheMap()
 	{
@@ -90,7 +90,7 @@ public class MenuJobTests : IDisposable
 		AssertNoException();
 	}
 
-	// Job 5: Back on the main menu asks first; Cancel keeps the game, OK quits it.
+	// Back on the main menu asks first; Cancel keeps the game, OK quits it.
 	[Fact]
 	public void BackOnTheMainMenuAsksAndQuitsOnlyOnOk()
 	{
@@ -109,7 +109,7 @@ public class MenuJobTests : IDisposable
 		AssertNoException();
 	}
 
-	// Job 6: signing in from the settings makes the guest's progress the Facebook user's profile;
+	// Signing in from the settings makes the guest's progress the Facebook user's profile;
 	// signing out goes back to the guest profile and the main menu; signing in again goes back to it.
 	[Fact]
 	public void SigningInFromTheSettingsSwitchesToTheFacebookProfileAndSigningOutBack()
@@ -146,7 +146,7 @@ public class MenuJobTests : IDisposable
 		AssertNoException();
 	}
 
-	// Job 6: a cancelled login, or none at all without a network, closes the popup and keeps the guest.
+	// A cancelled login, or none at all without a network, closes the popup and keeps the guest.
 	[Theory]
 	[InlineData(NetworkReachability.ReachableViaLocalAreaNetwork)]
 	[InlineData(NetworkReachability.NotReachable)]
@@ -183,7 +183,7 @@ public class MenuJobTests : IDisposable
 		}
 	}
 
-	// Job 6: when the device's profile (25 coins) and the server's (100 coins) differ, the map first
+	// When the device's profile (25 coins) and the server's (100 coins) differ, the map first
 	// asks which to keep; the choice is the profile the player goes on with.
 	[Theory]
 	[InlineData("Local", 25)]
@@ -216,7 +216,7 @@ public class MenuJobTests : IDisposable
 		return new OnlineCopy { SchemaVersion = PlayerProfile.kSchemaVersion + 1, Blobs = new Dictionary<string, string> { { "Player", "{}" } } };
 	}
 
-	// Job 7: a guest profile saved on the device by a newer version of the game is neither loaded nor
+	// A guest profile saved on the device by a newer version of the game is neither loaded nor
 	// written over; the update is forced: no Play, no close button, Next opens the download page and
 	// Back quits.
 	[Fact]
@@ -242,7 +242,7 @@ public class MenuJobTests : IDisposable
 		Assert.Equal(saved, File.ReadAllText(file));
 	}
 
-	// Job 8: once level 3 is done, the map's end cloud offers more levels, and the next start downloads
+	// Once level 3 is done, the map's end cloud offers more levels, and the next start downloads
 	// the bundle that brings level 4 (from the BUNDLE_SERVER_PATH folder) while the main menu shows the
 	// download; then the map shows level 4.
 	[Fact]
@@ -274,7 +274,7 @@ public class MenuJobTests : IDisposable
 		AssertNoException();
 	}
 
-	// Job 7: a first sign-in takes the guest's progress along even when the user's online profile is
+	// A first sign-in takes the guest's progress along even when the user's online profile is
 	// from a newer version; the map's conflict button then forces the update.
 	[Fact]
 	public void SigningInToAProfileFromANewerVersionLeavesOnlyTheUpdateOnTheMap()
@@ -295,7 +295,7 @@ public class MenuJobTests : IDisposable
 		AssertNoException();
 	}
 
-	// Job 9: the map shows what the player has done, opens the next level, keeps the later ones locked
+	// The map shows what the player has done, opens the next level, keeps the later ones locked
 	// and puts the player's icon on the next level.
 	[Fact]
 	public void TheMapShowsTheProgressAndPutsThePlayerOnTheNextLevel()
@@ -314,7 +314,7 @@ public class MenuJobTests : IDisposable
 		AssertNoException();
 	}
 
-	// Job 9: a new player's first map reveals level 1 and goes straight into it.
+	// A new player's first map reveals level 1 and goes straight into it.
 	[Fact]
 	public void ANewPlayersFirstMapGoesStraightIntoLevelOne()
 	{
@@ -327,7 +327,7 @@ public class MenuJobTests : IDisposable
 		AssertNoException();
 	}
 
-	// Job 10: a level on the map, then a character, then Play enters the level.
+	// A level on the map, then a character, then Play enters the level.
 	[Fact]
 	public void PickingALevelAndACharacterEntersTheLevel()
 	{
@@ -344,7 +344,7 @@ public class MenuJobTests : IDisposable
 		AssertNoException();
 	}
 
-	// Job 10: what keeps Play from entering the level: a locked character, no lives left, Smek without
+	// What keeps Play from entering the level: a locked character, no lives left, Smek without
 	// its bundle.
 	[Theory]
 	[InlineData("Tip", 5, "SelectCharacterPopup")]
@@ -370,7 +370,7 @@ public class MenuJobTests : IDisposable
 		AssertNoException();
 	}
 
-	// Job 10: a swipe that moves, then holds still before the finger lifts, leaves the carousel on the
+	// A swipe that moves, then holds still before the finger lifts, leaves the carousel on the
 	// item under the finger: it does not fly on past it.
 	[Fact]
 	public void ASwipeHeldStillBeforeReleaseStopsOnTheItemUnderTheFinger()
@@ -399,7 +399,7 @@ public class MenuJobTests : IDisposable
 		Assert.True(farthest < 0.01f, farthest.ToString());
 	}
 
-	// Job 11: the corner menu opens the settings, calls the exchange and goes home to the main menu.
+	// The corner menu opens the settings, calls the exchange and goes home to the main menu.
 	[Fact]
 	public void TheCornerMenuOpensTheSettingsTheExchangeAndGoesHome()
 	{

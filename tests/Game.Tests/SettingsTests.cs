@@ -1,7 +1,7 @@
 using System.Linq;
 using Xunit;
 
-// Job 12: the settings menu's music and sound buttons, still off after a restart, and its About showing the credits.
+// The settings menu's music and sound buttons, still off after a restart, and its About showing the credits.
 public class SettingsTests
 {
 	[Fact]

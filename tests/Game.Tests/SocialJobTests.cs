@@ -6,7 +6,7 @@ using UnityEngine;
 using MirrorsPlayer;
 using Xunit;
 
-// Jobs 33-42: friends' lives and deep links, leaderboards, achievements, the message center, in-app
+// Friends' lives and deep links, leaderboards, achievements, the message center, in-app
 // messages and push, local notifications, rating the app, analytics, A/B data and the debug menu.
 public class SocialJobTests : IDisposable
 {
@@ -63,7 +63,7 @@ public class SocialJobTests : IDisposable
 		return Program.Find(path).GetComponent<tk2dTextMesh>().text;
 	}
 
-	// Job 41: the A/B handlers apply the resources read at start-up to the data pages, levels and
+	// The A/B handlers apply the resources read at start-up to the data pages, levels and
 	// view names.
 	[Fact]
 	public void ABDataOverridesLivesLevelStarsWheelAndViewNames()
@@ -80,7 +80,7 @@ public class SocialJobTests : IDisposable
 		Assert.Equal("About", ViewManager.Instance.ShowView("GiveLivesPopup").Name);
 	}
 
-	// Job 41: resuming the app reads the resources again and the handlers apply the new values.
+	// Resuming the app reads the resources again and the handlers apply the new values.
 	[Fact]
 	public void ResumingTheAppAppliesChangedABData()
 	{
@@ -108,7 +108,7 @@ public class SocialJobTests : IDisposable
 		Assert.Equal(new List<int> { 300, 600, 900 }, Resources.Load<Level>("Levels/Level1").GetABTestingInstance().StarRatingRequirements);
 	}
 
-	// Job 36: with the A/B message center feature on, the map's icon opens the inbox and the
+	// With the A/B message center feature on, the map's icon opens the inbox and the
 	// embedded welcome message opens in the message popup.
 	[Fact]
 	public void TheMessageCenterOpensTheWelcomeMessage()
@@ -145,7 +145,7 @@ public class SocialJobTests : IDisposable
 		return push;
 	}
 
-	// Job 37: a push that comes before the game session waits until Play, then reads in the inbox.
+	// A push that comes before the game session waits until Play, then reads in the inbox.
 	[Fact]
 	public void APushReceivedBeforePlayReachesTheInboxAndReads()
 	{
@@ -185,7 +185,7 @@ public class SocialJobTests : IDisposable
 		Assert.False(HomePlayerProfile.Messages.ContainsMessage("gate help"));
 	}
 
-	// Job 37: an in-app message offering to open the gate closes itself while no gate is closed;
+	// An in-app message offering to open the gate closes itself while no gate is closed;
 	// its button's action can put a message in the inbox, which offers to open the gate once the
 	// player is at one.
 	[Fact]
@@ -234,7 +234,7 @@ public class SocialJobTests : IDisposable
 		Assert.True(AppStart.RunUntil(() => GamePlatformServicesManager.Instance.ReportedCounters.Count > 0, 30f));
 	}
 
-	// Job 35: winning the first level reports its achievement and the running counters.
+	// Winning the first level reports its achievement and the running counters.
 	[Fact]
 	public void WinningTheFirstLevelReportsItsAchievements()
 	{
@@ -251,7 +251,7 @@ public class SocialJobTests : IDisposable
 		Assert.Contains(Swrve.QueuedEvents, e => e.Contains("gameplay.tutorial.11_complete_level1"));
 	}
 
-	// Job 39: the third game won asks for a rating on the map; Later logs the answer and keeps the
+	// The third game won asks for a rating on the map; Later logs the answer and keeps the
 	// prompt for later games.
 	[Fact]
 	public void TheThirdWinAsksForARatingOnTheMap()
@@ -276,7 +276,7 @@ public class SocialJobTests : IDisposable
 		Assert.Contains(Swrve.QueuedEvents, e => e.Contains("social.app_rating.first_time_later"));
 	}
 
-	// Job 38: a player out of lives is asked on the map whether to be told when they refill; a yes
+	// A player out of lives is asked on the map whether to be told when they refill; a yes
 	// schedules the refill notification, and the gate's unlock one once a gate is reached.
 	[Fact]
 	public void APlayerOutOfLivesAllowsTheRefillNotification()
@@ -337,7 +337,7 @@ public class SocialJobTests : IDisposable
 		Assert.Empty(NotificationLocalManager.Instance.Scheduled);
 	}
 
-	// Job 40: the player's taps on the main menu go out as named Swrve events.
+	// The player's taps on the main menu go out as named Swrve events.
 	[Fact]
 	public void PlayingFromTheMainMenuQueuesItsAnalyticsEvents()
 	{
@@ -371,7 +371,7 @@ public class SocialJobTests : IDisposable
 		Wait(1f);
 	}
 
-	// Job 42: the debug menu lists its sections' fields; a tap on a folded header unfolds it, its
+	// The debug menu lists its sections' fields; a tap on a folded header unfolds it, its
 	// sliders and buttons change the profile and open the message center, and it runs on into a
 	// level with Oh.
 	[Fact]
@@ -431,7 +431,7 @@ public class SocialJobTests : IDisposable
 		return calls;
 	}
 
-	// Job 33: a life a friend sent, opened from a deep link while lives are full, waits in the inbox,
+	// A life a friend sent, opened from a deep link while lives are full, waits in the inbox,
 	// and is taken from there only once a life is missing; the link's request ids may come last.
 	[Theory]
 	[InlineData("request_ids=111&ref=send")]
@@ -460,7 +460,7 @@ public class SocialJobTests : IDisposable
 		Assert.DoesNotContain(HomePlayerProfile.Messages.GetMessages(), m => m.Type == (int)MessageData.MessageType.LifeReceived);
 	}
 
-	// Job 33: a gate key a friend sent, opened from a deep link at the next start, counts as the
+	// A gate key a friend sent, opened from a deep link at the next start, counts as the
 	// friend's answer; its inbox message opens the gate popup on the map.
 	[Fact]
 	public void AFriendsGateKeyFromADeepLinkAnswersTheGate()
@@ -503,7 +503,7 @@ public class SocialJobTests : IDisposable
 		Assert.Empty(HomePlayerProfile.Messages.GetMessages());
 	}
 
-	// Job 33: lives sent to and asked of friends carry the life object and are kept for the friends
+	// Lives sent to and asked of friends carry the life object and are kept for the friends
 	// Facebook's request reached; a request Facebook refuses keeps nothing.
 	[Theory]
 	[InlineData(true)]
@@ -527,7 +527,7 @@ public class SocialJobTests : IDisposable
 		Assert.Equal(loggedIn ? 2 : 0, calls.Count(c => c.EndsWith(" object local-life-object")));
 	}
 
-	// Job 34: the leaderboard of a level won offline ranks the player first with the best score.
+	// The leaderboard of a level won offline ranks the player first with the best score.
 	[Fact]
 	public void TheLeaderboardOfALevelWonOfflineRanksThePlayersBestScore()
 	{
@@ -547,7 +547,7 @@ public class SocialJobTests : IDisposable
 		Assert.Equal(1, me.Rank);
 	}
 
-	// Job 34: a guest who wins level 1 with a new best score sees the share and Facebook buttons on the
+	// A guest who wins level 1 with a new best score sees the share and Facebook buttons on the
 	// pass menu; sharing signs in, then posts the score when publishing is granted or the login grants
 	// it (also when the permissions can't be read), and fails when the player refuses.
 	[Theory]
