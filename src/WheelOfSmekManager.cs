@@ -219,7 +219,7 @@ public class WheelOfSmekManager : MonoBehaviour
         // Computing slot count to reach
         additionalSlotCount = _targetSlotIndex - currenteSlotFromTotalDistance;
         // Wraps forward so the wheel only ever travels further; natural stop 3, target 1 and 5
-        // slots gives -2 + 5 = 3 extra slots.
+        // rewards gives -2 + 5 = 3 extra slots.
         if (additionalSlotCount < 0)
         {
             additionalSlotCount = _rewardSelection.Count + additionalSlotCount;
