@@ -59,6 +59,11 @@ public class BlurController : MonoBehaviour {
 	void OnDestroy()
 	{
 		_instance = null;
+		ReleaseScreenShot();
+	}
+
+	private void ReleaseScreenShot()
+	{
 		if(_screenShot != null)
 		{
 			_screenShot.Release();
@@ -118,11 +123,7 @@ public class BlurController : MonoBehaviour {
 		//We take the right aspect ratio given the camera settings in addition to the screen ratio (takes it from the matte camera)
         Vector2 screen = GetCameraScale();
         // The previous snapshot is released before a new render texture is made for this popup.
-        if(_screenShot != null)
-        {
-            _screenShot.Release();
-            Destroy(_screenShot);
-        }
+        ReleaseScreenShot();
         RenderTexture screenShot = new RenderTexture((int)screen.x, (int)screen.y, 0);
         _screenShot = screenShot;
         _targetUnityCamera.targetTexture = screenShot;
