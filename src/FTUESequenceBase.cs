@@ -140,12 +140,7 @@ public abstract class FTUESequenceBase : MonoBehaviour
 			
 			// This wait has no version check, so a replaced animation may live up to 0.5 s longer
 			// before it exits.
-			elapsedTime = 0;
-			while(elapsedTime < _kHandSlideReturningDuration*1.25f)
-			{
-				elapsedTime += Mathf.Min(Time.unscaledDeltaTime, Time.maximumDeltaTime);
-				yield return null;
-			}
+			yield return new WaitForSecondsRealtime(_kHandSlideReturningDuration*1.25f);
 
 			float xPosition = 0, yPosition=0;
 			elapsedTime = 0;
@@ -229,12 +224,7 @@ public abstract class FTUESequenceBase : MonoBehaviour
 					yield return null;
 				}
 			}
-			float waitTime = 0;
-			while(waitTime < _kHandSlideReturningDuration * 1.25f)
-			{
-				waitTime += Mathf.Min(Time.unscaledDeltaTime, Time.maximumDeltaTime);
-				yield return null;
-			}
+			yield return new WaitForSecondsRealtime(_kHandSlideReturningDuration * 1.25f);
 			if(_handCachedTransform != null)
 			{
 				_handCachedTransform.position = Points[0];

@@ -698,12 +698,7 @@ public class MatchingMechanicFirstPowerBoov : FTUESequenceBase
 				yield return null;
 			}			
 			
-			elapsedTime = 0.0f;
-			while (elapsedTime < 0.5f)
-			{
-				elapsedTime += Mathf.Min(Time.unscaledDeltaTime, Time.maximumDeltaTime);
-				yield return null;
-			}
+			yield return new WaitForSecondsRealtime(0.5f);
 			
 			elapsedTime = 0.0f;
 			
