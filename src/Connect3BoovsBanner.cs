@@ -63,9 +63,9 @@ public class Connect3BoovsBanner : MonoBehaviour
         switch(this._handState)
         {
             case HandState.CircularMoving:
-                // The counter stays at 2 for the whole second loop, so this starts a new coroutine
-                // every frame of that loop; the button only appears from the second loop onward.
-                if(this._handLoopCounter == 2) StartCoroutine(ScaleCloseButton());
+                // The button pops in once, on the first frame of the second loop: the coroutine
+                // activates it at once, and the counter stays at 2 for the whole loop.
+                if(this._handLoopCounter == 2 && !CloseButton.gameObject.activeSelf) StartCoroutine(ScaleCloseButton());
                 MoveAroundEllipse();
             break;
             case HandState.Paused:

@@ -73,6 +73,7 @@ public class ServerCommandManager : MonoBehaviour
 
 	List<string> _idsToSendHelp = new List<string> ();
 	List<string> _idsToSendLives = new List<string> ();
+	int _askForRequestsLookedUp = 0;
 
 	private DeviceTokenConverter _tokenConverter = new DeviceTokenConverter ();
 
@@ -521,6 +522,10 @@ public class ServerCommandManager : MonoBehaviour
 
 	private void FBLoginCompleteAskFor(FBResult response)
 	{
+		// The batch counts only its own lookups and friends, not those of an aborted one.
+		_askForRequestsLookedUp = 0;
+		_idsToSendHelp.Clear();
+		_idsToSendLives.Clear();
 		for (int i = 0; i < _fbRequestIds.Count; i++) {
 			ProceedAskForRequest(_fbRequestIds[i]);
 		}
@@ -562,7 +567,9 @@ public class ServerCommandManager : MonoBehaviour
 			Dictionary<string, object> temp = Json.Deserialize(response.Text) as Dictionary<string, object>;
 			object errorReturn;
 			if (temp.TryGetValue("error", out errorReturn)){
-				// User info retrieval failed, abort all help
+				// User info retrieval failed, abort all help; the batch's count starts over, so
+				// no later lookup sends, and deep-link checking is re-armed.
+				ClearDeepLinkInfo();
 				return;
 			}
 			object recipiant;
@@ -590,12 +597,16 @@ public class ServerCommandManager : MonoBehaviour
 									_idsToSendLives.Add(userId);
 								}
 
-								// Sends back only once every request id from the deep link has
-								// produced an entry. A request whose object is neither a key nor a
-								// life adds nothing, so the counts never meet and nothing is sent
-								// for that batch.
-								if (_idsToSendHelp.Count + _idsToSendLives.Count == _fbRequestIds.Count) 
+								// Sends back once every request id from the deep link has been
+								// looked up. A request whose object is neither a key nor a life
+								// adds nobody; with nobody to send to, deep-link checking is
+								// re-armed here.
+								_askForRequestsLookedUp++;
+								if (_askForRequestsLookedUp == _fbRequestIds.Count) 
 								{
+									if (_idsToSendHelp.Count + _idsToSendLives.Count == 0) {
+										ClearDeepLinkInfo();
+									}
 									if (_idsToSendHelp.Count > 0) {
 										SendObject(_idsToSendHelp.ToArray(), ProgressionGateManager.Instance.ProgressionGateKeyFacebookId, SellariaLocalization.Instance.GetValue("FB_Send_Help_Message"), SellariaLocalization.Instance.GetValue("FB_Send_Help_Title"));
 									}
@@ -700,6 +711,7 @@ public class ServerCommandManager : MonoBehaviour
 
 	void ClearDeepLinkInfo() {
 		_canCheckDeeplink = true;
+		_askForRequestsLookedUp = 0;
 		_idsToSendHelp.Clear();
 		_idsToSendLives.Clear();
 	}

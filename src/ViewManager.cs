@@ -131,7 +131,10 @@ public class ViewManager : MonoBehaviour
 
         if (onClosedCallback != null)
         {
-            view.OnClosed += onClosedCallback;
+            // The callback serves this showing only: a cached view is shown again later.
+            Action<View> onClosedOnce = null;
+            onClosedOnce = (View closedView) => { closedView.OnClosed -= onClosedOnce; onClosedCallback(closedView); };
+            view.OnClosed += onClosedOnce;
         }
 
         return view;
@@ -167,19 +170,21 @@ public class ViewManager : MonoBehaviour
     public void Clear(string downToViewName = null)
     {
         // Each RequestClose on the current view pops one history entry, so this ends when the
-        // history is empty or the named view is on top.
-        while (_currentView != null && (downToViewName == null || _currentView.name != downToViewName))
+        // history is empty or the named view is on top; each cleared view is hidden.
+        while (_currentView != null && (downToViewName == null || _currentView.Name != downToViewName))
         {
-            RequestClose(CurrentView);
+            View clearedView = CurrentView;
+            RequestClose(clearedView);
+            clearedView.ViewGameObject.SetActive(false);
         }
     }
 
     public void ClearCache()
     {
-        // Destroy on the View component removes only the component, not its game object.
+        // Each cached view's whole game object is destroyed, not only its View component.
         foreach(KeyValuePair<string, View> e in _cachedViews)
         {
-            Destroy(e.Value);
+            Destroy(e.Value.ViewGameObject);
         }
 
         _cachedViews.Clear();
@@ -233,6 +238,8 @@ public class ViewManager : MonoBehaviour
             }
 
             _currentScreen = viewToShow;
+            // A screen takes the taps: the blocker of a popup below it goes.
+            ClearInputBlocker();
         }
         else
         {
@@ -289,14 +296,18 @@ public class ViewManager : MonoBehaviour
 
         if (_history.Count > 0)
         {
-            // The previous view becomes current; a popup being revealed keeps the blocker, only
-            // returning to a screen clears it.
+            // The previous view becomes current; a popup being revealed gets the blocker behind
+            // it again (a screen opened over it cleared it), returning to a screen clears it.
             _currentView = _history[_history.Count - 1].View;
 
             if (_currentView.Type == View.ViewTypes.Screen)
             {
                 _currentScreen = _currentView;
                 ClearInputBlocker();
+            }
+            else
+            {
+                SetInputBlocker(_currentView.ViewTransform);
             }
 
             _history.RemoveAt(_history.Count - 1);

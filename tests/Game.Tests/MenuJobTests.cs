@@ -417,4 +417,39 @@ public class MenuJobTests : IDisposable
 		Assert.False(GameFlowManager.Instance.IsGameSessionStarted);
 		AssertNoException();
 	}
+
+	// The view stack: a screen shown over a popup takes the taps (the popup's blocker goes, and
+	// comes back when the popup is on top again), a closed callback serves its own showing only,
+	// clearing down to a view hides the views above it, and clearing the cache destroys the views.
+	[Fact]
+	public void TheViewStackLeavesTheTopScreenFreeCallsBackOnceAndClearsItsViews()
+	{
+		ToMap();
+		ViewManager views = ViewManager.Instance;
+		int closings = 0;
+		views.ShowView("Settings", _ => closings++);
+		Click("Settings/CloseButton");
+		views.ShowView("Settings", _ => { });
+		Click("Settings/CloseButton");
+		Assert.Equal(1, closings);
+
+		Click("NavigationMenu/MenuButton");
+		Click("NavigationMenu/SettingsButton");
+		GameObject settings = views.CurrentView.ViewGameObject;
+		views.ShowView("IAPDisclaimer");
+		Scenes.Run(1f);
+		Assert.False(views.InputBlocker.activeSelf);
+		views.CurrentView.Close();
+		Scenes.Run(1f);
+		Assert.Equal("Settings", AppStart.CurrentViewName());
+		Assert.True(views.InputBlocker.activeSelf);
+
+		views.Clear("MapScreen");
+		Scenes.Run(1f);
+		Assert.Equal("MapScreen", AppStart.CurrentViewName());
+		Assert.False(settings.activeSelf);
+		views.ClearCache();
+		Scenes.Run(0.1f);
+		Assert.True(settings == null);
+	}
 }

@@ -490,6 +490,43 @@ public class SocialJobTests : IDisposable
 		Assert.DoesNotContain(HomePlayerProfile.Messages.GetMessages(), m => m.Type == (int)MessageData.MessageType.SlushReceived);
 	}
 
+	// A request a friend sent for an object the game does not know.
+	const string UnknownObjectRequest = "{\"id\": \"222\", \"to\": {\"id\": \"me\"}, \"object\": {\"id\": \"old-object\"}, \"from\": {\"id\": \"f2\"}}";
+
+	// Friends asking for lives through a deep link get a life back once every request is looked up,
+	// though one request is for an unknown object; a lookup that fails sends nothing, as does a link of
+	// unknown objects alone. Either way the next resume reads the next deep link, and its friend gets
+	// a life.
+	[Theory]
+	[InlineData("222,333", UnknownObjectRequest, 1)]
+	[InlineData("222", UnknownObjectRequest, 0)]
+	[InlineData("222,333", "{\"error\": {\"message\": \"unknown request\"}}", 0)]
+	public void FriendsAskingForLivesFromADeepLinkGetOneBack(string firstIds, string firstRequest, int livesSent)
+	{
+		List<string> calls = new List<string>();
+		Func<string, string> lifeAskedBy = friendId => "{\"id\": \"1\", \"to\": {\"id\": \"me\"}, \"object\": {\"id\": \"local-life-object\"}, \"from\": {\"id\": \"" + friendId + "\"}}";
+		AppStart.Fresh();
+		StartWith(() =>
+		{
+			FB.TestLogIn("me", "token");
+			FB.TestAnswer = call =>
+			{
+				calls.Add(call);
+				return call == "deeplink" ? new FBResult("https://apps.example/game/?request_ids=" + (calls.Count(c => c == "deeplink") > 1 ? "444" : firstIds) + "&ref=askfor")
+					: call.StartsWith("api GET 222?") ? new FBResult(firstRequest)
+					: call.StartsWith("api GET 333?") ? new FBResult(lifeAskedBy("f3"))
+					: call.StartsWith("api GET 444?") ? new FBResult(lifeAskedBy("f4"))
+					: null;
+			};
+		});
+		ReturningPlayer();
+		Func<int> livesSentBack = () => calls.Count(c => c.StartsWith("apprequest") && c.EndsWith(" object local-life-object"));
+		Assert.Equal(livesSent, livesSentBack());
+
+		EngineHost.SendToAll("OnApplicationPause", false);
+		Assert.Equal(livesSent + 1, livesSentBack());
+	}
+
 	// Not logged in to Facebook, a deep link's requests are not fetched and nothing is received.
 	[Fact]
 	public void ADeepLinkWithoutAFacebookLoginReceivesNothing()
