@@ -439,7 +439,17 @@ public class ServerCommandManager : MonoBehaviour
 				}
 
             }
+			else
+			{
+				// No request comes back to re-arm the check, so the next resume reads the link.
+				_canCheckDeeplink = true;
+			}
         }
+		else
+		{
+			// No link at all: the next resume reads the link again.
+			_canCheckDeeplink = true;
+		}
 	}
 
 	void ProceedAskForRequest(string requestId) {
@@ -633,7 +643,8 @@ public class ServerCommandManager : MonoBehaviour
 			Dictionary<string, object> temp = Json.Deserialize(response.Text) as Dictionary<string, object>;
 			object errorReturn;
 			if (temp.TryGetValue("error", out errorReturn)){
-				// User info retrieval failed, abort all help
+				// User info retrieval failed, abort all help; deep-link checking is re-armed.
+				ClearDeepLinkInfo();
 				return;
 			}
 			if (temp.TryGetValue("to", out errorReturn))

@@ -194,6 +194,31 @@ public partial class LevelJobTests
 		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "MapScreen", 30f));
 	}
 
+	// Retry on the pass menu plays the level again; the tally of a lower second win shows that
+	// win's score and no new-best badge, not the first win's.
+	[Fact]
+	public void RetryingAWonLevelTalliesTheNextWinAfresh()
+	{
+		EnterLevel("Levels/Level1");
+		Play();
+		Drag(LayOut(CommonColor(), 3));
+		Level.ForceWin();
+		Assert.True(AppStart.RunUntil(() => Program.Find("LevelPassMenu/RetryButton") != null, 30f));
+		int firstScore = Level.CurrentScore;
+		Program.Click("LevelPassMenu/RetryButton");
+		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "GoalBanner", 30f));
+		Frames(30);
+		Play();
+		PlayToTheScoreGoal();
+
+		Assert.True(AppStart.RunUntil(() => AppStart.CurrentViewName() == "LevelPassMenu", 30f));
+		Frames(30 * 8);
+		LevelPassMenu menu = (LevelPassMenu)ViewManager.Instance.CurrentView;
+		Assert.True(Level.CurrentScore < firstScore);
+		Assert.Equal(Level.CurrentScore.ToString(), menu.ScoreTextMesh.text);
+		Assert.False(menu.NewScoreBadge.activeSelf);
+	}
+
 	// Touches a piece of level 1 without a link, then lets its 30 seconds run out.
 	static void LoseLevel1()
 	{

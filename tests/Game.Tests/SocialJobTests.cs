@@ -495,13 +495,16 @@ public class SocialJobTests : IDisposable
 
 	// Friends asking for lives through a deep link get a life back once every request is looked up,
 	// though one request is for an unknown object; a lookup that fails sends nothing, as does a link of
-	// unknown objects alone. Either way the next resume reads the next deep link, and its friend gets
-	// a life.
+	// unknown objects alone. Whatever the first link was (also a failed lookup of a sent life, a link
+	// of another kind, or none), the next resume reads the next deep link, and its friend gets a life.
 	[Theory]
-	[InlineData("222,333", UnknownObjectRequest, 1)]
-	[InlineData("222", UnknownObjectRequest, 0)]
-	[InlineData("222,333", "{\"error\": {\"message\": \"unknown request\"}}", 0)]
-	public void FriendsAskingForLivesFromADeepLinkGetOneBack(string firstIds, string firstRequest, int livesSent)
+	[InlineData("request_ids=222,333&ref=askfor", UnknownObjectRequest, 1)]
+	[InlineData("request_ids=222&ref=askfor", UnknownObjectRequest, 0)]
+	[InlineData("request_ids=222,333&ref=askfor", "{\"error\": {\"message\": \"unknown request\"}}", 0)]
+	[InlineData("request_ids=222&ref=send", "{\"error\": {\"message\": \"unknown request\"}}", 0)]
+	[InlineData("ref=bookmark", null, 0)]
+	[InlineData(null, null, 0)]
+	public void FriendsAskingForLivesFromADeepLinkGetOneBack(string firstLink, string firstRequest, int livesSent)
 	{
 		List<string> calls = new List<string>();
 		Func<string, string> lifeAskedBy = friendId => "{\"id\": \"1\", \"to\": {\"id\": \"me\"}, \"object\": {\"id\": \"local-life-object\"}, \"from\": {\"id\": \"" + friendId + "\"}}";
@@ -512,7 +515,8 @@ public class SocialJobTests : IDisposable
 			FB.TestAnswer = call =>
 			{
 				calls.Add(call);
-				return call == "deeplink" ? new FBResult("https://apps.example/game/?request_ids=" + (calls.Count(c => c == "deeplink") > 1 ? "444" : firstIds) + "&ref=askfor")
+				return call == "deeplink" && calls.Count(c => c == "deeplink") > 1 ? new FBResult("https://apps.example/game/?request_ids=444&ref=askfor")
+					: call == "deeplink" && firstLink != null ? new FBResult("https://apps.example/game/?" + firstLink)
 					: call.StartsWith("api GET 222?") ? new FBResult(firstRequest)
 					: call.StartsWith("api GET 333?") ? new FBResult(lifeAskedBy("f3"))
 					: call.StartsWith("api GET 444?") ? new FBResult(lifeAskedBy("f4"))
