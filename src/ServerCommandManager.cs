@@ -577,8 +577,8 @@ public class ServerCommandManager : MonoBehaviour
 			Dictionary<string, object> temp = Json.Deserialize(response.Text) as Dictionary<string, object>;
 			object errorReturn;
 			if (temp.TryGetValue("error", out errorReturn)){
-				// User info retrieval failed, abort all help; the batch's count starts over, so
-				// no later lookup sends, and deep-link checking is re-armed.
+				// User info retrieval failed, abort all help: a failed lookup is never counted, so
+				// the batch never sends; deep-link checking is re-armed.
 				ClearDeepLinkInfo();
 				return;
 			}
@@ -722,7 +722,6 @@ public class ServerCommandManager : MonoBehaviour
 
 	void ClearDeepLinkInfo() {
 		_canCheckDeeplink = true;
-		_askForRequestsLookedUp = 0;
 		_idsToSendHelp.Clear();
 		_idsToSendLives.Clear();
 	}
