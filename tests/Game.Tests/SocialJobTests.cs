@@ -492,6 +492,8 @@ public class SocialJobTests : IDisposable
 
 	// A request a friend sent for an object the game does not know.
 	const string UnknownObjectRequest = "{\"id\": \"222\", \"to\": {\"id\": \"me\"}, \"object\": {\"id\": \"old-object\"}, \"from\": {\"id\": \"f2\"}}";
+	// Facebook's answer to a request it cannot find.
+	const string FailedLookup = "{\"error\": {\"message\": \"unknown request\"}}";
 
 	// Friends asking for lives through a deep link get a life back once every request is looked up,
 	// though one request is for an unknown object; a lookup that fails sends nothing, as does a link of
@@ -500,8 +502,8 @@ public class SocialJobTests : IDisposable
 	[Theory]
 	[InlineData("request_ids=222,333&ref=askfor", UnknownObjectRequest, 1)]
 	[InlineData("request_ids=222&ref=askfor", UnknownObjectRequest, 0)]
-	[InlineData("request_ids=222,333&ref=askfor", "{\"error\": {\"message\": \"unknown request\"}}", 0)]
-	[InlineData("request_ids=222&ref=send", "{\"error\": {\"message\": \"unknown request\"}}", 0)]
+	[InlineData("request_ids=222,333&ref=askfor", FailedLookup, 0)]
+	[InlineData("request_ids=222&ref=send", FailedLookup, 0)]
 	[InlineData("ref=bookmark", null, 0)]
 	[InlineData(null, null, 0)]
 	public void FriendsAskingForLivesFromADeepLinkGetOneBack(string firstLink, string firstRequest, int livesSent)
